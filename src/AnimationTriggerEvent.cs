@@ -1,0 +1,4 @@
+/// <summary>
+/// Carries no data; only its type identifies it.
+/// </summary>
+public class AnimationTriggerEvent : GameEvent { }

@@ -1,0 +1,4 @@
+/// <summary>
+/// Carries no data; on receipt the startup screen destroys itself.
+/// </summary>
+public class ApplicationRestartEvent : GameEvent { }

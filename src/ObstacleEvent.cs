@@ -1,0 +1,5 @@
+public class ObstacleEvent : GameEvent
+{
+    public ObstacleEvent() { }
+    public string QuestId { get; set; }
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Carries no data.
+/// </summary>
+public class PlayerInventoryUpdatedEvent : GameEvent { }

@@ -1,0 +1,13 @@
+public class SceneEvent : GameEvent
+{
+    public enum EventType
+    {
+        LEVEL_WAS_LOADED,
+    };
+
+    /// <summary>
+    /// LEVEL_WAS_LOADED is the only type.
+    /// </summary>
+    public EventType Type { get; set; }
+    public SceneType Scene { get; set; }
+}
