@@ -1,0 +1,51 @@
+// Stand-in for UnityEngine.JsonUtility, handed on to Newtonsoft.Json with Unity's rule for what is
+// serialized: public fields and [SerializeField] private ones.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    internal class UnityContractResolver : DefaultContractResolver
+    {
+        public static readonly UnityContractResolver Instance = new UnityContractResolver();
+
+        protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+        {
+            var members = new List<MemberInfo>();
+            for (Type t = objectType; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
+                members.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), true)));
+            return members.Cast<MemberInfo>().ToList();
+        }
+
+        protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+        {
+            JsonProperty p = base.CreateProperty(member, memberSerialization);
+            p.Readable = true;
+            p.Writable = true;
+            return p;
+        }
+    }
+
+    public static class JsonUtility
+    {
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+        {
+            ContractResolver = UnityContractResolver.Instance,
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore
+        };
+
+        public static string ToJson(object obj) { return ToJson(obj, false); }
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
+        }
+        public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, Settings); }
+        public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, Settings); }
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, Settings); }
+    }
+}
