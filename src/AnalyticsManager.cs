@@ -360,8 +360,8 @@ public static class AnalyticsManager
         // Track adjust attribution events.
         switch (evt.EventType)
         {
-        case AppEvent.Type.Init:
-            // Only Init sends the new-session attribution event; other app events are recorded to
+        case AppEvent.Type.Start:
+            // Only Start sends the new-session attribution event; other app events are recorded to
             // analytics alone.
             TrackAttributionEvent(NEW_SESSION_EVENT_TOKEN);
             break;
@@ -397,7 +397,7 @@ public static class AnalyticsManager
     {
         switch (evt.Event)
         {
-        case BoosterEvent.EventType.Use:
+        case BoosterEvent.EventType.BOOSTER_EXECUTED:
             AggregateParam("booster_" + evt.BoosterType.ToString().ToLower());
             break;
         default:

@@ -10,7 +10,7 @@ public abstract class BezierBaseTrail : MonoBehaviour
     /// Callers' onTweenEnds runs first, then the object goes back to the pool; subclasses must set
     /// _path in ConstructPath before the tween starts.
     /// </summary>
-    public virtual void Init(Vector3 destination, float duration, System.Action onTweenEnds)
+    public virtual void Init(Vector3 destination, float duration, System.Action onTweenEnds = null)
     {
         System.Action onCompleteCallback = () => {
             onTweenEnds?.Invoke();

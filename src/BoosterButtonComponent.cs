@@ -1,5 +1,6 @@
 using System;
 using EvtaTix.Enumerations;
+using EvtaTix.Match.Core;
 using EvtaTix.Utilities;
 using TMPro;
 using UnityEngine;
@@ -196,7 +197,7 @@ public class BoosterButtonComponent : ComponentController
         }
 
         switch ( msg.Event ) {
-            case BoosterEvent.EventType.ACTIVATE_BOOSTER:
+            case BoosterEvent.EventType.BOOSTER_EXECUTED:
                 BoosterStateOn = false;
                 // The icon fades out while the booster effect runs and fades back in when the
                 // effect completes.

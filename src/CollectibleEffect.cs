@@ -1,5 +1,6 @@
 using Spine;
 using Spine.Unity;
+using EvtaTix.Match.Core;
 using System;
 using System.Collections;
 using System.Collections.Generic;

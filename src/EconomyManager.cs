@@ -283,7 +283,7 @@ public class EconomyManager : SingletonObject<EconomyManager>
             onPurchaseFail.SafeInvoke();
             string bundle = bundleId;
             AnalyticsManager.RecordOfflineEvent(
-                bundle: bundle);
+                bundleId: bundle);
             return;
         }
         // Bundles are always bought one at a time and charged in hard currency. The server's

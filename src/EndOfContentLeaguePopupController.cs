@@ -114,7 +114,7 @@ public class EndOfContentLeaguePopupController : PopupController
             
             // The time left is counted against the league's UTC end time in milliseconds since the
             // epoch.
-            long millis = PlayerClockManager.TimeLeftUntilMillisFromEpoch(SingletonGameObject<PlayerEventManager>.Instance.CurrentLeague.EndTimeUtc);
+            System.TimeSpan millis = PlayerClockManager.TimeLeftUntilMillisFromEpoch(SingletonGameObject<PlayerEventManager>.Instance.CurrentLeague.EndTimeUtc);
             _timeLeft.text = PlayerClockManager.FormatTimeRemaining(millis);
 
             // Wait to update

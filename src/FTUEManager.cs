@@ -155,7 +155,7 @@ public class FTUEManager : SingletonGameObject<FTUEManager>
 
     private void OnSceneEvent(SceneEvent evt)
     {
-        if(evt.Type == SceneEvent.SceneEventType.LOAD_COMPLETE)
+        if(evt.Type == SceneEvent.EventType.LEVEL_WAS_LOADED)
         {
             CleanUpFTUEObjects();
         }

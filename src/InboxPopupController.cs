@@ -37,7 +37,7 @@ public class InboxPopupController : PopupController
 
         foreach (var mail in SingletonGameObject<GameManager>.Instance.MailManager.Mail)
         {
-            if(mail.messageType == MessageType.INVALID)
+            if(mail.messageType == InboxItem.MessageType.Invalid)
             {
                 DebugLog.LogError("Cannot add component for invalid message type");
                 continue;

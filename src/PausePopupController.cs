@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using EvtaTix.Match.Core;
 
 public class PausePopupController : PopupController
 {

@@ -260,7 +260,7 @@ public class PostLevelWinPopupController : PopupController {
         }
         var uiPosition = SingletonGameObject<GameCanvas>.Instance.WorldToCanvasPosition(startPos);
         var coin = Instantiate(_coinPrefab, uiPosition, Quaternion.identity, 
-            SingletonGameObject<GameCanvas>.Instance.GetPopupTransform());
+            SingletonGameObject<GameCanvas>.Instance.GetPopupTransform(false));
         coin.transform.localScale = new Vector3(40f, 40f, 40f);
         SingletonGameObject<ScrimController>.Instance.AddGameObjectToActiveScrimLayer(coin);
         var tweenController = coin.GetComponent<TweenController>();

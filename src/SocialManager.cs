@@ -141,8 +141,8 @@ public class SocialManager : SingletonGameObject<SocialManager>
             }
 
             var request = Requests[requestId];
-            PlayerTransactionManager.ClaimFbRequest(requestId: requestId,
-                onResult: result =>
+            PlayerTransactionManager.ClaimFbRequest(fbRequestId: requestId,
+                callback: result =>
                 {
                     responseCount++;
 

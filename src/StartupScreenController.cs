@@ -128,7 +128,7 @@ public class StartupScreenController : MonoBehaviour
         // Waits 1.5 seconds before the background tween; the logo tween starts only when the
         // background tween completes.
         yield return new WaitForSeconds(1.5f);
-        _backgroundTweener.Play(onCompleteCallback: () => _logoTweener.Play());
+        _backgroundTweener.Play(callback: () => _logoTweener.Play());
         _progressBar.SetActive(false);
         _playButton.SetActive(true);
         _facebookButton.SetActive(!Facebook.Unity.FB.IsLoggedIn);
@@ -175,10 +175,10 @@ public class StartupScreenController : MonoBehaviour
                 MessagePopupController.MessageType.Confirm,
                 "Msg_Quit_Game_Confirmation",
                 "Title_Quit_Game",
-                onCompleteCallback: confirm =>
+                callback: confirm =>
                 {
                     // Confirming sends the app to the background instead of quitting.
                     if (confirm) EvtaTix.Utilities.PlatformUtils.SendApplicationToBackground();
-                }, showDimmer: true);
+                });
     }
 }

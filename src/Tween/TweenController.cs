@@ -158,13 +158,13 @@ namespace Tween
 			}
 		}
 
-		public void Play(string state, bool stopPrevioisState = true, System.Action preTweenCallback = null, System.Action postTweenCallback = null, System.Action onDestroyCallback = null, float addDelay = 0)
+		public void Play(string state, bool stopPrevioisState = true, System.Action preTweenCallback = null, System.Action callback = null, System.Action onDestroyCallback = null, float addDelay = 0)
 		{
 			var state_index = GetTweenState(state);
-			Play(state_index, stopPrevioisState, preTweenCallback, postTweenCallback, onDestroyCallback, addDelay);
+			Play(state_index, stopPrevioisState, preTweenCallback, callback, onDestroyCallback, addDelay);
 		}
 
-		public void Play(int stateIndex = 0, bool stopPrevioisState = true, System.Action preTweenCallback = null, System.Action postTweenCallback = null, System.Action onDestroyCallback = null, float addDelay = 0)
+		public void Play(int stateIndex = 0, bool stopPrevioisState = true, System.Action preTweenCallback = null, System.Action callback = null, System.Action onDestroyCallback = null, float addDelay = 0)
 		{
 			// A name not found by GetTweenState yields -1, so an unknown name ends up here and
 			// only logs.
@@ -182,9 +182,9 @@ namespace Tween
 				_preTweenCallback = preTweenCallback;
 			}
 
-			if(postTweenCallback != null)
+			if(callback != null)
 			{
-				_postTweenCallback = postTweenCallback;
+				_postTweenCallback = callback;
 			}
 
 			if(onDestroyCallback != null)

@@ -58,11 +58,20 @@ namespace UnityEngine
         public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; }
 
+        private static bool _inLogCallback;
+
         internal static void Emit(string condition, string stackTrace, LogType type)
         {
             if (PrintLog) Console.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + condition + (type == LogType.Exception ? "\n" + stackTrace : ""));
-            logMessageReceived?.Invoke(condition, stackTrace, type);
-            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
+            // As in Unity, a message logged by a log handler is not handed to the handlers again.
+            if (_inLogCallback) return;
+            _inLogCallback = true;
+            try
+            {
+                logMessageReceived?.Invoke(condition, stackTrace, type);
+                logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
+            }
+            finally { _inLogCallback = false; }
         }
 
         public static void Quit() { Quit(0); }

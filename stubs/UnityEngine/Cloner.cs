@@ -98,6 +98,14 @@ namespace UnityEngine
             }
         }
 
+        // A script class deriving from a serializable stand-in class (a PlayMaker action) is saved as its base is.
+        private static bool HasSerializableStubBase(Type t)
+        {
+            for (Type b = t.BaseType; b != null; b = b.BaseType)
+                if (b.Assembly == StubAssembly && b.IsDefined(typeof(SerializableAttribute), false)) return true;
+            return false;
+        }
+
         private static object CopyValue(object v, Dictionary<object, object> map, int depth, bool stub)
         {
             if (v == null) return null;
@@ -119,6 +127,12 @@ namespace UnityEngine
                 var list = (IList)Activator.CreateInstance(t);
                 foreach (object item in (IList)v) list.Add(CopyValue(item, map, depth + 1, stub));
                 return list;
+            }
+            if (!t.IsValueType && !t.IsDefined(typeof(SerializableAttribute), false) && HasSerializableStubBase(t))
+            {
+                object copy = Activator.CreateInstance(t, true);
+                CopyFields(v, copy, map, depth + 1);
+                return copy;
             }
             if (t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false))
             {

@@ -90,9 +90,15 @@ namespace UnityEngine
             pendingOperations.Clear();
             Coroutines.all.Clear();
             Time.ResetClock();
+            Input.Reset();
+            Screen.Reset();
             QuitRequested = false;
             Paused = false;
+            RunReset?.Invoke();
         }
+
+        /// <summary>Raised at the end of Reset: the services' stand-ins drop what a run of the app holds in memory.</summary>
+        internal static event Action RunReset;
 
         // ---- scenes ----
         internal static SceneData LoadSceneNow(string name, LoadSceneMode mode)
@@ -287,8 +293,13 @@ namespace UnityEngine
         {
             Frame++;
             Time.Advance();
+            Input.BeginFrame();
 
-            foreach (AsyncOperation op in pendingOperations.ToList()) op.Tick();
+            foreach (AsyncOperation op in pendingOperations.ToList())
+            {
+                try { op.Tick(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
 
             var live = _behaviours.Where(b => !b.destroyed && b.onEnabled).ToList();
             foreach (Behaviour b in live)

@@ -73,6 +73,12 @@ namespace UnityEngine
             }
             Component c = (Component)Engine.CreateInstance(componentType);
             c.AttachTo(this);
+            if (c is RectTransform && components.Count > 0 && !(components[0] is RectTransform))
+            {
+                transform.HandOverTo((RectTransform)c);
+                components[0] = c;
+                return c;
+            }
             components.Add(c);
             if (IsLive && activeInHierarchy && !Engine.Loading) Engine.Wake(c);
             return c;

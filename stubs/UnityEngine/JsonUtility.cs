@@ -22,12 +22,41 @@ namespace UnityEngine
             return members.Cast<MemberInfo>().ToList();
         }
 
+        protected override JsonContract CreateContract(Type objectType)
+        {
+            JsonContract c = base.CreateContract(objectType);
+            if (typeof(Object).IsAssignableFrom(objectType) && !typeof(ScriptableObject).IsAssignableFrom(objectType)) c.Converter = new AssetReferenceConverter();
+            return c;
+        }
+
         protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
         {
             JsonProperty p = base.CreateProperty(member, memberSerialization);
             p.Readable = true;
             p.Writable = true;
             return p;
+        }
+    }
+
+    /// <summary>
+    /// A reference to another asset in a JSON asset: its Resources path, or a registered object's; art
+    /// that no file holds is a blank placeholder of the field's type, named as written.
+    /// </summary>
+    internal class AssetReferenceConverter : JsonConverter
+    {
+        public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
+        public override bool CanWrite { get { return false; } }
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            string path = reader.Value as string;
+            if (string.IsNullOrEmpty(path)) return null;
+            Object found = Resources.Load(path, objectType);
+            if (found != null || typeof(Component).IsAssignableFrom(objectType) || objectType == typeof(GameObject) || objectType.IsAbstract
+                || objectType.GetConstructor(Type.EmptyTypes) == null) return found;
+            var placeholder = (Object)Activator.CreateInstance(objectType);
+            placeholder.name = path;
+            return placeholder;
         }
     }
 

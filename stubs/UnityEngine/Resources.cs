@@ -76,8 +76,21 @@ namespace UnityEngine
             return DataExtensions.Select(e => basePath + e).FirstOrDefault(File.Exists);
         }
 
+        /// <summary>A JSON asset naming its script type ("$script") is that ScriptableObject, as Unity keeps an asset's type.</summary>
+        private static Type ScriptType(string file)
+        {
+            if (!file.EndsWith(".json") && !file.EndsWith(".asset")) return null;
+            string name;
+            try { name = (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["$script"]; }
+            catch (JsonException) { return null; }
+            if (name == null) return null;
+            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+        }
+
         internal static Object ReadAsset(string file, Type type)
         {
+            Type script = ScriptType(file);
+            if (script != null && type.IsAssignableFrom(script)) return ScriptableObject.FromJson(File.ReadAllText(file), script);
             if (type == typeof(Object) || typeof(TextAsset).IsAssignableFrom(type)) return new TextAsset(File.ReadAllBytes(file));
             if (typeof(ScriptableObject).IsAssignableFrom(type))
                 return ScriptableObject.FromJson(File.ReadAllText(file), type);

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public class Transform : Component, IEnumerable
     {
-        private Transform _parent;
+        [NonSerialized] private Transform _parent;
         internal readonly List<Transform> children = new List<Transform>();
         private Vector3 _localPosition;
         private Quaternion _localRotation = Quaternion.identity;
@@ -124,6 +124,20 @@ namespace UnityEngine
         public Vector3 TransformVector(Vector3 v) { return Vector3.Scale(lossyScale, v); }
 
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
+
+        /// <summary>A UI component's RectTransform takes this Transform's place, parent, children and values.</summary>
+        internal void HandOverTo(RectTransform rt)
+        {
+            rt._parent = _parent;
+            if (_parent != null) _parent.children[_parent.children.IndexOf(this)] = rt;
+            foreach (Transform c in children) c._parent = rt;
+            rt.children.AddRange(children);
+            children.Clear();
+            rt._localPosition = _localPosition;
+            rt._localRotation = _localRotation;
+            rt._localScale = _localScale;
+            destroyed = true;
+        }
 
         internal IEnumerable<Transform> SelfAndDescendants(bool includeInactive = true)
         {

@@ -358,7 +358,7 @@ namespace EvtaTix.Match.Core
             if (!_hasRaisedCollection)
             {
                 _hasRaisedCollection = true;
-                Events.Instance.Raise(new CollectEvent(_contentID, transform.position, delay, null, colorType: Info.Color));
+                Events.Instance.Raise(new CollectEvent(_contentID, transform.position, delay, null, color: Info.Color));
             }
         }
 

@@ -2,7 +2,6 @@ using EvtaTix.Constants;
 using EvtaTix.Core;
 using EvtaTix.Enumerations;
 using EvtaTix.LevelEditor;
-using EvtaTix.Match.Constants;
 using EvtaTix.Match.UI;
 using EvtaTix.Utilities;
 using System.Collections;
@@ -939,11 +938,11 @@ namespace EvtaTix.Match.Core
                 {
                     newObject.AnimationPlay(EvtaTix.Constants.Constants.ObjectCreatorGemPopAnimation);
                     SingletonGameObject<VFXManager>.Instance.MovePieceTo(newObject.CachedTransform, startPosition, 
-                        oldParent.position, onMovementEnd: () =>
+                        oldParent.position, onComplete: () =>
                         {
                             newObject.AnimationPlay(EvtaTix.Constants.Constants.FreeSwapBoosterSwapEndAnimName);
                         }, 
-                            easeType: LeanTweenType.easeOutSine, contentSprite: ContentManager.Instance.GetSprite(newObject.ContentID));
+                            curve: LeanTweenType.easeOutSine, shadowSprite: ContentManager.Instance.GetSprite(newObject.ContentID));
                 }
             }
 

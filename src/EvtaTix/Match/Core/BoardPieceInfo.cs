@@ -33,7 +33,7 @@ namespace EvtaTix.Match.Core
         /// Secondary and third colours default to RandomColor, which is also the value the
         /// serializer omits.
         /// </summary>
-        public BoardPieceInfo(int row, int col, int layer, BoardPieceType newType, BoardPieceColor newColor, bool matchable, bool movable, BoardPieceInfo newPiece = null, BoardPieceColor secondaryColor = BoardPieceColor.RandomColor, BoardPieceColor thirdColor = BoardPieceColor.RandomColor)
+        public BoardPieceInfo(int row, int col, int layer, BoardPieceType newType, BoardPieceColor newColor, bool matchable = true, bool movable = true, BoardPieceInfo newPiece = null, BoardPieceColor secondaryColor = BoardPieceColor.RandomColor, BoardPieceColor thirdColor = BoardPieceColor.RandomColor)
             : base()
         {
             Row = row;

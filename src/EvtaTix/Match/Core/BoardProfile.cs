@@ -344,8 +344,8 @@ namespace EvtaTix.Match.Core
         /// <param name="rowNum">the rows to generate</param>
         /// <param name="colNum">the columns to generate</param>
         /// <returns>A board profile that is filled in to provide base game dynamics without loss prevention</returns>
-        public static BoardProfile GenerateNewBoard(int rowNum = Constants.Constants.VisibleBoardRowCount,
-            int colNum = Constants.Constants.VisibleBoardColCount)
+        public static BoardProfile GenerateNewBoard(int rowNum,
+            int colNum)
         {
             BoardProfile boardProfile = new BoardProfile(rowNum, colNum);
 
@@ -356,15 +356,15 @@ namespace EvtaTix.Match.Core
                     SlotInfo slotInfo = new SlotInfo(row, col, Gravity.Down, false);
                     BoardPieceInfo boardPieceInfo = new BoardPieceInfo(
                         row: row,
-                        column: col,
-                        id: 1,
-                        type: BoardPieceType.Gem,
-                        color: BoardPieceColor.RandomColor,
-                        removable: true,
-                        spawnPiece: true,
-                        extraPiece: null,
-                        softColor: BoardPieceColor.RandomColor,
-                        hardColor: BoardPieceColor.RandomColor);
+                        col: col,
+                        layer: 1,
+                        newType: BoardPieceType.Gem,
+                        newColor: BoardPieceColor.RandomColor,
+                        matchable: true,
+                        movable: true,
+                        newPiece: null,
+                        secondaryColor: BoardPieceColor.RandomColor,
+                        thirdColor: BoardPieceColor.RandomColor);
                     boardProfile.Slots[row, col] = slotInfo;
                     boardProfile.BoardPieces[row, col] = boardPieceInfo;
                 }

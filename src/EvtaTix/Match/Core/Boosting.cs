@@ -98,7 +98,7 @@ namespace EvtaTix.Match.Core
 
         private void BoosterUIEventHandler(BoosterUIEvent msg)
         {
-            if (msg.Event == BoosterUIEvent.EventType.SELECTED)
+            if (msg.Event == BoosterUIEvent.UpdateEvent.BOOSTER_BUTTON_TOGGLED)
             {
                 if (msg.Enabled)
                 {

@@ -95,7 +95,7 @@ namespace EvtaTix.Match.Core
         {
             // A booster being switched off here does nothing, since no booster is active in this
             // state.
-            if (msg.Event == BoosterUIEvent.EventType.SELECTED && msg.Enabled)
+            if (msg.Event == BoosterUIEvent.UpdateEvent.BOOSTER_BUTTON_TOGGLED && msg.Enabled)
             {
                 _context.CurrentBooster = msg.SelectedBooster;
                 _machine.ChangeState<Boosting>();

@@ -64,7 +64,7 @@ namespace EvtaTix.Match.Core
             SingleLevelProfile levelProfile = new SingleLevelProfile();
             levelProfile.LevelID = levelId;
             levelProfile.GameType = GameMode.None;
-            BoardProfile board = BoardProfile.GenerateNewBoard();
+            BoardProfile board = BoardProfile.GenerateNewBoard(EvtaTix.Constants.Constants.VisibleBoardRowCount, EvtaTix.Constants.Constants.VisibleBoardColCount);
             levelProfile.LevelBoards.Add(board);
 
             return levelProfile;

@@ -129,7 +129,7 @@ namespace EvtaTix.Match.UI {
 
             // With mode NONE no objectives are built and _objectiveItems stays null, so a target
             // event would throw in UpdateHUD.
-            if ( _session.Mode != BoardSession.GameMode.NONE ) {
+            if ( _session.Mode != GameMode.None ) {
                 InitObjectives();
             }
 
@@ -283,7 +283,7 @@ namespace EvtaTix.Match.UI {
 
         private void UpdateHUD( BoardHUDUpdateEvent msg ) {
             // A move count of -1 means no change and is ignored.
-            if ( msg.Event == BoardHUDUpdateEvent.UpdateEvent.DECREMENT_MOVE && msg.Moves != -1 ) {
+            if ( msg.Event == BoardHUDUpdateEvent.UpdateEvent.UPDATE_MOVES && msg.Moves != -1 ) {
                 _movesLabel.text = msg.Moves.ToString();
 
                 if( _moveLabelAnimation != null && !_moveLabelAnimation.isPlaying ) {

@@ -1,0 +1,109 @@
+// The Unity player's part: where the game's data lives, what each scene holds, the prefab lists that
+// UIManager is given, and loading the first scene. It adds no game logic.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class GamePlayer
+{
+    private static readonly Assembly GameAssembly = typeof(GameManager).Assembly;
+
+    public class Options
+    {
+        public int? Seed;
+        public bool Offline;
+        public string DataDir;
+    }
+
+    public static string RepoRoot
+    {
+        get
+        {
+            for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+                if (File.Exists(Path.Combine(d.FullName, "src", "Game.csproj"))) return d.FullName;
+            throw new DirectoryNotFoundException("src/Game.csproj not found above " + AppContext.BaseDirectory);
+        }
+    }
+
+    /// <summary>Sets the engine up as a new run of the app: data folders, seed, network, scenes.</summary>
+    public static void Setup(Options options)
+    {
+        Engine.Reset();
+        string src = Path.Combine(RepoRoot, "src");
+        Application.streamingAssetsPath = Path.Combine(src, "StreamingAssets");
+        Resources.Root = Path.Combine(src, "Resources");
+        Application.persistentDataPath = options.DataDir ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
+        if (options.Seed.HasValue) UnityEngine.Random.InitState(options.Seed.Value);
+        GameSparks.StandIn.GameSparksServer.Reachable = !options.Offline;
+        RegisterScenes();
+    }
+
+    /// <summary>Starts the app as the player does: the first scene in the build settings.</summary>
+    public static void Boot()
+    {
+        SceneManager.LoadScene("FirstScene");
+    }
+
+    private static Type T(string name) { return GameAssembly.GetType(name); }
+
+    private static IEnumerable<Type> Concrete(Type baseType)
+    {
+        return GameAssembly.GetTypes().Where(t => baseType.IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition).OrderBy(t => t.Name);
+    }
+
+    /// <summary>A root object holding a component of each named type that exists.</summary>
+    private static void Objects(params string[] typeNames) { ObjectsUnder(null, typeNames); }
+
+    private static void ObjectsUnder(Transform parent, params string[] typeNames)
+    {
+        foreach (string n in typeNames)
+        {
+            Type t = T(n);
+            if (t != null) PrefabBuilder.Build(t, n, parent);
+        }
+    }
+
+    private static void RegisterScenes()
+    {
+        Engine.RegisterScene("FirstScene", () => Objects("FirstSceneManager"));
+        Engine.RegisterScene("GameManagerScene", BuildGameManagerScene);
+        Engine.RegisterScene("Startup", BuildStartupScene);
+        Engine.RegisterScene("MapScene", () => Objects("MapController", "MapGeometryManager", "CharacterManager", "MapCamera", "MapCinematicCamera", "Map2DInputController"));
+        Engine.RegisterScene("BoardScene", () => Objects("BoardSceneLoader", "BoardManager", "ControlManager", "VFXManager", "BoardCamera"));
+    }
+
+    private static void BuildGameManagerScene()
+    {
+        // The managers live under GameManager, which keeps itself across scene loads.
+        Transform root = PrefabBuilder.Build(typeof(GameManager), "GameManager", null).transform;
+        ObjectsUnder(root, "GameSceneManager", "GameCanvas", "ScrimController", "ScreenFader", "PoolingManager", "AudioManager",
+            "LanguageManager", "DownloadManager", "StreamingAssetsManager", "GameSparksManager", "PlayerPersistenceManager",
+            "PlayerClockManager", "PlayerEventManager", "SocialManager", "SDKManager", "FTUEManager");
+        new GameObject("GameSparks").AddComponent<GameSparksUnity>().transform.SetParent(root);
+        var ui = (UIManager)PrefabBuilder.Build(typeof(UIManager), "UIManager", root);
+        SetList(ui, "_popupControllers", Concrete(typeof(PopupController)));
+        SetList(ui, "_widgetControllers", Concrete(T("WidgetController")));
+        SetList(ui, "_componentControllers", Concrete(typeof(ComponentController)));
+    }
+
+    private static void SetList(object owner, string field, IEnumerable<Type> types)
+    {
+        FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+        var list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+        foreach (Type t in types) list.Add(PrefabBuilder.BuildPrefab(t).GetComponent(t));
+        f.SetValue(owner, list);
+    }
+
+    private static void BuildStartupScene()
+    {
+        var controller = (StartupScreenController)PrefabBuilder.Build(typeof(StartupScreenController), "StartupScreen", null);
+        // As the scene is saved: the title's buttons wait hidden until start-up shows them.
+        controller.transform.Find("PlayButton").gameObject.SetActive(false);
+        controller.transform.Find("FacebookButton").gameObject.SetActive(false);
+        StartupFsm.Build(controller);
+    }
+}

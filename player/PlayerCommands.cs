@@ -1,0 +1,91 @@
+// The player's input commands (README): each line drives the stand-in engine as a person would.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PlayerCommands
+{
+    private readonly TextWriter _out;
+
+    public PlayerCommands(TextWriter output) { _out = output; }
+
+    private static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    /// <summary>Runs one command; answers false once the app has quit.</summary>
+    public bool Run(string line)
+    {
+        string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        string rest = line.Substring(w[0].Length).Trim();
+        switch (w[0])
+        {
+            case "wait": Engine.Run(F(w[1])); break;
+            case "until": Until(w); break;
+            case "click": Click(rest); break;
+            case "type": Type(w[1], rest.Substring(w[1].Length).Trim()); break;
+            case "touch": Touch(F(w[1]), F(w[2]), 0f); break;
+            case "hold": Touch(F(w[1]), F(w[2]), F(w[3])); break;
+            case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); break;
+            case "rotate": PlayerInput.Rotate(); Engine.Run(0.5f); break;
+            case "back": PlayerInput.Back(); break;
+            case "pause": Engine.SetPaused(true); Engine.Step(); break;
+            case "resume": Engine.SetPaused(false); Engine.Step(); break;
+            case "screen": _out.Write(ScreenPrinter.Describe()); break;
+            case "quit": Application.Quit(); break;
+            default: _out.WriteLine("unknown command: " + w[0]); break;
+        }
+        return !Engine.QuitRequested;
+    }
+
+    private void Until(string[] w)
+    {
+        float seconds = 30f;
+        int end = w.Length;
+        if (w.Length > 2 && float.TryParse(w[w.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out float s)) { seconds = s; end--; }
+        string text = string.Join(" ", w.Skip(1).Take(end - 1));
+        bool shown = Engine.RunUntil(() => Shows(text), seconds);
+        _out.WriteLine(shown ? "shown: " + text : "never shown in " + seconds + " s: " + text);
+    }
+
+    public static bool Shows(string text)
+    {
+        return ScreenPrinter.VisibleTexts().Any(t => t.Contains(text)) || ScreenPrinter.VisibleButtons().Any(b => b.name == text);
+    }
+
+    /// <summary>Presses the active Button or Toggle named NAME, in the topmost popup first.</summary>
+    public bool Click(string name)
+    {
+        Selectable target = null;
+        foreach (PopupController p in ScreenPrinter.Popups())
+        {
+            target = p.GetComponentsInChildren<Selectable>().FirstOrDefault(s => s.name == name && (s is Button || s is Toggle) && s.isActiveAndEnabled);
+            if (target != null) break;
+        }
+        if (target == null) target = ScreenPrinter.VisibleButtons().FirstOrDefault(s => s.name == name);
+        if (target == null) { _out.WriteLine("no active button named " + name); return false; }
+        if (target is Button b) b.Press(); else ((Toggle)target).Press();
+        Engine.Step();
+        return true;
+    }
+
+    private void Type(string name, string text)
+    {
+        var field = UnityEngine.Object.FindObjectsOfType<Component>().FirstOrDefault(c => c.name == name && c.gameObject.activeInHierarchy
+            && (c is InputField || c is TMPro.TMP_InputField));
+        if (field == null) { _out.WriteLine("no active input field named " + name); return; }
+        if (field is InputField f) f.Type(text); else ((TMPro.TMP_InputField)field).Type(text);
+        Engine.Step();
+    }
+
+    private void Touch(float x, float y, float seconds)
+    {
+        PlayerInput.Touch(new Vector2(x, y), seconds);
+    }
+
+    private void Drag(Vector2 from, Vector2 to)
+    {
+        PlayerInput.Drag(from, to);
+    }
+}

@@ -1,0 +1,157 @@
+// Builds what Unity keeps as prefab assets: a GameObject for a component type, its serialized object
+// fields filled with blank placeholders named after the field, and its buttons wired to the handler
+// methods they are named after (a field _playButton or a method OnPlayButton gives a button "PlayButton").
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+
+public static class PrefabBuilder
+{
+    private static readonly Assembly GameAssembly = typeof(GameManager).Assembly;
+    private static readonly string[] UnityMessages = { "OnEnable", "OnDisable", "OnDestroy", "OnApplicationPause", "OnApplicationQuit", "OnApplicationFocus", "OnValidate" };
+
+    /// <summary>A prefab asset holding a component of the type: its scripts do not run until it is instantiated.</summary>
+    public static GameObject BuildPrefab(Type componentType)
+    {
+        return Engine.BuildAsset(() => Build(componentType, componentType.Name, null).gameObject);
+    }
+
+    /// <summary>A live object in the scene being built, holding a component of the type.</summary>
+    public static Component Build(Type componentType, string name, Transform parent)
+    {
+        bool ui = IsUI(componentType);
+        var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        Component c = go.AddComponent(componentType);
+        Fill(c, 0);
+        return c;
+    }
+
+    private static bool IsUI(Type t)
+    {
+        return typeof(Graphic).IsAssignableFrom(t) || typeof(Selectable).IsAssignableFrom(t) || t.Name.EndsWith("Controller") || t.Name.EndsWith("Component")
+            || t.Name.EndsWith("Popup") || t.Name.EndsWith("HUD") || t.Name.EndsWith("Notice") || t.Name.EndsWith("Widget");
+    }
+
+    public static string Pretty(string fieldName)
+    {
+        string n = fieldName.StartsWith("m_") ? fieldName.Substring(2) : fieldName.TrimStart('_');
+        return n.Length == 0 ? fieldName : char.ToUpperInvariant(n[0]) + n.Substring(1);
+    }
+
+    private static string Stem(string name)
+    {
+        string n = name.ToLowerInvariant().Replace("_", "");
+        if (n.StartsWith("on")) n = n.Substring(2);
+        foreach (string s in new[] { "button", "btn", "toggle", "pressed", "clicked" }) n = n.Replace(s, "");
+        return n;
+    }
+
+    private static IEnumerable<FieldInfo> SerializedFields(Type type)
+    {
+        for (Type t = type; t != null && t.Assembly == GameAssembly; t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                    yield return f;
+    }
+
+    /// <summary>Fills a game component's empty serialized fields as a prefab would, then wires its buttons.</summary>
+    public static void Fill(Component c, int depth)
+    {
+        if (c.GetType().Assembly != GameAssembly) return;
+        var buttons = new Dictionary<string, Selectable>();
+        foreach (FieldInfo f in SerializedFields(c.GetType()))
+        {
+            object value = f.GetValue(c);
+            Type ft = f.FieldType;
+            if (value is Object o && o) continue;
+            if (value != null && !(value is Object)) continue;
+            object made = Placeholder(c, f.Name, ft, depth);
+            if (made != null) f.SetValue(c, made);
+            GameObject madeGo = made as GameObject ?? (made as Component)?.gameObject;
+            Selectable sel = madeGo == null ? null : madeGo.GetComponent<Selectable>();
+            if (sel != null) buttons[Stem(f.Name)] = sel;
+        }
+        if (depth > 3 || c.gameObject.GetComponent<RectTransform>() == null && !(c is MonoBehaviour)) return;
+        foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+        {
+            if (!m.Name.StartsWith("On") || m.ReturnType != typeof(void) || UnityMessages.Contains(m.Name) || m.IsSpecialName) continue;
+            ParameterInfo[] ps = m.GetParameters();
+            bool toggle = ps.Length == 1 && ps[0].ParameterType == typeof(bool);
+            if (ps.Length != 0 && !toggle) continue;
+            if (m.DeclaringType.Assembly != GameAssembly || m.Name.StartsWith("OnAnimation") || m.Name.StartsWith("OnState")) continue;
+            Selectable sel;
+            if (!buttons.TryGetValue(Stem(m.Name), out sel))
+            {
+                string n = m.Name.Substring(2);
+                if (n.Length == 0 || c.transform.Find(n) != null) continue;
+                var go = new GameObject(n, typeof(RectTransform));
+                go.transform.SetParent(c.transform, false);
+                sel = toggle ? (Selectable)go.AddComponent<Toggle>() : go.AddComponent<Button>();
+            }
+            if (sel is Button b && !toggle) b.onClick.AddPersistentListener(c, m.Name);
+            else if (sel is Toggle t && toggle) t.onValueChanged.AddPersistentListener(c, m.Name);
+        }
+    }
+
+    private static object Placeholder(Component owner, string fieldName, Type ft, int depth)
+    {
+        string name = Pretty(fieldName);
+        if (ft == typeof(string)) return "";
+        if (ft == typeof(GameObject))
+        {
+            if (fieldName.EndsWith("Prefab"))
+            {
+                string stem = fieldName.TrimStart('_').Substring(0, fieldName.TrimStart('_').Length - "Prefab".Length);
+                Type t = GameAssembly.GetTypes().FirstOrDefault(x => typeof(MonoBehaviour).IsAssignableFrom(x) && !x.IsAbstract
+                    && string.Equals(x.Name, stem, StringComparison.OrdinalIgnoreCase));
+                return t != null ? BuildPrefab(t) : Engine.BuildAsset(() => new GameObject(name));
+            }
+            GameObject child = Child(owner, name);
+            if (name.IndexOf("Button", StringComparison.OrdinalIgnoreCase) >= 0 || name.EndsWith("Btn")) child.AddComponent<Button>();
+            return child;
+        }
+        if (typeof(Transform).IsAssignableFrom(ft))
+        {
+            GameObject child = Child(owner, name);
+            if (ft == typeof(RectTransform) && !(child.transform is RectTransform)) child.AddComponent<RectTransform>();
+            return child.transform;
+        }
+        if (typeof(Component).IsAssignableFrom(ft))
+        {
+            if (ft.IsAbstract || ft.IsInterface) return null;
+            Component same = owner.GetComponent(ft);
+            if (same != null && same != owner) return same;
+            if (depth > 3) return null;
+            GameObject child = Child(owner, name);
+            Component made = child.GetComponent(ft) ?? child.AddComponent(ft);
+            Fill(made, depth + 1);
+            return made;
+        }
+        if (typeof(ScriptableObject).IsAssignableFrom(ft) && !ft.IsAbstract) return Named(ScriptableObject.CreateInstance(ft), name);
+        if (typeof(Object).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Object))
+            return Named((Object)Activator.CreateInstance(ft, true), name);
+        if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+        if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
+        if (ft.IsClass && ft.IsDefined(typeof(SerializableAttribute)) && ft.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(ft);
+        return null;
+    }
+
+    private static Object Named(Object o, string name) { o.name = name; return o; }
+
+    private static GameObject Child(Component owner, string name)
+    {
+        Transform existing = owner.transform.Find(name);
+        if (existing != null) return existing.gameObject;
+        var go = owner.transform is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        go.transform.SetParent(owner.transform, false);
+        return go;
+    }
+}

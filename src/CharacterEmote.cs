@@ -1,0 +1,11 @@
+/// <summary>
+/// The faces a dialogue portrait can show.
+/// </summary>
+public enum CharacterEmote
+{
+	Neutral,
+	Happy,
+	Sad,
+	Surprised,
+	Angry
+}

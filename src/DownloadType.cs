@@ -1,0 +1,11 @@
+/// <summary>
+/// What a file fetched from the backend is.
+/// </summary>
+public enum DownloadType
+{
+	Data,
+	DataVersion,
+	AssetVersion,
+	Manifest,
+	AssetBundle
+}

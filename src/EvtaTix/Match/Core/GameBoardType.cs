@@ -1,0 +1,7 @@
+namespace EvtaTix.Match.Core
+{
+    public enum GameBoardType
+    {
+        SingleBoard
+    }
+}

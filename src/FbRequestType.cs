@@ -1,0 +1,9 @@
+/// <summary>
+/// Kinds of Facebook app request.
+/// </summary>
+public enum FbRequestType
+{
+	Invite,
+	Send,
+	ReplySend
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when the mail list has changed.
+/// </summary>
+public class MailUpdatedEvent : GameEvent
+{
+}

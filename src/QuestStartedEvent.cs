@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when a quest starts.
+/// </summary>
+public class QuestStartedEvent : GameEvent
+{
+}

@@ -1,0 +1,114 @@
+// Stand-ins for the device: SystemInfo (an Android phone; its unique id is made from this machine's
+// name unless a test sets it), Handheld (vibrations are counted), and Android's Java bridge
+// (AndroidJavaClass/Object/Proxy), which has no Java behind it here: it records each call in
+// AndroidJavaObject.Calls and answers the plain default (a Java object result is a new bridge object).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine
+{
+    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
+
+    public static class SystemInfo
+    {
+        public const string unsupportedIdentifier = "n/a";
+        private static string _deviceId;
+
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                if (_deviceId == null)
+                {
+                    using (var md5 = MD5.Create())
+                        _deviceId = string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName)).Select(b => b.ToString("x2")));
+                }
+                return _deviceId;
+            }
+            set { _deviceId = value; }
+        }
+        public static string deviceModel { get; set; } = "Android stand-in device";
+        public static string deviceName { get { return Environment.MachineName; } }
+        public static DeviceType deviceType { get { return DeviceType.Handheld; } }
+        public static string operatingSystem { get; set; } = "Android OS 10 / API-29";
+        public static OperatingSystemFamily operatingSystemFamily { get { return OperatingSystemFamily.Other; } }
+        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
+        public static int processorCount { get { return Environment.ProcessorCount; } }
+        public static string processorType { get { return "ARMv8"; } }
+        public static int graphicsMemorySize { get { return 1024; } }
+        public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
+        public static bool supportsVibration { get { return true; } }
+    }
+
+    public static class Handheld
+    {
+        /// <summary>How many times the device has vibrated.</summary>
+        public static int VibrationCount { get; private set; }
+        public static void Vibrate() { VibrationCount++; }
+    }
+
+    public class AndroidJavaObject : IDisposable
+    {
+        /// <summary>Every call made through the bridge, as "class.member(arguments)".</summary>
+        public static readonly List<string> Calls = new List<string>();
+
+        protected readonly string _className;
+
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            _className = className;
+            if (!(this is AndroidJavaClass)) Record("<init>", args);
+        }
+        // An object that a call answered: Java made it, so nothing is recorded.
+        internal AndroidJavaObject(string className, bool answered) { _className = className; }
+
+        private void Record(string member, object[] args)
+        {
+            Calls.Add(_className + "." + member + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a == null ? "null" : a.ToString())) + ")");
+        }
+
+        private T Answer<T>(string member)
+        {
+            if (typeof(T) == typeof(AndroidJavaClass)) return (T)(object)new AndroidJavaClass(_className + "." + member);
+            if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(_className + "." + member, true);
+            return default(T);
+        }
+
+        public void Call(string methodName, params object[] args) { Record(methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
+        public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
+        public T Get<T>(string fieldName) { Record("get " + fieldName, null); return Answer<T>(fieldName); }
+        public void Set<T>(string fieldName, T val) { Record("set " + fieldName, new object[] { val }); }
+        public T GetStatic<T>(string fieldName) { Record("get " + fieldName, null); return Answer<T>(fieldName); }
+        public void SetStatic<T>(string fieldName, T val) { Record("set " + fieldName, new object[] { val }); }
+        public IntPtr GetRawObject() { return IntPtr.Zero; }
+        public IntPtr GetRawClass() { return IntPtr.Zero; }
+        public override string ToString() { return _className; }
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+
+    /// <summary>A C# object that implements a Java interface; Java would call Invoke.</summary>
+    public class AndroidJavaProxy
+    {
+        public readonly AndroidJavaClass javaInterface;
+        public AndroidJavaProxy(string javaInterface) { this.javaInterface = new AndroidJavaClass(javaInterface); }
+        public AndroidJavaProxy(AndroidJavaClass javaInterface) { this.javaInterface = javaInterface; }
+        public virtual AndroidJavaObject Invoke(string methodName, object[] args)
+        {
+            var m = GetType().GetMethods().FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == (args ?? new object[0]).Length);
+            object r = m == null ? null : m.Invoke(this, args);
+            return r as AndroidJavaObject;
+        }
+        public virtual AndroidJavaObject Invoke(string methodName, AndroidJavaObject[] javaArgs) { return Invoke(methodName, javaArgs.Cast<object>().ToArray()); }
+    }
+}
