@@ -56,9 +56,9 @@ public static class GamePlayer
     }
 
     /// <summary>A root object holding a component of each named type that exists.</summary>
-    private static void Objects(params string[] typeNames) { ObjectsUnder(null, typeNames); }
+    internal static void Objects(params string[] typeNames) { ObjectsUnder(null, typeNames); }
 
-    private static void ObjectsUnder(Transform parent, params string[] typeNames)
+    internal static void ObjectsUnder(Transform parent, params string[] typeNames)
     {
         foreach (string n in typeNames)
         {
@@ -72,8 +72,8 @@ public static class GamePlayer
         Engine.RegisterScene("FirstScene", () => Objects("FirstSceneManager"));
         Engine.RegisterScene("GameManagerScene", BuildGameManagerScene);
         Engine.RegisterScene("Startup", BuildStartupScene);
-        Engine.RegisterScene("MapScene", () => Objects("MapController", "MapGeometryManager", "CharacterManager", "MapCamera", "MapCinematicCamera", "Map2DInputController"));
-        Engine.RegisterScene("BoardScene", () => Objects("BoardSceneLoader", "BoardManager", "ControlManager", "VFXManager", "BoardCamera"));
+        Engine.RegisterScene("MapScene", MapSceneContent.Build);
+        Engine.RegisterScene("BoardScene", BoardSceneContent.Build);
     }
 
     private static void BuildGameManagerScene()
