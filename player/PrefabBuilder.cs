@@ -28,9 +28,25 @@ public static class PrefabBuilder
     {
         bool ui = IsUI(componentType);
         var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        if (ui) go.layer = LayerMask.NameToLayer("UI");
         if (parent != null) go.transform.SetParent(parent, false);
+        // A UI element's prefab carries the analytics that its Awake looks for.
+        if (typeof(InteractableUIElement).IsAssignableFrom(componentType)) go.AddComponent<InteractableAnalytics>();
         Component c = go.AddComponent(componentType);
         Fill(c, 0);
+        if (c is PopupController)
+            ((Animator)typeof(PopupController).GetField("_animator", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c)).runtimeAnimatorController = PopupStates();
+        return c;
+    }
+
+    /// <summary>A popup's animator controller: Init, Enter (or Enter_Left) on to Idle, Exit (or Exit_Left) back to Init.</summary>
+    private static RuntimeAnimatorController PopupStates()
+    {
+        var c = new RuntimeAnimatorController("Popup");
+        c.AddState("Init");
+        c.AddState("Idle", 1f, null, true);
+        foreach (string enter in new[] { "Enter", "Enter_Left" }) c.AddState(enter, 0.25f, "Idle");
+        foreach (string exit in new[] { "Exit", "Exit_Left" }) c.AddState(exit, 0.25f, "Init");
         return c;
     }
 
@@ -80,25 +96,35 @@ public static class PrefabBuilder
             if (sel != null) buttons[Stem(f.Name)] = sel;
         }
         if (depth > 3 || c.gameObject.GetComponent<RectTransform>() == null && !(c is MonoBehaviour)) return;
-        foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+        var handlers = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.ReturnType == typeof(void) && !m.IsSpecialName
+            && !UnityMessages.Contains(m.Name) && m.DeclaringType.Assembly == GameAssembly && !m.Name.StartsWith("OnAnimation") && !m.Name.StartsWith("OnState")
+            && (m.GetParameters().Length == 0 || m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(bool))).ToList();
+        var wired = new HashSet<Selectable>();
+        // A handler named On... gets its button, made if the prefab has no field for it; another handler only a button field named after it.
+        foreach (MethodInfo m in handlers.Where(h => h.Name.StartsWith("On")).Concat(handlers.Where(h => !h.Name.StartsWith("On"))))
         {
-            if (!m.Name.StartsWith("On") || m.ReturnType != typeof(void) || UnityMessages.Contains(m.Name) || m.IsSpecialName) continue;
-            ParameterInfo[] ps = m.GetParameters();
-            bool toggle = ps.Length == 1 && ps[0].ParameterType == typeof(bool);
-            if (ps.Length != 0 && !toggle) continue;
-            if (m.DeclaringType.Assembly != GameAssembly || m.Name.StartsWith("OnAnimation") || m.Name.StartsWith("OnState")) continue;
+            bool toggle = m.GetParameters().Length == 1;
             Selectable sel;
             if (!buttons.TryGetValue(Stem(m.Name), out sel))
             {
+                // A popup's close or dismiss button is its cancel button.
+                if (!m.Name.StartsWith("On") || m.Name == "OnCancel" && (buttons.ContainsKey("close") || buttons.ContainsKey("dismiss"))) continue;
                 string n = m.Name.Substring(2);
                 if (n.Length == 0 || c.transform.Find(n) != null) continue;
                 var go = new GameObject(n, typeof(RectTransform));
+                go.layer = c.gameObject.layer;
                 go.transform.SetParent(c.transform, false);
                 sel = toggle ? (Selectable)go.AddComponent<Toggle>() : go.AddComponent<Button>();
             }
+            else if (wired.Contains(sel)) continue;
             if (sel is Button b && !toggle) b.onClick.AddPersistentListener(c, m.Name);
             else if (sel is Toggle t && toggle) t.onValueChanged.AddPersistentListener(c, m.Name);
+            else continue;
+            wired.Add(sel);
         }
+        if (handlers.Any(m => m.Name == "OnCancel" && m.GetParameters().Length == 0))
+            foreach (string stem in new[] { "close", "dismiss" })
+                if (buttons.TryGetValue(stem, out Selectable sel) && sel is Button b && !wired.Contains(sel)) b.onClick.AddPersistentListener(c, "OnCancel");
     }
 
     private static object Placeholder(Component owner, string fieldName, Type ft, int depth)
@@ -151,6 +177,7 @@ public static class PrefabBuilder
         Transform existing = owner.transform.Find(name);
         if (existing != null) return existing.gameObject;
         var go = owner.transform is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        go.layer = owner.gameObject.layer;
         go.transform.SetParent(owner.transform, false);
         return go;
     }

@@ -32,6 +32,7 @@ public class CharacterManager : SingletonGameObject<CharacterManager>
     
     public void Init()
     {
+        CharacterContentManager.LoadFromResources("Characters");
         _activeCharacters = new Dictionary<Characters, CharacterMover>();
         RefreshCharacters();
     }

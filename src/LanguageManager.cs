@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using EvtaTix.Utilities;
 using UnityEngine;
 
 /// <summary>
@@ -13,6 +14,9 @@ public class LanguageManager : SingletonGameObject<LanguageManager>
 	private const string LanguagesPath = "Languages/";
 	private const string FallbackLanguage = "English";
 
+	private const string LanguagesBundle = "languages";
+
+	private string _language;
 	private Dictionary<string, string> _texts;
 
 	private void Awake()
@@ -31,23 +35,47 @@ public class LanguageManager : SingletonGameObject<LanguageManager>
 	}
 
 	/// <summary>
-	/// Chooses the language at the start of the startup steps (issue C).
+	/// Chooses the language at the start of the startup steps: the device's, with its shipped texts.
 	/// </summary>
 	public void InitLocalization()
 	{
-		throw new NotImplementedException();
+		LoadLanguage(Application.systemLanguage.ToString());
 	}
 
 	/// <summary>
-	/// Fetches the latest texts from the backend, or keeps the shipped ones (issue C: downloads).
+	/// Fetches the latest texts from the backend's languages bundle, or keeps the shipped ones when
+	/// only local assets are used. The result tells whether the texts were fetched.
 	/// </summary>
 	public void LoadRemoteLanguageSource(Action<bool> onComplete, bool useLocal)
 	{
-		throw new NotImplementedException();
+		if (useLocal)
+		{
+			onComplete.SafeInvoke(false);
+			return;
+		}
+
+		AssetBundleCache.LoadLatestAssetBundle(LanguagesBundle, false, bundle =>
+		{
+			TextAsset file = bundle.LoadAsset<TextAsset>(_language) ?? bundle.LoadAsset<TextAsset>(FallbackLanguage);
+			bundle.Unload(false);
+			if (file == null)
+			{
+				DebugLog.LogError("No texts for " + _language + " in the languages bundle");
+				onComplete.SafeInvoke(false);
+				return;
+			}
+			_texts = JsonConvert.DeserializeObject<Dictionary<string, string>>(file.text);
+			onComplete.SafeInvoke(true);
+		}, () =>
+		{
+			DebugLog.LogError("Could not load the languages bundle, keeping the shipped texts");
+			onComplete.SafeInvoke(false);
+		});
 	}
 
 	private void LoadLanguage(string language)
 	{
+		_language = language;
 		TextAsset file = Resources.Load<TextAsset>(LanguagesPath + language);
 		if (file == null)
 		{

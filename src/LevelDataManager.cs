@@ -1,27 +1,48 @@
-using System;
+using System.Linq;
+using Newtonsoft.Json;
 
 /// <summary>
-/// The levels' data and their experiment variants (issue C: game data; issue E: levels).
+/// The levels' data: one file a level (Levels/Level{id}.bytes) with the version list
+/// Levels/LevelHashes.bytes. Levels are loaded on demand through GetDataById.
 /// </summary>
-public class LevelDataManager
+public class LevelDataManager : VersionableDataManager<LevelData>
 {
 	public int HighestAvailableLevelId
 	{
-		get { throw new NotImplementedException(); }
+		get { return GetDataCount() == 0 ? 0 : GetAllDataIds().Max(); }
 	}
 
-	public void ClearExperimentData()
+	protected override bool ParseDataIntoObject(string jsonData, ref LevelData outData)
 	{
-		throw new NotImplementedException();
+		LevelData data;
+		try
+		{
+			data = JsonConvert.DeserializeObject<LevelData>(jsonData);
+		}
+		catch (JsonException)
+		{
+			return false;
+		}
+		if (data == null)
+		{
+			return false;
+		}
+		outData = data;
+		return true;
 	}
 
-	public void SetExperiment(int id, string experiment)
+	protected override void HandlePendingDataDownloaded()
 	{
-		throw new NotImplementedException();
+		Events.Instance.Raise(new LevelDataUpdatedEvent());
 	}
 
-	public string GetExperimentSuffixForId(int id)
+	protected override string GetDataName()
 	{
-		throw new NotImplementedException();
+		return "Level";
+	}
+
+	protected override string GetDataPath()
+	{
+		return "Levels/";
 	}
 }

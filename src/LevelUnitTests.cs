@@ -58,7 +58,7 @@ public class LevelUnitTests
 
     public static bool VerifyOverallDifficultyAssigned(LevelProfile level)
     {
-        if (level.OverallDifficulty == LevelDifficulty.ObjectiveDifficultyType.None)
+        if (level.OverallDifficulty == (int)LevelDifficulty.ObjectiveDifficultyType.None)
         {
             Warnings.Add("Overall level difficulty not assigned");
             return false;

@@ -1,37 +1,85 @@
-using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
 
 /// <summary>
-/// The map regions' data and their experiment variants (issue C: game data; issue D: the map).
+/// The map regions' data: one file a region (Regions/Region{id}.bytes) with the version list
+/// Regions/RegionHashes.bytes. Every region is loaded once the files are known, so the player's
+/// current region can be read at once.
 /// </summary>
-public class RegionDataManager
+public class RegionDataManager : VersionableDataManager<RegionData>
 {
+	/// <summary>
+	/// The region after the last completed one, or the last region once all are completed; null
+	/// while its data is not loaded.
+	/// </summary>
 	public RegionData CurrentRegion
 	{
-		get { throw new NotImplementedException(); }
+		get
+		{
+			int regionId = System.Math.Min(SingletonGameObject<PlayerPersistenceManager>.Instance.HighestCompletedRegionId + 1, HighestAvailableRegion);
+			RegionData region = null;
+			if (IsDataLoaded(regionId))
+			{
+				GetDataById(regionId, data => region = data);
+			}
+			return region;
+		}
 	}
 
 	public int HighestAvailableRegion
 	{
-		get { throw new NotImplementedException(); }
+		get { return GetDataCount() == 0 ? 0 : GetAllDataIds().Max(); }
 	}
 
-	public void GetDataById(int dataId, Action<RegionData> callback = null)
+	protected override bool ParseDataIntoObject(string jsonData, ref RegionData outData)
 	{
-		throw new NotImplementedException();
+		RegionData data;
+		try
+		{
+			data = JsonConvert.DeserializeObject<RegionData>(jsonData);
+		}
+		catch (JsonException)
+		{
+			return false;
+		}
+		if (data == null)
+		{
+			return false;
+		}
+		outData = data;
+		return true;
 	}
 
-	public void ClearExperimentData()
+	protected override void HandlePendingDataDownloaded()
 	{
-		throw new NotImplementedException();
+		List<int> regionIds = GetAllDataIds();
+		int remaining = regionIds.Count;
+		if (remaining == 0)
+		{
+			Events.Instance.Raise(new RegionDataLoadedEvent());
+			return;
+		}
+		foreach (int regionId in regionIds)
+		{
+			GetDataById(regionId, data =>
+			{
+				remaining--;
+				if (remaining == 0)
+				{
+					Events.Instance.Raise(new RegionDataLoadedEvent());
+				}
+			});
+		}
 	}
 
-	public void SetExperiment(int id, string experiment)
+	protected override string GetDataName()
 	{
-		throw new NotImplementedException();
+		return "Region";
 	}
 
-	public string GetExperimentSuffixForId(int id)
+	protected override string GetDataPath()
 	{
-		throw new NotImplementedException();
+		return "Regions/";
 	}
 }

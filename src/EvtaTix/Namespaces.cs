@@ -33,4 +33,5 @@ namespace EvtaTix.Match.Managers { }
 namespace EvtaTix.Match.Modifier { }
 namespace MatchGame.Commands { }
 namespace Orientation { }
+namespace Phoenix { }
 namespace Utilities { }

@@ -1,6 +1,6 @@
 // Stand-in for the Adjust attribution SDK (com.adjust.sdk Adjust, AdjustConfig, AdjustEvent,
 // AdjustAttribution, AdjustEnvironment, AdjustLogLevel): what the game sends is recorded
-// (AdjustStandIn.Calls) and printed; no attribution is answered on this machine.
+// (AdjustStandIn.Calls) and printed; no attribution is answered on this machine unless a test gives one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,6 +62,7 @@ namespace com.adjust.sdk
     {
         public static void start(AdjustConfig adjustConfig)
         {
+            AdjustStandIn.Config = adjustConfig;
             AdjustStandIn.Record("start " + adjustConfig.appToken + " " + adjustConfig.environment + " log " + adjustConfig.logLevel);
         }
 
@@ -84,6 +85,14 @@ namespace com.adjust.sdk
 
         /// <summary>What the game sent to Adjust, in order.</summary>
         public static IReadOnlyList<string> Calls { get { return _calls; } }
+
+        internal static AdjustConfig Config;
+
+        /// <summary>For a test: the install's attribution arrives, as Adjust's servers would send it.</summary>
+        public static void AttributeForTest(AdjustAttribution attribution)
+        {
+            Config.attributionChangedDelegate(attribution);
+        }
 
         internal static void Record(string call)
         {

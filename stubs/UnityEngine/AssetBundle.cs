@@ -5,6 +5,7 @@
 //                 "Other":     { "text": "..." },                          // a TextAsset
 //                 "File":      { "file": "relative/path.json", "type": "TypeName" },
 //                 "Prefab":    { "resource": "Resources/path" } } }       // an object registered with Resources
+//                 "AssetBundleManifest": { "type": "AssetBundleManifest", "json": { "bundle": "hash" } }
 // A "file" is relative to the manifest's folder (to streamingAssetsPath for a bundle read from bytes).
 // An asset asked for without a type is read as its "type", else as a TextAsset. A bundle with the same
 // name as one already loaded fails to load, as in Unity. Async loads complete on a following frame.
@@ -141,6 +142,7 @@ namespace UnityEngine
             byte[] data = e.file != null ? File.ReadAllBytes(Path.Combine(_folder, e.file))
                 : Encoding.UTF8.GetBytes(e.json != null ? e.json.ToString() : e.text ?? "");
             if (typeof(TextAsset).IsAssignableFrom(t)) return new TextAsset(data);
+            if (t == typeof(AssetBundleManifest)) return AssetBundleManifest.FromJson(Encoding.UTF8.GetString(data));
             if (typeof(ScriptableObject).IsAssignableFrom(t)) return ScriptableObject.FromJson(Encoding.UTF8.GetString(data).TrimStart('\uFEFF'), t);
             Debug.LogError("AssetBundle: an asset of type " + t.Name + " is not held as data; list it as a \"resource\"");
             return null;

@@ -1,10 +1,14 @@
 // Stand-in for UnityEngine.Canvas, CanvasGroup and CanvasRenderer: they hold what is set (render mode,
-// camera, sorting, alpha, interactable, blocksRaycasts) for the UI stand-ins and the player to read.
+// camera, sorting, alpha, interactable, blocksRaycasts) for the UI stand-ins and the player to read; a
+// root screen-space canvas is as big as the screen.
 using System;
 
 namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    [Flags]
+    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
 
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
@@ -14,6 +18,7 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
         public string sortingLayerName { get; set; } = "Default";
+        public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
         public Canvas rootCanvas
         {
             get
@@ -26,6 +31,21 @@ namespace UnityEngine
                 }
                 return root;
             }
+        }
+
+        // A root canvas drawn in screen space covers the screen: its rect takes the screen's size in
+        // pixels when it is enabled, and again in the frame after the screen turns or is resized,
+        // when its objects hear OnRectTransformDimensionsChange.
+        private void OnEnable() { FitScreen(); }
+        private void Update() { if (FitScreen()) gameObject.BroadcastMessage("OnRectTransformDimensionsChange", null, SendMessageOptions.DontRequireReceiver); }
+        private bool FitScreen()
+        {
+            RectTransform rt = transform as RectTransform;
+            Vector2 size = new Vector2(Screen.width, Screen.height);
+            if (renderMode == RenderMode.WorldSpace || rt == null || rootCanvas != this || rt.rect.size == size) return false;
+            rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, size.x);
+            rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, size.y);
+            return true;
         }
     }
 

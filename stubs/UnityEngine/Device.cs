@@ -1,7 +1,8 @@
 // Stand-ins for the device: SystemInfo (an Android phone; its unique id is made from this machine's
 // name unless a test sets it), Handheld (vibrations are counted), and Android's Java bridge
-// (AndroidJavaClass/Object/Proxy), which has no Java behind it here: it records each call in
-// AndroidJavaObject.Calls and answers the plain default (a Java object result is a new bridge object).
+// (AndroidJavaClass/Object/Proxy), which has no Java behind it here: it records and prints each call
+// (AndroidJavaObject.Calls) and answers the plain default (a Java object result is a new bridge object),
+// or what AndroidJavaObject.Answers holds for that member.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,6 +57,15 @@ namespace UnityEngine
         /// <summary>Every call made through the bridge, as "class.member(arguments)".</summary>
         public static readonly List<string> Calls = new List<string>();
 
+        /// <summary>What the Java side answers for "class.member" where the device differs from the plain
+        /// default: the game's notifications are on, as Android sets them for a newly installed app, and
+        /// the phone's auto-rotate setting is on.</summary>
+        public static readonly Dictionary<string, object> Answers = new Dictionary<string, object>
+        {
+            { "com.evtatix.redemption.NativeUtils.notificationsAllowed", true },
+            { "com.evtatix.redemption.NativeUtils.canAutoRotate", true }
+        };
+
         protected readonly string _className;
 
         public AndroidJavaObject(string className, params object[] args)
@@ -68,11 +78,15 @@ namespace UnityEngine
 
         private void Record(string member, object[] args)
         {
-            Calls.Add(_className + "." + member + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a == null ? "null" : a.ToString())) + ")");
+            string call = _className + "." + member + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a == null ? "null" : a.ToString())) + ")";
+            Calls.Add(call);
+            Debug.Log("[Android] " + call);
         }
 
         private T Answer<T>(string member)
         {
+            object answer;
+            if (Answers.TryGetValue(_className + "." + member, out answer)) return (T)answer;
             if (typeof(T) == typeof(AndroidJavaClass)) return (T)(object)new AndroidJavaClass(_className + "." + member);
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(_className + "." + member, true);
             return default(T);

@@ -1,6 +1,7 @@
 // Stand-in for Unity's art objects and renderers: Texture, Texture2D, RenderTexture, Sprite, Material,
-// Shader, Font, Renderer, SpriteRenderer, MeshRenderer, TrailRenderer. Art is a placeholder that holds its
-// name and size; renderers hold what is set (sprite, colour, sorting, materials).
+// Shader, Font, Renderer, SpriteRenderer, MeshRenderer, TrailRenderer, UnityEngine.Rendering.CompareFunction.
+// Art is a placeholder that holds its name and size; renderers hold what is set (sprite, colour, sorting,
+// materials).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -121,6 +122,8 @@ namespace UnityEngine
         public Color GetColor(string name) { return Get(name, Color.white); }
         public void SetTexture(string name, Texture value) { _values[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
+        // A shader here is a name without source, so it declares no tags.
+        public string GetTag(string tag, bool searchFallbacks, string defaultValue = "") { return defaultValue; }
     }
 
     public class Font : Object
@@ -181,4 +184,9 @@ namespace UnityEngine
     {
         public void Clear() { }
     }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
 }

@@ -15,5 +15,7 @@ namespace EvtaTix.LevelEditor
 		public bool LossPrevention1;
 
 		public bool LossPrevention2;
+
+		public int CurrentBoardIdx;
 	}
 }

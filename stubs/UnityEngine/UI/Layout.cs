@@ -81,7 +81,11 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
+        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
+        public enum Axis { Horizontal, Vertical }
         public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public Corner startCorner { get; set; }
+        public Axis startAxis { get; set; }
         public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
         public Vector2 spacing { get; set; }
         public Constraint constraint { get; set; }
@@ -93,6 +97,11 @@ namespace UnityEngine.UI
         public bool ignoreLayout { get; set; }
         public float minWidth { get; set; } = -1f;
         public float preferredWidth { get; set; } = -1f;
+        public float minHeight { get; set; } = -1f;
+        public float preferredHeight { get; set; } = -1f;
+        public float flexibleWidth { get; set; } = -1f;
+        public float flexibleHeight { get; set; } = -1f;
+        public int layoutPriority { get; set; } = 1;
     }
 
     public class ContentSizeFitter : UIBehaviour

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace EvtaTix.Playmaker.Actions
 {
   /// <summary>
-  /// Limits board input to the listed cells, or sets those cells as the active input.
+  /// Limits board input to the listed cells, or lifts that limit.
   /// </summary>
   [ActionCategory("Studio")]
   public class RestrictBoardInput : FsmStateAction
@@ -28,11 +28,11 @@ namespace EvtaTix.Playmaker.Actions
         coordinates.Add(new BoardCoordinates((int)coord.Value.x, (int)coord.Value.y));
       }
 
-      // Restrict chooses RESTRICT_INPUT when true and SET_ACTIVE_INPUT when false. The same list
-      // is sent either way.
+      // Restrict chooses RESTRICT_BOARD_INPUT when true and UNRESTRICT_BOARD_INPUT when false. The
+      // same list is sent either way.
       var arg = Restrict.Value
-          ? BoardControlEvent.EventType.RESTRICT_INPUT
-          : BoardControlEvent.EventType.SET_ACTIVE_INPUT;
+          ? BoardControlEvent.EventType.RESTRICT_BOARD_INPUT
+          : BoardControlEvent.EventType.UNRESTRICT_BOARD_INPUT;
 
       Events.Instance.Raise(new BoardControlEvent()
       {

@@ -5,7 +5,7 @@ using System;
 namespace EvtaTix.Playmaker.Actions
 {
     /// <summary>
-    /// Waits for a board state event of the chosen kind and, when that kind is EnterState, also for
+    /// Waits for a board state event of the chosen kind and, when that kind is STATE_CHANGED, also for
     /// the chosen board state.
     /// </summary>
     [ActionCategory("Redemption")]
@@ -20,7 +20,7 @@ namespace EvtaTix.Playmaker.Actions
         public BoardStateEvent.StateEvent BoardEventType;
 
         /// <summary>
-        /// Only used when BoardEventType is EnterState; other event kinds ignore it.
+        /// Only used when BoardEventType is STATE_CHANGED; other event kinds ignore it.
         /// </summary>
         public BoardState BoardStateToWait;
 
@@ -74,9 +74,9 @@ namespace EvtaTix.Playmaker.Actions
             if (evt.Event != BoardEventType)
                 return;
 
-            // For EnterState, the state type must match exactly, so subclasses of the target state
+            // For STATE_CHANGED, the state type must match exactly, so subclasses of the target state
             // do not count.
-            if (BoardEventType == BoardStateEvent.StateEvent.EnterState)
+            if (BoardEventType == BoardStateEvent.StateEvent.STATE_CHANGED)
             {
                 if (evt.CurrentStateType != _boardState)
                     return;
