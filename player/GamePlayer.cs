@@ -39,6 +39,16 @@ public static class GamePlayer
         Application.persistentDataPath = options.DataDir ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
         if (options.Seed.HasValue) UnityEngine.Random.InitState(options.Seed.Value);
         GameSparks.StandIn.GameSparksServer.Reachable = !options.Offline;
+        // A new run of the app starts with the game's process-wide state as a new process has it: a new
+        // event bus, no plain-object singletons yet, Play not pressed and the app not quitting.
+        typeof(Events).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Activator.CreateInstance(typeof(Events), true));
+        foreach (Type t in GameAssembly.GetTypes())
+            if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(SingletonObject<>))
+                t.BaseType.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(StartupScreenController).GetField("_waitForButtonPress", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+        typeof(GameManager).GetProperty("ApplicationQuitting").SetValue(null, false);
+        // The project's sorting layers, in their order.
+        foreach (string layer in new[] { "Default", "UI", "Scrim" }) SortingLayer.GetLayerValueFromName(layer);
         RegisterScenes();
     }
 
@@ -88,6 +98,49 @@ public static class GamePlayer
         SetList(ui, "_popupControllers", Concrete(typeof(PopupController)));
         SetList(ui, "_widgetControllers", Concrete(T("WidgetController")));
         SetList(ui, "_componentControllers", Concrete(typeof(ComponentController)));
+        MapSceneContent.BuildMapUI(ui);
+        FtueContent.Register(ui);
+
+        // The game canvas's groups are drawn in this order, each on a canvas of its own; the fader's
+        // black image covers them all while it is opaque.
+        GameCanvas canvas = root.GetComponentInChildren<GameCanvas>();
+        int order = 0;
+        foreach (string group in new[] { "_backgroundUIGroup", "_hudUIGroup", "_fullscreenPopupUIGroup", "_popupUIGroup", "_loadingUIGroup", "_cinematicUIGroup" })
+        {
+            var g = (UIGroup)typeof(GameCanvas).GetField(group, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(canvas);
+            Canvas c = g.gameObject.AddComponent<Canvas>();
+            c.overrideSorting = true;
+            c.sortingOrder = order;
+            order += 10;
+            Stretch(g.transform);
+        }
+        // The scrim's canvas is drawn in the Scrim sorting layer below what the scrim lifts into it; its
+        // translucent dark image and its input blocker cover the screen.
+        var scrim = root.GetComponentInChildren<ScrimController>();
+        Canvas scrimCanvas = scrim.gameObject.AddComponent<Canvas>();
+        scrimCanvas.sortingLayerName = "Scrim";
+        scrimCanvas.sortingOrder = -1;
+        scrim._scrimImage.color = new Color(0f, 0f, 0f, 0.7f);
+        Stretch(scrim._scrimImage.transform);
+        Stretch(scrim._invisRect.AddComponent<InvisibleRect>().transform);
+        ScreenFader fader = root.GetComponentInChildren<ScreenFader>();
+        Canvas fade = fader.gameObject.AddComponent<Canvas>();
+        fade.sortingLayerName = "Scrim";
+        fade.sortingOrder = 1000;
+        var black = new GameObject("Black", typeof(RectTransform)).AddComponent<UnityEngine.UI.Image>();
+        black.transform.SetParent(fader.transform, false);
+        black.color = Color.black;
+        Stretch(black.transform);
+    }
+
+    /// <summary>Stretches a UI element over the whole of its parent.</summary>
+    private static void Stretch(Transform t)
+    {
+        var r = (RectTransform)t;
+        r.anchorMin = Vector2.zero;
+        r.anchorMax = Vector2.one;
+        r.sizeDelta = Vector2.zero;
+        r.anchoredPosition = Vector2.zero;
     }
 
     private static void SetList(object owner, string field, IEnumerable<Type> types)
@@ -104,6 +157,10 @@ public static class GamePlayer
         // As the scene is saved: the title's buttons wait hidden until start-up shows them.
         controller.transform.Find("PlayButton").gameObject.SetActive(false);
         controller.transform.Find("FacebookButton").gameObject.SetActive(false);
+        // The title screen is drawn above the game canvas's HUD and below its popups; its background covers the screen.
+        controller.gameObject.AddComponent<Canvas>().sortingOrder = 15;
+        Stretch(controller.transform);
+        Stretch(controller.transform.Find("StartupScreenBackground").gameObject.AddComponent<UnityEngine.UI.Image>().transform);
         StartupFsm.Build(controller);
     }
 }

@@ -4,18 +4,25 @@
 // the content list names; the map camera (the main camera with its Cinemachine brain, the virtual
 // camera that follows the camera target inside the map's bounds, the cinematic camera) and the touch
 // input controller. The character's idle behaviour is its PlayMaker graph.
+// BuildMapUI completes the map's interface prefabs that UIManager holds (the HUD's lives panel, badges
+// and notices; the quest panel's reward slots, flying star and animator states) as the prefabs hold them;
+// the HUD's part shows only when it runs before the map HUD first opens (the game scene's set-up).
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Cinemachine;
 using EvtaTix.Playmaker.Actions;
 using HutongGames.PlayMaker;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class MapSceneContent
 {
-    public const string CharacterPrefabPath = "Characters/Joy";
+    private const string CharacterPrefabPath = "Characters/Joy";
 
     public static void Build()
     {
+        if (SingletonGameObject<UIManager>.Exists) BuildMapUI(UIManager.Instance);
         if (Resources.Load<GameObject>(CharacterPrefabPath) == null)
             Resources.Register(CharacterPrefabPath, Engine.BuildAsset(BuildCharacter));
 
@@ -91,9 +98,10 @@ public static class MapSceneContent
             fountain.propConfigurations[i] = new PropData { State = PropConfigState.Enabled, Sprite = Art("Fountain_" + i + "_Icon"), DescKey = "Prop_Fountain_" + i };
         }
 
-        var rocks = Child(root, "Rocks", new Vector2(6f, -2f)).AddComponent<ObstacleGroup>();
-        Set(rocks, "_questId", "Quest_Clear_Rocks");
-        Prop(rocks.transform, "Rock", Vector2.zero, new Vector2(1.5f, 1f));
+        // The weeds stand on the garden until its quest is done.
+        var weeds = Child(root, "Garden", new Vector2(6f, -2f)).AddComponent<ObstacleGroup>();
+        Set(weeds, "_questId", "Q1_Garden");
+        Prop(weeds.transform, "Weeds", Vector2.zero, new Vector2(2f, 1f));
 
         Set(geometry, "_mapCamera", mapCamera);
         Set(geometry, "_cinematicCamera", mapCinematicCamera);
@@ -111,7 +119,7 @@ public static class MapSceneContent
         Set(controller, "_mainCamera", camera);
         Set(controller, "_mapInputController", input);
         Set(controller, "_sectrLoader", new GameObject("SectrLoader").AddComponent<SECTR_Loader>());
-        Set(controller, "_obstacleGroups", new[] { rocks });
+        Set(controller, "_obstacleGroups", new[] { weeds });
     }
 
     /// <summary>The character prefab: a sprite to tap, a navigation agent, its animator and idle graph, the
@@ -128,7 +136,6 @@ public static class MapSceneContent
 
         var controller = new RuntimeAnimatorController("Joy");
         controller.AddState("Locomotion", 1f, null, true, "Locomotion");
-        controller.AddState("sit", 1f, null, true, "Interaction");
         controller.AddState("reset", 0f, "Locomotion");
         controller.defaultState = "Locomotion";
         var animator = character.AddComponent<Animator>();
@@ -172,6 +179,103 @@ public static class MapSceneContent
         return character;
     }
 
+    /// <summary>Completes the map's interface prefabs; a prefab already complete is left as it is.</summary>
+    public static void BuildMapUI(UIManager ui)
+    {
+        Engine.BuildAsset(() =>
+        {
+            var hud = ((GameObject)Get(ui, "_mapHUDPrefab")).GetComponent<MapHUD>();
+            Transform lives = ((Button)Get(hud, "_livesButton")).transform;
+            if (lives.GetComponent<MapLivesPanel>() == null) PrefabBuilder.Fill(lives.gameObject.AddComponent<MapLivesPanel>(), 1);
+            Badge((Tween.TweenController)Get(hud, "_newQuestTweener"), "NewQuestBadge");
+            Badge((Tween.TweenController)Get(hud, "_newBonusTweener"), "NewBonusBadge");
+            var notices = (NoticesController)Get(hud, "_noticesController");
+            if (((Notice[])Get(notices, "_notices")).Length == 0)
+            {
+                var list = new List<Notice>();
+                foreach (System.Type type in new[] { typeof(NewMailNotice), typeof(InviteFriendsNotice), typeof(EndOFContentNotice), typeof(DailySpinNotice) })
+                {
+                    var notice = (Notice)PrefabBuilder.Build(type, type.Name, notices.transform);
+                    Object.DestroyImmediate(notice.transform.Find("RootTransform").gameObject);
+                    Object.DestroyImmediate(notice.transform.Find("CanvasGroup").gameObject);
+                    Set(notice, "_rootTransform", notice.transform);
+                    Set(notice, "_canvasGroup", notice.gameObject.AddComponent<CanvasGroup>());
+                    notice.gameObject.SetActive(false);
+                    list.Add(notice);
+                }
+                Set(notices, "_notices", list.ToArray());
+                Set(notices, "_fadeDuration", 0.25f);
+                Set(notices, "_noticeHoldersLeft", Holders(notices.transform, "Left"));
+                Set(notices, "_noticeHoldersRight", Holders(notices.transform, "Right"));
+            }
+
+            var questPanel = (QuestPanelPopupController)((List<PopupController>)Get(ui, "_popupControllers")).First(p => p is QuestPanelPopupController);
+            if (((Image[])Get(questPanel, "_bonusTipImages")).Length == 0)
+            {
+                Transform tips = ((GameObject)Get(questPanel, "_bonusLayoutRoot")).transform;
+                Set(questPanel, "_bonusTipImages", Enumerable.Range(1, 3).Select(i => UIChild(tips, "BonusTip" + i).AddComponent<Image>()).ToArray());
+                Set(questPanel, "_bonusTipCountTexts", Enumerable.Range(1, 3).Select(i => UIChild(tips, "BonusTipCount" + i).AddComponent<TMPro.TextMeshProUGUI>()).ToArray());
+                // The star that flies from the panel's counter to the quest it is spent on, then goes.
+                var star = ((GameObject)Get(questPanel, "_starPrefab")).AddComponent<Tween.TweenController>();
+                Set(star, "_tweenStates", new[] { new Tween.TweenState
+                {
+                    Name = "Fly", ToggleObjects = new GameObject[0], StateFX = new ParticleSystem[0], ToggleImages = new Image[0],
+                    TweenData = new[] { new Tween.TweenStateData { TweenType = Tween.TweenStateData.TweenTypeEnum.Scale, Time = new Vector2(0f, 0.5f), PostTweenCallback = true } },
+                    DestroyOnComplete = true, DontWaitForParticles = true
+                } });
+                // Its animator tells the panel of the states it enters (the panel starts its transitions at Idle).
+                var animator = (Animator)Get(questPanel, "_animator");
+                foreach (AnimatorState state in animator.runtimeAnimatorController.states.Where(st => !st.behaviours.OfType<UIStateBehaviour>().Any()))
+                {
+                    var behaviour = ScriptableObject.CreateInstance<UIStateBehaviour>();
+                    behaviour.stringValue = state.name;
+                    state.behaviours.Add(behaviour);
+                }
+            }
+            return hud;
+        });
+    }
+
+    /// <summary>A HUD badge: Enter shows it and holds until Exit hides it.</summary>
+    private static void Badge(Tween.TweenController tweener, string name)
+    {
+        if (((Tween.TweenState[])Get(tweener, "_tweenStates")).Length > 0) return;
+        GameObject badge = UIChild(tweener.transform, name);
+        badge.AddComponent<Image>();
+        badge.SetActive(false);
+        Set(tweener, "_tweenStates", new[]
+        {
+            new Tween.TweenState { Name = "Enter", ToggleObjects = new[] { badge }, StateFX = new ParticleSystem[0], ToggleImages = new Image[0], TweenData = new Tween.TweenStateData[0] },
+            new Tween.TweenState { Name = "Exit", ToggleObjects = new GameObject[0], StateFX = new ParticleSystem[0], ToggleImages = new Image[0], TweenData = new Tween.TweenStateData[0], StopOnComplete = true }
+        });
+    }
+
+    private static RectTransform[] Holders(Transform notices, string side)
+    {
+        return Enumerable.Range(1, 2).Select(i => (RectTransform)UIChild(notices, "NoticeHolder" + side + i).transform).ToArray();
+    }
+
+    private static GameObject UIChild(Transform parent, string name)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.layer = parent.gameObject.layer;
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    private static object Get(object owner, string field) { return Field(owner, field).GetValue(owner); }
+
+    private static void Set(object owner, string field, object value) { Field(owner, field).SetValue(owner, value); }
+
+    private static FieldInfo Field(object owner, string name)
+    {
+        for (System.Type t = owner.GetType(); ; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            if (f != null) return f;
+        }
+    }
+
     private static GameObject Child(Transform parent, string name, Vector2 localPosition)
     {
         var go = new GameObject(name);
@@ -194,10 +298,5 @@ public static class MapSceneContent
         Sprite sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
         sprite.name = name;
         return sprite;
-    }
-
-    private static void Set(object owner, string field, object value)
-    {
-        owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
     }
 }

@@ -54,17 +54,18 @@ public class PlayerCommands
         return ScreenPrinter.VisibleTexts().Any(t => t.Contains(text)) || ScreenPrinter.VisibleButtons().Any(b => b.name == text);
     }
 
-    /// <summary>Presses the active Button or Toggle named NAME, in the topmost popup first.</summary>
+    /// <summary>Presses the active Button or Toggle named NAME that no scrim or fader blocks, in the topmost popup first.</summary>
     public bool Click(string name)
     {
         Selectable target = null;
         foreach (PopupController p in ScreenPrinter.Popups())
         {
-            target = p.GetComponentsInChildren<Selectable>().FirstOrDefault(s => s.name == name && (s is Button || s is Toggle) && s.isActiveAndEnabled);
+            target = p.GetComponentsInChildren<Selectable>().FirstOrDefault(s => s.name == name && (s is Button || s is Toggle) && s.isActiveAndEnabled && !ScreenPrinter.Blocked(s));
             if (target != null) break;
         }
         if (target == null) target = ScreenPrinter.VisibleButtons().FirstOrDefault(s => s.name == name);
         if (target == null) { _out.WriteLine("no active button named " + name); return false; }
+        if (ScreenPrinter.Blocked(target)) { _out.WriteLine(name + " is blocked: something drawn over it takes the touch (the scrim, the fader)"); return false; }
         if (target is Button b) b.Press(); else ((Toggle)target).Press();
         Engine.Step();
         return true;

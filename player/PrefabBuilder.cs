@@ -39,7 +39,8 @@ public static class PrefabBuilder
         return c;
     }
 
-    /// <summary>A popup's animator controller: Init, Enter (or Enter_Left) on to Idle, Exit (or Exit_Left) back to Init.</summary>
+    /// <summary>A popup's animator controller: Init, Enter (or Enter_Left) on to Idle, Exit (or Exit_Left) back to Init; each
+    /// state tells the popup of it.</summary>
     private static RuntimeAnimatorController PopupStates()
     {
         var c = new RuntimeAnimatorController("Popup");
@@ -47,7 +48,19 @@ public static class PrefabBuilder
         c.AddState("Idle", 1f, null, true);
         foreach (string enter in new[] { "Enter", "Enter_Left" }) c.AddState(enter, 0.25f, "Idle");
         foreach (string exit in new[] { "Exit", "Exit_Left" }) c.AddState(exit, 0.25f, "Init");
+        TellOwner(c);
         return c;
+    }
+
+    /// <summary>Each state of the controller tells the popup or component that owns the animator when it is entered and left.</summary>
+    public static void TellOwner(RuntimeAnimatorController c)
+    {
+        foreach (AnimatorState state in c.states.Where(s => !s.behaviours.OfType<UIStateBehaviour>().Any()))
+        {
+            var behaviour = ScriptableObject.CreateInstance<UIStateBehaviour>();
+            behaviour.stringValue = state.name;
+            state.behaviours.Add(behaviour);
+        }
     }
 
     private static bool IsUI(Type t)

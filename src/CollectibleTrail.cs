@@ -34,7 +34,7 @@ public class CollectibleTrail : BezierBaseTrail
         gameObject.transform.localScale = new Vector3(_targetDownScale, _targetDownScale, _targetDownScale);
     }
 
-    public void Init(Vector3 destination, Vector3 center, Action onCollectibleCentered, int index = 0)
+    public void Init(Vector3 destination, Vector3 center, Action onCollectibleCentered, int index = 1)
     {
         // The target is set half a unit below the given destination.
         _destination = destination - new Vector3(0, 0.5f, 0);

@@ -157,7 +157,7 @@ public class DailySpinPopupController : PopupController, StorePopupEventHandler
 	private void OnDailySpinUpdatedEvent(DailySpinStatusUpdatedEvent evt)
 	{
 		// Closes the popup once no more spins are available today.
-		if (GameManager.Instance.DailySpinManager.GetNextAvailableDailySpinType() == DailySpinType.UNAVAILABLE)
+		if (GameManager.Instance.DailySpinManager.GetNextAvailableDailySpinType() == DailySpinType.NONE)
 		{
 			OnCancel();
 		}

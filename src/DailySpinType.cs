@@ -7,6 +7,5 @@ public enum DailySpinType
 	FREE_SPIN = 1,
 	PAID_SPIN_1 = 2,
 	PAID_SPIN_2 = 3,
-	PAID_SPIN_3 = 4,
-	UNAVAILABLE = 5
+	PAID_SPIN_3 = 4
 }

@@ -198,6 +198,7 @@ public class DialogPanelController : SingletonGameObject<DialogPanelController>
 		_dialog = string.Empty;
 		_updatingDialog = false;
 		_skipCharAnimation = false;
+		Events.Instance.Raise(new DialogSequenceEvent() { Type = DialogSequenceEvent.EventType.SequenceComplete });
 	}
 
 	private void FadePanel(bool showPanel, float duration, System.Action callback = null)

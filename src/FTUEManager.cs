@@ -2,6 +2,7 @@ using EvtaTix;
 using EvtaTix.Constants;
 using EvtaTix.Utilities;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -118,10 +119,23 @@ public class FTUEManager : SingletonGameObject<FTUEManager>
             return;
         }
         GameObject prefab = _ftuePrefabsDict[ftueName];
-        GameObject.Instantiate(prefab, transform);
+        GameObject ftue = GameObject.Instantiate(prefab, transform);
+        StartCoroutine(WaitForFTUEFinished(ftueName, ftue.GetComponent<PlayMakerFSM>()));
         // The completion listener is added per shown tutorial and removed on the first completion
         // event.
         Events.Instance.AddListener<FTUECompleteEvent>(OnFTUEComplete);
+    }
+
+    /// <summary>
+    /// A tutorial is complete once its graph has run to its end; one cleaned up before that is not.
+    /// </summary>
+    private IEnumerator WaitForFTUEFinished(string ftueName, PlayMakerFSM fsm)
+    {
+        yield return new WaitUntil(() => fsm == null || fsm.Fsm.Finished);
+        if (fsm != null)
+        {
+            Events.Instance.Raise(new FTUECompleteEvent { FTUEName = ftueName });
+        }
     }
 
     private void OnFTUEComplete(FTUECompleteEvent evt)

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,8 +6,15 @@ using UnityEngine;
 /// </summary>
 public class GumballAndGumball : MonoBehaviour
 {
+    [SerializeField]
+    private SpriteRenderer _firstRenderer;
+
+    [SerializeField]
+    private SpriteRenderer _secondRenderer;
+
     public void Init(List<string> spriteIds)
     {
-        throw new NotImplementedException();
+        _firstRenderer.sprite = ContentManager.Instance.GetSprite(spriteIds[0]);
+        _secondRenderer.sprite = ContentManager.Instance.GetSprite(spriteIds[1]);
     }
 }

@@ -64,7 +64,7 @@ public class ObjectiveItemComponent : ComponentController
     {
         if (_effects != null)
         {
-            foreach (PooledItem<Component> effect in _effects)
+            foreach (PooledItem<Component> effect in _effects.ToArray())
             {
                 effect.ReturnToPool();
             }

@@ -1,4 +1,4 @@
-using System;
+using System.Collections;
 using System.Collections.Generic;
 using EvtaTix.Match.Core;
 using UnityEngine;
@@ -8,8 +8,21 @@ using UnityEngine;
 /// </summary>
 public class PointToPointSystem : SingletonGameObject<PointToPointSystem>
 {
+    /// <summary>
+    /// The arc jumps on from piece to piece, one bolt a jump (one fewer than the pieces), a beam
+    /// launch interval apart.
+    /// </summary>
     public void PerformArcEffect(BoardPieceColor color, List<Bolt> bolts, Vector2 origin, List<BoardBaseObject> destinations)
     {
-        throw new NotImplementedException();
+        StartCoroutine(Arcs(color, bolts, destinations));
+    }
+
+    private IEnumerator Arcs(BoardPieceColor color, List<Bolt> bolts, List<BoardBaseObject> destinations)
+    {
+        for (int i = 0; i < bolts.Count; i++)
+        {
+            bolts[i].Shoot(destinations[i].CachedTransform.position, destinations[i + 1].CachedTransform.position, color);
+            yield return new WaitForSeconds(EvtaTix.Constants.Constants.MatchFiveBeamLaunchInterval);
+        }
     }
 }

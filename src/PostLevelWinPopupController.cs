@@ -200,7 +200,7 @@ public class PostLevelWinPopupController : PopupController {
         SingletonGameObject<AudioManager>.Instance.PlaySound(AudioIdentifier.COIN_COLLECTION_1);
         _coinStackAnimator.SetTrigger("Start");
         
-        for (var n = 0; n < _maxCoinsToJoy; ++n) {                 
+        for (var n = 0; n < numTweenCoins; ++n) {                 
             var coin = Instantiate(_coinPrefab, _coinToJoyStart.position, Quaternion.identity, transform.parent);
             coin.transform.localScale = new Vector3(21f, 21f, 21f);
             SingletonGameObject<ScrimController>.Instance.AddGameObjectToActiveScrimLayer(coin);
@@ -369,6 +369,7 @@ public class PostLevelWinPopupController : PopupController {
             case "Banner":
             {
                 _winState = WinState.Banner;
+                coinTweenNumber = _currencyRewardAmount;
                 // Caps the number of flying coins. For example, a reward of 47 with a cap of 10
                 // gives 10 coins worth 4 each (47 / 10), and the last coin also carries the
                 // remainder of 7, so the amounts add up to exactly 47.

@@ -664,7 +664,7 @@ public class SDKManager : SingletonGameObject<SDKManager>
         }
 
         TryRegisterFriendInstall();
-        AnalyticsManager.RecordAttributionEvent(_attributionData);
+        AnalyticsManager.RecordAttributionEvent(attribution);
     }
 
     private void TryRegisterFriendInstall()

@@ -1,33 +1,39 @@
-using System;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// A row of tabs, one selected at a time (issue I: the friend picker).
+/// A row of tab buttons, each named after its tab; one is selected at a time, and the selected tab's
+/// button cannot be pressed again.
 /// </summary>
 public class TabComponent : MonoBehaviour
 {
-	public string SelectedTab
-	{
-		get { throw new NotImplementedException(); }
-	}
+	[SerializeField]
+	private Button[] _tabs;
+
+	public string SelectedTab { get; private set; }
 
 	public string[] TabNames
 	{
-		get { throw new NotImplementedException(); }
+		get { return _tabs.Select(tab => tab.name).ToArray(); }
 	}
 
 	public void Initialize()
 	{
-		throw new NotImplementedException();
+		SelectTab(_tabs[0].name);
 	}
 
 	public void DisableTabs()
 	{
-		throw new NotImplementedException();
+		gameObject.SetActive(false);
 	}
 
 	public void SelectTab(string tabName)
 	{
-		throw new NotImplementedException();
+		SelectedTab = tabName;
+		foreach (Button tab in _tabs)
+		{
+			tab.interactable = tab.name != tabName;
+		}
 	}
 }

@@ -103,7 +103,8 @@ namespace HutongGames.PlayMaker
 
         /// <summary>
         /// As PlayMaker's loading does: an action's variable fields left empty get a variable, and a
-        /// variable field that names one of the FSM's variables is that variable.
+        /// variable field (an owner-default's GameObject too) that names one of the FSM's variables is
+        /// that variable.
         /// </summary>
         private void PrepareAction(FsmStateAction action)
         {
@@ -124,6 +125,8 @@ namespace HutongGames.PlayMaker
 
         private object Bind(object value)
         {
+            var owner = value as FsmOwnerDefault;
+            if (owner != null) owner.GameObject = (FsmGameObject)Bind(owner.GameObject ?? new FsmGameObject());
             var v = value as NamedVariable;
             if (v == null || !v.UseVariable) return value;
             return variables.Find(v.Name, v.GetType()) ?? value;

@@ -107,6 +107,9 @@ namespace Prime31
         private static List<GooglePurchase> _owned;
         private static string _ownedPath;
 
+        // A new run of the app starts unpaid, whatever an earlier test asked for.
+        static GoogleIAB() { Engine.RunReset += () => _nextPurchasePaid = false; }
+
         private static string OwnedPath { get { return Path.Combine(Application.persistentDataPath, "Prime31", "purchases.json"); } }
 
         private static List<GooglePurchase> Owned

@@ -1,6 +1,7 @@
 // Stand-in for Unity's animation: Animator with its parameters and current state, a controller that
-// lists states (with a length and the state they pass to when they end), StateMachineBehaviour called
-// on entering, updating and leaving a state; the legacy Animation with its clips; AnimationCurve.
+// lists states (with a length, the state they pass to when they end, and their clip's events),
+// StateMachineBehaviour called on entering, updating and leaving a state; the legacy Animation with its
+// clips; AnimationCurve.
 // Nothing is drawn: state and clip times advance with the frames.
 using System;
 using System.Collections.Generic;
@@ -33,7 +34,16 @@ namespace UnityEngine
         public bool loop;
         public string next;
         public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        /// <summary>The events of the state's clip: each is sent to the animator's object when the state's time passes it.</summary>
+        public readonly List<AnimationEvent> events = new List<AnimationEvent>();
         public int nameHash { get { return Animator.StringToHash(name); } }
+    }
+
+    /// <summary>An event of a clip: at that time the function of that name is called on the components of the animated object.</summary>
+    public sealed class AnimationEvent
+    {
+        public string functionName;
+        public float time;
     }
 
     /// <summary>An animator controller asset: the states and parameters that Animators built on it start with.</summary>
@@ -238,7 +248,15 @@ namespace UnityEngine
         {
             Ensure();
             if (_state == null) return;
+            AnimatorState current = _state;
+            float from = _stateTime;
             _stateTime += deltaTime * speed;
+            foreach (AnimationEvent e in current.events.ToList())
+            {
+                if ((from == 0f ? e.time < 0f : e.time <= from) || e.time > _stateTime) continue;
+                SendMessage(e.functionName);
+                if (_state != current) return;
+            }
             foreach (StateMachineBehaviour b in BehavioursOf(_state)) b.OnStateUpdate(this, GetCurrentAnimatorStateInfo(0), 0);
             if (!_state.loop && _state.next != null && _stateTime >= _state.length)
             {

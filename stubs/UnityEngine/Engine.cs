@@ -306,7 +306,8 @@ namespace UnityEngine
             {
                 if (!b.started && !b.destroyed && b.onEnabled) { b.started = true; Call(b, "Start"); }
             }
-            foreach (Behaviour b in live.Concat(_behaviours.Where(x => x.started && !live.Contains(x))).ToList())
+            var liveSet = new HashSet<Behaviour>(live);
+            foreach (Behaviour b in live.Concat(_behaviours.Where(x => x.started && !liveSet.Contains(x))).ToList())
                 if (!b.destroyed && b.onEnabled && b.started) Call(b, "Update");
 
             foreach (InvokeEntry i in _invokes.Where(x => x.time <= Time.time).ToList())

@@ -53,8 +53,8 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(path)) return null;
             Object found = Resources.Load(path, objectType);
             if (found != null || typeof(Component).IsAssignableFrom(objectType) || objectType == typeof(GameObject) || objectType.IsAbstract
-                || objectType.GetConstructor(Type.EmptyTypes) == null) return found;
-            var placeholder = (Object)Activator.CreateInstance(objectType);
+                || objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return found;
+            var placeholder = (Object)Activator.CreateInstance(objectType, true);
             placeholder.name = path;
             return placeholder;
         }

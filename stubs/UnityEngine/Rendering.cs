@@ -165,6 +165,9 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
+        private static Material _spritesDefault;
+        // A new sprite renderer draws with the default sprite material, as Unity's does.
+        public SpriteRenderer() { sharedMaterial = _spritesDefault ?? (_spritesDefault = new Material(Shader.Find("Sprites/Default")) { name = "Sprites-Default" }); }
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public override Bounds bounds

@@ -1,7 +1,8 @@
 // Stand-in for the game's GameSparks server, run in process: it answers each request type the game
 // sends with the JSON the real service would, from the configuration in stubs/GameSparks/Data/server.json
 // (player template, catalogue of virtual goods, downloadables, daily spins, league) and the players it
-// keeps in a state file under persistentDataPath. Reachable is the connection (the player's --offline).
+// keeps in a state file under persistentDataPath (whose GameSparks/config.json, if any, is merged over the
+// configuration). Reachable is the connection (the player's --offline).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Security.Cryptography;
 using System.Text;
 using GameSparks.Core;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace GameSparks.StandIn
@@ -19,6 +21,7 @@ namespace GameSparks.StandIn
         private static bool _reachable = true;
         private static ServerData _data;
         private static string _dataPath;
+        private static string _configKey;
         private static ServerState _state;
         private static string _statePath;
 
@@ -44,14 +47,23 @@ namespace GameSparks.StandIn
 
         private static string StatePath { get { return Path.Combine(Application.persistentDataPath, "GameSparks", "server.json"); } }
 
+        /// <summary>A run's own changes to the configuration, merged over DataFile: a JSON object in the data
+        /// folder, e.g. {"league":{"live":true}} starts the league.</summary>
+        public static string ConfigPath { get { return Path.Combine(Application.persistentDataPath, "GameSparks", "config.json"); } }
+
         internal static ServerData Data
         {
             get
             {
-                if (_data == null || _dataPath != DataFile)
+                string configKey = ConfigPath + (File.Exists(ConfigPath) ? File.GetLastWriteTimeUtc(ConfigPath).Ticks.ToString() : "");
+                if (_data == null || _dataPath != DataFile || _configKey != configKey)
                 {
                     _dataPath = DataFile;
-                    _data = JsonConvert.DeserializeObject<ServerData>(File.ReadAllText(_dataPath));
+                    _configKey = configKey;
+                    JObject data = JObject.Parse(File.ReadAllText(_dataPath));
+                    if (File.Exists(ConfigPath))
+                        data.Merge(JObject.Parse(File.ReadAllText(ConfigPath)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+                    _data = data.ToObject<ServerData>();
                 }
                 return _data;
             }
@@ -72,8 +84,9 @@ namespace GameSparks.StandIn
 
         private static void Save()
         {
+            ServerState state = State;
             Directory.CreateDirectory(Path.GetDirectoryName(_statePath));
-            File.WriteAllText(_statePath, JsonConvert.SerializeObject(_state, Formatting.Indented));
+            File.WriteAllText(_statePath, JsonConvert.SerializeObject(state, Formatting.Indented));
         }
 
         internal static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); } }

@@ -41,6 +41,8 @@ namespace GameSparks.StandIn
 
     internal class LeagueData
     {
+        /// <summary>Whether the league runs; a league in the data that is not live is not offered.</summary>
+        public bool live;
         public string Id;
         public double durationHours;
         public int RandomLevelSeed, ExtremeLevelOffset, StartLevelId, EndLevelId, RegularLevelPoint, ExtremeLevelPoint;

@@ -160,7 +160,7 @@ namespace GameSparks.StandIn
         // ---- league ----
         private static Dictionary<string, object> LeagueReturn(PlayerRecord p)
         {
-            LeagueData league = GameSparksServer.Data.league;
+            LeagueData league = LiveLeague();
             var result = new Dictionary<string, object> { { "leagueConfig", null } };
             if (league != null && !(p.league != null && p.league.id == league.Id && p.league.claimed))
             {
@@ -190,9 +190,15 @@ namespace GameSparks.StandIn
             return result;
         }
 
-        private static LeagueData ActiveLeague(PlayerRecord p)
+        private static LeagueData LiveLeague()
         {
             LeagueData league = GameSparksServer.Data.league;
+            return league != null && league.live ? league : null;
+        }
+
+        private static LeagueData ActiveLeague(PlayerRecord p)
+        {
+            LeagueData league = LiveLeague();
             if (league == null || p.league == null || p.league.id != league.Id) throw new EventError("league", "NOT_REGISTERED");
             return league;
         }

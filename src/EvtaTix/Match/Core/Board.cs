@@ -1428,7 +1428,7 @@ namespace EvtaTix.Match.Core
           {
             continue;
           }
-          if(neighbor.Info.Type == BoardPieceType.Normal)
+          if(neighbor.Info.Type == BoardPieceType.Gem)
           {
             possibleNormals.Add(neighbor);
           }
@@ -1457,7 +1457,7 @@ namespace EvtaTix.Match.Core
 
     private bool CanBeSpread(BoardBaseObject p)
     {
-      if(p == null || (p.Info.Type != BoardPieceType.Normal && !BoardPieceUtilities.IsBonusPiece(p.Info.Type)))
+      if(p == null || (p.Info.Type != BoardPieceType.Gem && !BoardPieceUtilities.IsBonusPiece(p.Info.Type)))
       {
         return false;
       }

@@ -13,6 +13,7 @@ namespace EvtaTix.Match.Core
         Blocker,
         CageBlocker,
         MultiLayeredBlocker,
+        MLayeredBehindBoardBlocker,
         ColorWheel,
         ColorMatchable,
         ColorChangingBlocker,

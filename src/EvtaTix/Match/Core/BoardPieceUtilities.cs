@@ -1,5 +1,3 @@
-using System;
-
 namespace EvtaTix.Match.Core
 {
     /// <summary>
@@ -21,34 +19,81 @@ namespace EvtaTix.Match.Core
             return color >= BoardPieceColor.Blue && color <= BoardPieceColor.Purple;
         }
 
+        /// <summary>
+        /// Blockers are hit by a match beside them; gems, bonuses and collectibles are not.
+        /// </summary>
         public static bool IsAffectedByAdjcentMatch(BoardPieceType type)
         {
-            throw new NotImplementedException();
+            switch (type)
+            {
+                case BoardPieceType.Blocker:
+                case BoardPieceType.CageBlocker:
+                case BoardPieceType.MultiLayeredBlocker:
+                case BoardPieceType.ColorWheel:
+                case BoardPieceType.ColorMatchable:
+                case BoardPieceType.ColorChangingBlocker:
+                case BoardPieceType.DualColorMovable:
+                case BoardPieceType.TwoByTwoImmovable:
+                case BoardPieceType.FilmCanisterBlocker:
+                case BoardPieceType.LighthouseBlocker:
+                case BoardPieceType.ObjectCreator:
+                case BoardPieceType.Spreader:
+                case BoardPieceType.SpreaderBase:
+                    return true;
+                default:
+                    return false;
+            }
         }
 
+        /// <summary>
+        /// The blockers that react to the colour of the match beside them.
+        /// </summary>
         public static bool IsAffectedByColorAdjcentMatch(BoardPieceType type)
         {
-            throw new NotImplementedException();
+            return type == BoardPieceType.ColorWheel
+                || type == BoardPieceType.ColorMatchable
+                || type == BoardPieceType.ColorChangingBlocker
+                || type == BoardPieceType.DualColorMovable;
         }
 
+        /// <summary>
+        /// Everything on the board but collectibles, which only collectors take.
+        /// </summary>
         public static bool ShouldAffectByBonus(BoardPieceType type)
         {
-            throw new NotImplementedException();
+            return type != BoardPieceType.Collectible;
         }
 
+        /// <summary>
+        /// The pieces a colour sweep takes: those that carry one of the regular colours.
+        /// </summary>
         public static bool IsAffectByColorBreaker(BoardPieceType type)
         {
-            throw new NotImplementedException();
+            return type == BoardPieceType.Gem || IsAffectedByColorAdjcentMatch(type);
         }
 
+        /// <summary>
+        /// Gems and bonus pieces change places in a shuffle; blockers and collectibles stay.
+        /// </summary>
         public static bool IsShufflable(BoardPieceType type)
         {
-            throw new NotImplementedException();
+            return type == BoardPieceType.Gem || type.IsBonusPiece();
         }
 
+        /// <summary>
+        /// A gem's content id is its piece name: its colour and "Gem", e.g. "RedGem".
+        /// </summary>
         public static bool IsRegularPieceID(string contentId)
         {
-            throw new NotImplementedException();
+            for (BoardPieceColor color = BoardPieceColor.Blue; color <= BoardPieceColor.Purple; color++)
+            {
+                if (contentId == color + BoardPieceType.Gem.ToString())
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace EvtaTix.Match.Core
@@ -27,11 +26,26 @@ namespace EvtaTix.Match.Core
         }
 
         /// <summary>
-        /// The objective this piece counts toward, or null.
+        /// The objective this piece counts toward: its bonus kind, e.g. "MATCH_FOUR_PIECE" for either
+        /// rocket, shown with the piece's own sprite.
         /// </summary>
         protected virtual string GetObjectivePieceName(out string spriteId)
         {
-            throw new NotImplementedException();
+            spriteId = _contentID;
+            switch (Info.Type)
+            {
+                case BoardPieceType.HMatchFour:
+                case BoardPieceType.VMatchFour:
+                    return "MATCH_FOUR_PIECE";
+                case BoardPieceType.MatchL:
+                    return "MATCH_L_PIECE";
+                case BoardPieceType.MatchFive:
+                    return "MATCH_FIVE_PIECE";
+                case BoardPieceType.MatchSix:
+                    return "MATCH_SIX_PIECE";
+                default:
+                    return null;
+            }
         }
 
         protected void LockSlots(List<Slot> slots, float duration)

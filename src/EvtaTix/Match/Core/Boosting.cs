@@ -63,7 +63,7 @@ namespace EvtaTix.Match.Core
                 }
                 else
                 {
-                    SingletonGameObject<VFXManager>.Instance.InitBoosterEffect(type, firstBoardPiece.transform.position, null, () =>
+                    SingletonGameObject<VFXManager>.Instance.InitBoosterEffect(type, firstBoardPiece.transform.position, () =>
                     {
                         _machine.ChangeState<Matching>();
 

@@ -1,5 +1,3 @@
-using System;
-
 namespace EvtaTix.Match.Core
 {
     /// <summary>
@@ -10,9 +8,33 @@ namespace EvtaTix.Match.Core
     {
         public bool IsOn { get; private set; }
 
+        public override void Init(Board board, BoardPieceInfo info, bool placeholder = false)
+        {
+            base.Init(board, info, placeholder);
+            IsOn = false;
+        }
+
+        /// <summary>
+        /// A match switches it on once; it stays on the board until the last one is on.
+        /// </summary>
+        public override void Matched(bool isAdjacentMatch = false, float visualDelay = 0f)
+        {
+            if (IsOn || IsDestroyed || GameBoard == null)
+            {
+                return;
+            }
+
+            IsOn = true;
+            SingletonGameObject<VFXManager>.Instance.InitLighthouseEffect(CachedTransform);
+            GameBoard.RegisterLighthouseOn(this, visualDelay);
+        }
+
         public void CollectBlocker(float delay)
         {
-            throw new NotImplementedException();
+            float destroyDelay = SingletonGameObject<VFXManager>.Instance.InitLighthousesBurst(transform.position, delay, _animator);
+            RaiseCollectionEvent(delay);
+            GameBoard.DestroyPiece(this, destroyDelay);
+            IsDestroyed = true;
         }
     }
 }

@@ -1,14 +1,16 @@
-using System;
 using UnityEngine;
 
 namespace EvtaTix.Match.Core
 {
     /// <summary>
     /// One end of a portal pair. While it is open, pieces pass through without the teleport
-    /// effect.
+    /// effect; it closes again after its open time.
     /// </summary>
     public class Portal : MonoBehaviour
     {
+        [SerializeField]
+        private float _openDuration = 1f;
+
         public bool IsOpened { get; private set; }
 
         public Transform CachedTransform
@@ -18,12 +20,22 @@ namespace EvtaTix.Match.Core
 
         public void Open()
         {
-            throw new NotImplementedException();
+            IsOpened = true;
+            CancelInvoke("Close");
+            Invoke("Close", _openDuration);
         }
 
         public void Emit()
         {
-            throw new NotImplementedException();
+            foreach (ParticleSystem particles in GetComponentsInChildren<ParticleSystem>())
+            {
+                particles.Play();
+            }
+        }
+
+        private void Close()
+        {
+            IsOpened = false;
         }
     }
 }

@@ -5,7 +5,8 @@ using UnityEngine;
 namespace EvtaTix.Match.UI
 {
     /// <summary>
-    /// The in-level booster bar: one booster button for each booster the level allows.
+    /// The in-level booster bar: one booster button for each booster the level allows, each named after
+    /// its booster. The buttons show the player's balance again whenever the inventory changes.
     /// </summary>
     public class BoosterSetWidget : MonoBehaviour
     {
@@ -17,13 +18,17 @@ namespace EvtaTix.Match.UI
             foreach (BoosterType type in boosters)
             {
                 BoosterButtonComponent button = UIManager.Instance.AddComponent<BoosterButtonComponent>(gameObject);
+                button.name = type.ToString();
                 button.Init(type);
                 _buttons.Add(button);
             }
+
+            Events.Instance.AddListener<PlayerInventoryUpdatedEvent>(OnPlayerInventoryUpdated);
         }
 
         public void ButtonCleanup()
         {
+            Events.Instance.RemoveListener<PlayerInventoryUpdatedEvent>(OnPlayerInventoryUpdated);
             foreach (BoosterButtonComponent button in _buttons)
             {
                 if (button != null)
@@ -38,6 +43,14 @@ namespace EvtaTix.Match.UI
         public BoosterButtonComponent GetBoosterButtonComponent(BoosterType type)
         {
             return _buttons.Find(button => button.BoosterButtonType == type);
+        }
+
+        private void OnPlayerInventoryUpdated(PlayerInventoryUpdatedEvent evt)
+        {
+            foreach (BoosterButtonComponent button in _buttons)
+            {
+                button.Refresh();
+            }
         }
     }
 }

@@ -15,6 +15,7 @@ namespace EvtaTix.Playmaker.Actions
     public class OpenEndofDayPopup : FsmStateAction
     {
         public GameObject root;
+        public FsmString RewardBundleId;
 
         public override void OnEnter()
         {
@@ -25,7 +26,7 @@ namespace EvtaTix.Playmaker.Actions
         {
             // Waits for the end of the frame before looking up the bundle and opening the popup.
             yield return new WaitForEndOfFrame();
-            string rewardBundleId = string.Empty;
+            string rewardBundleId = RewardBundleId.Value;
             StoreItem rewardsBundle = SingletonObject<EconomyManager>.Instance.GetBundleInfo(rewardBundleId);
             // If the bundle is missing, an error is logged and the coroutine stops without calling
             // Finish, so the state stays active.

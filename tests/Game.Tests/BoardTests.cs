@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using EvtaTix.Match.Core;
+using Newtonsoft.Json;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// Playing a level: the board is built from the level's file (Levels/Level1.bytes, in a folder of
+/// the test's own as the streaming assets), the player's finger taps world points through the
+/// board camera, and the board runs its turns until it waits for input again.
+/// </summary>
+public class BoardTests
+{
+    private static BoardManager Board { get { return SingletonGameObject<BoardManager>.Instance; } }
+
+    [Fact]
+    public void ATapOnAGroupClearsItAndSpendsAMoveAndATapOnALonePieceDoesNothing()
+    {
+        StartLevel(Level(20, "{\"RedGem\":10}", null, true,
+            "BYBYBYBYB",
+            "YBYBYBYBY",
+            "BYBYBYBYB",
+            "YBYBYBYBY",
+            "BYBYBYBYB",
+            "YBYBYBYBY",
+            "BYBYBYBYB",
+            "YRYBYBYBY",
+            "RRRYBYBYB"));
+
+        Tap(0, 0);
+        Assert.Equal(19, Board.CurrentSession.Moves);
+        Assert.Equal(6, Board.CurrentSession.TotalTargets["RedGem"]);
+        Assert.Equal("19", HudText("MovesLabel"));
+        Assert.Contains("6", HudTexts());
+
+        BoardBaseObject lone = Board.CurrentBoard.GetPiece(8, 8);
+        Tap(8, 8);
+        Assert.Equal(19, Board.CurrentSession.Moves);
+        Assert.Same(lone, Board.CurrentBoard.GetPiece(8, 8));
+    }
+
+    [Fact]
+    public void TheCascadeLeavesNoEmptyPlayableSlot()
+    {
+        // The top of column 4 has no slot and so no spawner: its cells are refilled from the sides, after the
+        // group of ten and after the colour bomb it makes.
+        StartLevel(Level(20, "{\"RedGem\":30}", null, true,
+            "BYBY YBYB",
+            "YBYBRBYBY",
+            "BYBYRYBYB",
+            "YBYBRBYBY",
+            "BYBYRYBYB",
+            "YBYBRBYBY",
+            "BYBYRYBYB",
+            "YBYBRBYBY",
+            "BYBRRRBYB"));
+
+        Tap(0, 4);
+        AssertBoardFull();
+        Assert.Equal(BoardPieceType.MatchFive, Board.CurrentBoard.GetPiece(0, 4).Info.Type);
+        Tap(0, 4);
+        AssertBoardFull();
+    }
+
+    [Fact]
+    public void EachGroupSizeMakesItsBonusWhereItWasTapped()
+    {
+        // Groups of 4 (red), 5 (blue), 7 (yellow), 9 (orange) and 13 (green) apart in purple; only purple falls in.
+        StartLevel(Level(20, "{\"RedGem\":30}", new[] { 0f, 0f, 0f, 0f, 0f, 1f }, true,
+            "PPPPPPOPGP",
+            "PPPPPPOPGP",
+            "PPPPYPOPGP",
+            "PPPPYPOPGP",
+            "PPBPYPOPGP",
+            "RPBPYPOPGG",
+            "RPBPYPOPGG",
+            "RPBPYPOPGG",
+            "RPBPYPOPGG"));
+
+        Tap(0, 0);
+        Assert.Equal(BoardPieceType.Gem, Board.CurrentBoard.GetPiece(0, 0).Info.Type);
+        Tap(0, 2);
+        Assert.Contains(Board.CurrentBoard.GetPiece(0, 2).Info.Type, new[] { BoardPieceType.HMatchFour, BoardPieceType.VMatchFour });
+        Tap(0, 4);
+        Assert.Equal(BoardPieceType.MatchL, Board.CurrentBoard.GetPiece(0, 4).Info.Type);
+        Tap(0, 6);
+        Assert.Equal(BoardPieceType.MatchFive, Board.CurrentBoard.GetPiece(0, 6).Info.Type);
+        Assert.Equal(BoardPieceColor.Orange, Board.CurrentBoard.GetPiece(0, 6).Info.SecondaryColor);
+        Tap(0, 8);
+        Assert.Equal(BoardPieceType.MatchSix, Board.CurrentBoard.GetPiece(0, 8).Info.Type);
+        Assert.Equal(15, Board.CurrentSession.Moves);
+    }
+
+    [Fact]
+    public void TwoTouchingRocketsClearTheirRowAndColumnTogether()
+    {
+        StartLevel(Level(20, "{\"RedGem\":20}", new[] { 0f, 0f, 1f, 0f, 0f, 0f }, true,
+            "RYBYBYBYB",
+            "RBYBYBYBY",
+            "RYBYBYBYB",
+            "RBYBYBYBY",
+            "RYBYBYBYB",
+            "RBYBYBYBY",
+            "RYBYBYBYB",
+            "RBYBYBYBY",
+            "HVRRRRRRR"));
+        var combos = new List<ComboMatchType>();
+        Events.Instance.AddListener<LevelEvent>(e => { if (e.Type == LevelEvent.EventType.ComboPlayed) combos.Add(e.ComboType); });
+
+        Tap(0, 0);
+        Assert.Equal(new[] { ComboMatchType.MatchFour }, combos);
+        Assert.Equal(5, Board.CurrentSession.TotalTargets["RedGem"]);
+        Assert.Equal(19, Board.CurrentSession.Moves);
+        AssertBoardFull();
+    }
+
+    [Fact]
+    public void ABoardWithNoMoveLeftIsShuffled()
+    {
+        StartLevel(Level(20, "{\"BlueGem\":5}", null, false, "GGRBRB"));
+        int shuffles = 0;
+        Events.Instance.AddListener<LevelEvent>(e => { if (e.Type == LevelEvent.EventType.Shuffle) shuffles++; });
+
+        Tap(0, 0);
+        Assert.Equal(1, shuffles);
+        Assert.Equal(4, Board.CurrentBoard.GetAllPieces().Count);
+        Assert.NotNull(MatchSolver.GetRandomMove(Board.CurrentBoard));
+    }
+
+    [Fact]
+    public void ABoardLeftWithoutATapHintsAMove()
+    {
+        StartLevel(Level(20, "{\"BlueGem\":5}", null, false, "GGRBRB"));
+
+        Engine.Run(EvtaTix.Constants.Constants.HintingWaitDuration + 0.5f);
+        var faded = Board.CurrentBoard.GetAllPieces().Where(p => p.GetComponent<SpriteRenderer>().color.a < 1f).ToList();
+        Assert.Equal(new[] { Board.CurrentBoard.GetPiece(0, 0), Board.CurrentBoard.GetPiece(0, 1) }, faded);
+    }
+
+    [Theory]
+    [InlineData(5, 3, typeof(Success))]
+    [InlineData(1, 5, typeof(Fail))]
+    public void TheLevelIsWonWhenEveryGoalIsMetAndLostWhenTheMovesRunOut(int moves, int reds, Type end)
+    {
+        StartLevel(Level(moves, "{\"RedGem\":" + reds + "}", null, false, "RRRBYB"));
+
+        Vector3 world = Board.CurrentBoard.GetSlot(0, 0).CachedTransform.position;
+        PlayerInput.Touch(world, 0f);
+        Assert.True(Engine.RunUntil(() => Board.IsBoardInState<Success>() || Board.IsBoardInState<Fail>(), 10f));
+        Assert.True((bool)typeof(BoardManager).GetMethod("IsBoardInState").MakeGenericMethod(end).Invoke(Board, null));
+    }
+
+    // ---- the level, the board and the finger ----
+
+    /// <summary>A level of one board. Rows are given top first: ' ' is no slot, a letter is a gem of that colour
+    /// (B, R, Y, O, G, P), H/V/L/F/S a bonus (rockets, bomb, MatchFive, MatchSix), '.' a gem of a random
+    /// colour; spawners stand on the top row when asked for. Weights are the colours' spawn odds.</summary>
+    private static LevelProfile Level(int moves, string objectives, float[] weights, bool spawners, params string[] rows)
+    {
+        var board = new BoardProfile(rows.Length, rows[0].Length);
+        board.ColorWeights = weights ?? new[] { 1f, 1f, 1f, 1f, 1f, 1f };
+        board.BoardObjectives.Objectives = JsonConvert.DeserializeObject<Dictionary<string, int>>(objectives);
+        for (int r = 0; r < board.RowCount; r++)
+        {
+            for (int c = 0; c < board.ColumnCount; c++)
+            {
+                char cell = rows[board.RowCount - 1 - r][c];
+                if (cell == ' ')
+                {
+                    continue;
+                }
+                board.Slots[r, c] = new SlotInfo(r, c, Gravity.Down, false);
+                board.BoardPieces[r, c] = Piece(r, c, cell);
+            }
+        }
+        if (spawners)
+        {
+            for (int c = 0; c < board.ColumnCount; c++)
+            {
+                if (board.Slots[board.RowCount - 1, c] == null)
+                {
+                    continue;
+                }
+                board.Spawners[board.RowCount - 1, c] = new SpawnerInfo(board.RowCount - 1, c, false, null, null);
+            }
+        }
+
+        var level = new LevelProfile();
+        level.SingleLevelData.LevelID = 1;
+        level.SingleLevelData.Moves = moves;
+        level.SingleLevelData.GameType = GameMode.Generic;
+        level.SingleLevelData.LevelBoards.Add(board);
+        return level;
+    }
+
+    private static BoardPieceInfo Piece(int row, int column, char cell)
+    {
+        string colors = "BRYOGP";
+        string bonuses = "HVLFS";
+        if (colors.IndexOf(cell) >= 0)
+        {
+            return new BoardPieceInfo(row, column, 1, BoardPieceType.Gem, BoardPieceColor.Blue + colors.IndexOf(cell));
+        }
+        if (bonuses.IndexOf(cell) >= 0)
+        {
+            var types = new[] { BoardPieceType.HMatchFour, BoardPieceType.VMatchFour, BoardPieceType.MatchL, BoardPieceType.MatchFive, BoardPieceType.MatchSix };
+            return new BoardPieceInfo(row, column, 1, types[bonuses.IndexOf(cell)], BoardPieceColor.NoColor);
+        }
+        return new BoardPieceInfo(row, column, 1, BoardPieceType.Gem, BoardPieceColor.RandomColor);
+    }
+
+    /// <summary>Boots the game with the level as level 1 of its data, starts it as the map's Play does
+    /// (its last played level, the board HUD, the board), and waits for the board to take input.</summary>
+    private static void StartLevel(LevelProfile level)
+    {
+        GamePlayer.Setup(new GamePlayer.Options { Seed = 1 });
+        string assets = Path.Combine(Application.persistentDataPath, "StreamingAssets");
+        Directory.CreateDirectory(Path.Combine(assets, "Levels"));
+        File.WriteAllText(Path.Combine(assets, "Levels", "LevelHashes.bytes"), "{\"1\":\"test\"}");
+        File.WriteAllText(Path.Combine(assets, "Levels", "Level1.bytes"), JsonConvert.SerializeObject(level));
+        Application.streamingAssetsPath = assets;
+        GamePlayer.Boot();
+        // The start-up steps are not run: the level's data comes from the test's own folder.
+        while (!SceneManager.GetSceneByName("Startup").isLoaded)
+        {
+            Engine.Step();
+        }
+        SceneManager.UnloadSceneAsync("Startup");
+
+        SingletonGameObject<GameSceneManager>.Instance.LoadStartupContent();
+        SingletonGameObject<GameManager>.Instance.LevelDataManager.LoadLocalData();
+        PlayerPersistenceManager players = SingletonGameObject<PlayerPersistenceManager>.Instance;
+        players.ResetLastPlayedLevelInfo();
+        players.LastPlayedLevel.LevelId = 1;
+        SceneManager.LoadScene("BoardScene", LoadSceneMode.Additive);
+        Engine.Run(0.1f);
+        SingletonGameObject<UIManager>.Instance.OpenBoardHUD(true);
+        SingletonGameObject<BoardSceneLoader>.Instance.LoadBoard();
+        RunUntilMatchable();
+    }
+
+    private static void RunUntilMatchable()
+    {
+        for (int i = 0; i < 60 * 20 && !Board.IsBoardInState<Matchable>(); i++)
+        {
+            Engine.Step();
+        }
+        Assert.True(Board.IsBoardInState<Matchable>(), "the board never waited for input");
+    }
+
+    /// <summary>A finger taps the piece at the cell where the board camera shows it, and the turn runs
+    /// until the board takes input again.</summary>
+    private static void Tap(int row, int column)
+    {
+        Vector3 world = Board.CurrentBoard.GetSlot(row, column).CachedTransform.position;
+        PlayerInput.Touch(world, 0f);
+        RunUntilMatchable();
+    }
+
+    /// <summary>Every slot holds a piece at rest in its place.</summary>
+    private static void AssertBoardFull()
+    {
+        Board board = Board.CurrentBoard;
+        for (int r = 0; r < board.RowCount; r++)
+        {
+            for (int c = 0; c < board.ColCount; c++)
+            {
+                if (board.GetSlot(r, c) == null)
+                {
+                    continue;
+                }
+                BoardBaseObject piece = board.GetPiece(r, c);
+                Assert.NotNull(piece);
+                Assert.False(piece.IsMoving);
+                Assert.Equal(board.GetSlot(r, c).CachedTransform.position, piece.CachedTransform.position);
+            }
+        }
+    }
+
+    private static List<string> HudTexts()
+    {
+        return Board.BoardHUD.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToList();
+    }
+
+    private static string HudText(string name)
+    {
+        return Board.BoardHUD.GetComponentsInChildren<TextMeshProUGUI>(true).First(t => t.name == name).text;
+    }
+}
