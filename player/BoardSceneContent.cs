@@ -68,6 +68,7 @@ public static class BoardSceneContent
         var prefabs = (List<GameObject>)typeof(PoolingManager).GetField("_prefabs", Fields).GetValue(pool);
         prefabs.AddRange(PooledPrefabs());
         BoosterContent.Build(prefabs);
+        BoardEffectsContent.Build(board.transform, vfx, prefabs);
         pool.Init();
         LevelEndContent.Register(SingletonGameObject<UIManager>.Instance);
     }

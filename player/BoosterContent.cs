@@ -1,7 +1,8 @@
 // What the boosters' prefabs hold, as they are saved: the interface prefabs that UIManager holds (the
 // in-level booster button and the pre-level booster slot, each a button as a whole; the purchase popup's
-// buy button) and, for the pool, the pieces the breaker boosters set on the board and the boosters'
-// animated effects, whose clips end with the animation event that calls their script back.
+// buy button) and, for the pool, the pieces the breaker boosters set on the board, the boosters'
+// animated effects, whose clips end with the animation event that calls their script back, and the
+// shadow of a pre-level booster's flying piece.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,6 +74,14 @@ public static class BoosterContent
         yield return Effect(GameConstants.ColumnBreakerBoosterEffectName, typeof(BoosterEffect), 0.6f);
         yield return Effect(GameConstants.XBreakerBoosterEffectName, typeof(BoosterEffect), 0.6f);
         yield return Effect(GameConstants.ColorBreakerEffectName, typeof(ColorBreakerBoosterEffect), 0f);
+
+        // The shadow under a pre-level booster's piece as it flies onto the board.
+        yield return Engine.BuildAsset(() =>
+        {
+            var shadow = new GameObject(GameConstants.PieceShadowPrefabName);
+            shadow.AddComponent<SpriteRenderer>();
+            return shadow;
+        });
     }
 
     /// <summary>A booster's piece: its sprite, its animations and its script, showing the booster it is.</summary>

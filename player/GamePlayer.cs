@@ -40,13 +40,15 @@ public static class GamePlayer
         if (options.Seed.HasValue) UnityEngine.Random.InitState(options.Seed.Value);
         GameSparks.StandIn.GameSparksServer.Reachable = !options.Offline;
         // A new run of the app starts with the game's process-wide state as a new process has it: a new
-        // event bus, no plain-object singletons yet, Play not pressed and the app not quitting.
+        // event bus, no plain-object singletons yet, Play not pressed, the app not quitting and no level's
+        // stats being gathered.
         typeof(Events).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Activator.CreateInstance(typeof(Events), true));
         foreach (Type t in GameAssembly.GetTypes())
             if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(SingletonObject<>))
                 t.BaseType.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         typeof(StartupScreenController).GetField("_waitForButtonPress", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
         typeof(GameManager).GetProperty("ApplicationQuitting").SetValue(null, false);
+        ((System.Collections.IDictionary)typeof(AnalyticsManager).GetField("_levelParams", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         // The project's sorting layers, in their order.
         foreach (string layer in new[] { "Default", "UI", "Scrim" }) SortingLayer.GetLayerValueFromName(layer);
         RegisterScenes();
@@ -100,6 +102,8 @@ public static class GamePlayer
         SetList(ui, "_componentControllers", Concrete(typeof(ComponentController)));
         MapSceneContent.BuildMapUI(ui);
         FtueContent.Register(ui);
+        SocialContent.Register(ui);
+        LeagueContent.Register(ui);
 
         // The game canvas's groups are drawn in this order, each on a canvas of its own; the fader's
         // black image covers them all while it is opaque.

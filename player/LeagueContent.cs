@@ -27,7 +27,11 @@ public static class LeagueContent
             Character2D joy = new GameObject("Joy").AddComponent<Character2D>();
             joy.nameKey = "Joy";
             joy.defaultSprite = Art("Joy_Portrait");
-            joy.emotes = new[] { new Character2D.Emote { emote = CharacterEmote.Happy, sprite = Art("Joy_Happy") } };
+            joy.emotes = new[]
+            {
+                new Character2D.Emote { emote = CharacterEmote.Neutral, sprite = Art("Joy_Neutral") },
+                new Character2D.Emote { emote = CharacterEmote.Happy, sprite = Art("Joy_Happy") }
+            };
             var leaderboard = popups.OfType<EndOfContentLeaguePopupController>().First();
             Set(events, "_leagueIntroSequencePrefab", Sequence("LeagueIntroSequence", joy, "League_Intro", leaderboard, false));
             Set(events, "_leagueEndingSequencePrefab", Sequence("LeagueEndingSequence", joy, "League_Ending", leaderboard, true));

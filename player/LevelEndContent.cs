@@ -1,7 +1,8 @@
 // The end-of-level popups as their prefabs hold them: the win popup's animator (its stages Enter, Banner,
 // Reward, StarEnter, StarTween, each telling the popup of itself, and Exit), the coin it sends flying with
 // the tween states it plays (to Joy, from the board to Joy, to the HUD), its star and trophy tweens, the
-// coin caps and paths; the out-of-moves popup's confirm button, which buys the moves.
+// coin caps and paths; the out-of-moves popup's confirm button, which buys the moves, and no close button;
+// the pause popup, closed through the board's pause button, has none either.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -56,24 +57,29 @@ public static class LevelEndContent
             State("BonusMove", false, true, Tween(TweenStateData.TweenTypeEnum.Move, 0.5f, true), Tween(TweenStateData.TweenTypeEnum.Rotate, 0.5f, false))
         });
 
-        // The star (a regular level) and the trophy points (a league level) show, then the star flies to the HUD.
+        // The star (a regular level) and the trophy points (a league level) show, then the star flies to the HUD. They
+        // are the popup's own, so a skip, which kills the flying coins, leaves them.
         TweenStateData starMove = Tween(TweenStateData.TweenTypeEnum.Move, 0.5f, true);
         starMove.TargetVector3 = new Vector3(400f, 500f, 0f);
-        Set((TweenController)Get(win, "_starTweenController"), "_tweenStates", new[]
+        var star = (TweenController)Get(win, "_starTweenController");
+        Set(star, "_tweenStates", new[]
         {
             State("Enter", false, false, Tween(TweenStateData.TweenTypeEnum.Scale, 0.3f, false, Vector3.one)),
             State("Move", false, false, starMove)
         });
-        Set((TweenController)Get(win, "_trophyTweener"), "_tweenStates", new[]
-        {
-            State("Enter", false, false, Tween(TweenStateData.TweenTypeEnum.Scale, 0.3f, false, Vector3.one))
-        });
+        Set(star, "_doNotKill", true);
+        var trophy = (TweenController)Get(win, "_trophyTweener");
+        Set(trophy, "_tweenStates", new[] { State("Enter", false, false, Tween(TweenStateData.TweenTypeEnum.Scale, 0.3f, false, Vector3.one)) });
+        Set(trophy, "_doNotKill", true);
 
-        // The out-of-moves popup's confirm button is the one that buys the moves.
+        // The out-of-moves popup's confirm button is the one that buys the moves; it has no close button: the
+        // player buys the moves or gives up.
         OutOfMovesPopupController outOfMoves = popups.OfType<OutOfMovesPopupController>().First();
-        Transform made = outOfMoves.transform.Find("ContinuePlaying");
-        if (made != null) Object.DestroyImmediate(made.gameObject);
+        foreach (string made in new[] { "ContinuePlaying", "Cancel" }) Object.DestroyImmediate(outOfMoves.transform.Find(made).gameObject);
         ((Button)Get(outOfMoves, "_confirmButton")).onClick.AddPersistentListener(outOfMoves, "OnContinuePlaying");
+
+        // The pause popup closes as it opens, through the board's pause button (or a tap on its background).
+        Object.DestroyImmediate(popups.OfType<PausePopupController>().First().transform.Find("Cancel").gameObject);
     }
 
     private static TweenState State(string name, bool playNext, bool destroy, params TweenStateData[] tweens)

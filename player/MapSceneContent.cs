@@ -200,6 +200,9 @@ public static class MapSceneContent
                     Object.DestroyImmediate(notice.transform.Find("CanvasGroup").gameObject);
                     Set(notice, "_rootTransform", notice.transform);
                     Set(notice, "_canvasGroup", notice.gameObject.AddComponent<CanvasGroup>());
+                    // Each notice's button is named after its notice, so that a click reaches the one meant.
+                    Transform button = notice.transform.Find("Button");
+                    if (button != null) button.name = type.Name + "Button";
                     notice.gameObject.SetActive(false);
                     list.Add(notice);
                 }

@@ -1,4 +1,4 @@
-// The start: `dotnet run --project player -- [FILE] [--seed N] [--offline] [--data DIR]`. Boots the game
+// The start: `dotnet run --project player -- [FILE] [--seed N] [--offline] [--data DIR] [--editor LEVEL]`. Boots the game
 // from its first scene, then runs the input commands from FILE or standard input, one a line.
 using System;
 using System.Globalization;
@@ -18,12 +18,13 @@ public static class Program
                 case "--seed": options.Seed = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
                 case "--offline": options.Offline = true; break;
                 case "--data": options.DataDir = Path.GetFullPath(args[++i]); break;
+                case "--editor": EditorEntry.Level = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
                 default: file = args[i]; break;
             }
         }
         TextReader input = file == null ? Console.In : new StreamReader(file);
         GamePlayer.Setup(options);
-        GamePlayer.Boot();
+        if (EditorEntry.Level.HasValue) EditorEntry.Open(EditorEntry.Level.Value); else GamePlayer.Boot();
         var commands = new PlayerCommands(Console.Out);
         string line;
         while ((line = input.ReadLine()) != null)

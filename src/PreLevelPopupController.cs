@@ -29,14 +29,19 @@ public class PreLevelPopupController : PopupController
 
 	private Coroutine _hideToolTip;
 
+	private int _levelId;
+
+	private bool _isLeague;
+
 	/// <summary>
 	/// The goals and the booster slots show once the level's data is loaded. The level's pre-level
-	/// boosters fill the slots in order; a slot stays locked below the level at which it unlocks. A
-	/// league level starts like the next level here: LoadBoardScene plays the next incomplete level.
+	/// boosters fill the slots in order; a slot stays locked below the level at which it unlocks.
 	/// </summary>
 	public void Init(int levelId, bool isLeague = false)
 	{
 		base.Init();
+		_levelId = levelId;
+		_isLeague = isLeague;
 		_levelNumberText.text = levelId.ToString();
 		_boosterToolTipText.gameObject.SetActive(false);
 		Events.Instance.AddListener<PreLevelBoosterToolTipEvent>(OnBoosterToolTip);
@@ -77,7 +82,16 @@ public class PreLevelPopupController : PopupController
 	public void OnPlay()
 	{
 		PlayerPersistenceManager.Instance.LastPlayedLevel.PrelevelBoosters = _boosterSlots.FindAll(slot => slot.Selected).ConvertAll(slot => slot.Type);
-		ClosePopup(() => new LoadBoardScene().OnEnter());
+		ClosePopup(() =>
+		{
+			new LoadBoardScene().OnEnter();
+			// A league level is the one the popup was opened with; the board reads it once the fade is over.
+			if (_isLeague)
+			{
+				PlayerPersistenceManager.Instance.LastPlayedLevel.LevelId = _levelId;
+				PlayerPersistenceManager.Instance.LastPlayedLevel.IsLeagueLevel = true;
+			}
+		});
 	}
 
 	protected override void OnDestroy()

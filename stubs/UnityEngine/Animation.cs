@@ -129,6 +129,7 @@ namespace UnityEngine
         [NonSerialized] private List<Param> _params = new List<Param>();
         [NonSerialized] private Dictionary<AnimatorState, List<StateMachineBehaviour>> _behaviours = new Dictionary<AnimatorState, List<StateMachineBehaviour>>();
         [NonSerialized] private AnimatorState _state;
+        [NonSerialized] private AnimatorState _triggered;
         [NonSerialized] private float _stateTime;
         [NonSerialized] private bool _initialised;
 
@@ -192,19 +193,26 @@ namespace UnityEngine
         public bool GetBool(string name) { return Get(name, AnimatorControllerParameterType.Bool).b; }
         public bool GetBool(int id) { Param p = Get(id); return p != null && p.b; }
 
-        /// <summary>A trigger that names a state of the controller enters that state; any other trigger stays set until reset.</summary>
+        /// <summary>A trigger that names a state of the controller enters that state at the animator's next update, as a
+        /// transition on that trigger does; any other trigger stays set until reset.</summary>
         public void SetTrigger(string name) { SetTrigger(StringToHash(name), name); }
         public void SetTrigger(int id) { SetTrigger(id, null); }
         private void SetTrigger(int id, string name)
         {
             Ensure();
             AnimatorState target = _controller == null ? null : _controller.FindState(id);
-            if (target != null) { EnterState(target); return; }
+            if (target != null) { _triggered = target; return; }
             Param p = name != null ? Get(name, AnimatorControllerParameterType.Trigger) : Get(id);
             if (p != null) p.b = true;
         }
-        public void ResetTrigger(string name) { Get(name, AnimatorControllerParameterType.Trigger).b = false; }
-        public void ResetTrigger(int id) { Param p = Get(id); if (p != null) p.b = false; }
+        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+        public void ResetTrigger(int id)
+        {
+            Ensure();
+            if (_triggered != null && _triggered.nameHash == id) { _triggered = null; return; }
+            Param p = Find(id);
+            if (p != null) p.b = false;
+        }
 
         // ---- states ----
         public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
@@ -247,6 +255,13 @@ namespace UnityEngine
         public void Update(float deltaTime)
         {
             Ensure();
+            if (_triggered != null)
+            {
+                AnimatorState target = _triggered;
+                _triggered = null;
+                EnterState(target);
+                return;
+            }
             if (_state == null) return;
             AnimatorState current = _state;
             float from = _stateTime;
@@ -283,6 +298,7 @@ namespace UnityEngine
             _params.Clear();
             _behaviours.Clear();
             _state = null;
+            _triggered = null;
             if (_controller == null) return;
             foreach (AnimatorControllerParameter d in _controller.parameters)
                 _params.Add(new Param { def = d, f = d.defaultFloat, i = d.defaultInt, b = d.type != AnimatorControllerParameterType.Trigger && d.defaultBool });

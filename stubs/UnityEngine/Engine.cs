@@ -1,5 +1,5 @@
 // The stand-in engine's player loop: scenes that the player registers, the lifecycle messages in
-// Unity's order, the frame (Update, coroutines, LateUpdate, end of frame, destroys), Invoke, and the
+// Unity's order, the frame (Update, coroutines, LateUpdate, OnGUI, end of frame, destroys), Invoke, and the
 // application's pause and quit. The player and the tests drive it one frame at a time.
 using System;
 using System.Collections;
@@ -321,6 +321,11 @@ namespace UnityEngine
 
             foreach (Behaviour b in _behaviours.ToList())
                 if (!b.destroyed && b.onEnabled && b.started) Call(b, "LateUpdate");
+
+            // OnGUI draws the frame's immediate-mode labels anew.
+            GUI.Labels.Clear();
+            foreach (Behaviour b in _behaviours.ToList())
+                if (!b.destroyed && b.onEnabled && b.started) Call(b, "OnGUI");
 
             Coroutines.Resume(true);
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI (GUI.Label, GUIStyle): the stand-in draws no screen, so a label
-// drawn in OnGUI is kept as the last text drawn at its place for the player to read.
+// drawn in OnGUI is kept as the text drawn at its place this frame (the engine clears them before each
+// frame's OnGUI pass) for the player to read.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -19,9 +19,6 @@ public class SocialTests
         GamePlayer.Setup(new GamePlayer.Options { Seed = 1, DataDir = dataDir });
         GamePlayer.Boot();
         Assert.True(Engine.RunUntil(() => SingletonGameObject<UIManager>.Exists, 5));
-        // The map's and the social popups' prefab content; once the player completes them itself, these do nothing.
-        MapSceneContent.BuildMapUI(UIManager.Instance);
-        SocialContent.Register(UIManager.Instance);
         Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("PlayButton"), 30));
         Assert.True(_cmd.Click("PlayButton"));
         Assert.True(Engine.RunUntil(() => GameManager.Instance.IsStartUpCompleted, 20));

@@ -16,7 +16,6 @@ public class StoreTests
         GamePlayer.Setup(new GamePlayer.Options { Seed = 1, DataDir = dataDir, Offline = offline });
         GamePlayer.Boot();
         Assert.True(Engine.RunUntil(() => SingletonGameObject<UIManager>.Exists, 5));
-        MapSceneContent.BuildMapUI(UIManager.Instance);
         _cmd = new PlayerCommands(TextWriter.Null);
         Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("PlayButton"), 30));
         Assert.True(_cmd.Run("click PlayButton"));

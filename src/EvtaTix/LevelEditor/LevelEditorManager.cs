@@ -60,7 +60,13 @@ namespace EvtaTix.LevelEditor
 		private void Start()
 		{
 			_editorView.SetActive(false);
+			Events.Instance.AddListener<LevelDataUpdatedEvent>(OnLevelDataLoaded);
 			SingletonGameObject<GameManager>.Instance.LevelDataManager.LoadLatestData(true);
+		}
+
+		private void OnLevelDataLoaded(LevelDataUpdatedEvent msg)
+		{
+			Events.Instance.RemoveListener<LevelDataUpdatedEvent>(OnLevelDataLoaded);
 			SingletonObject<LevelManager>.Instance.GenerateLevelProfile(_levelId, level =>
 			{
 				if (level == null)
@@ -75,8 +81,12 @@ namespace EvtaTix.LevelEditor
 			});
 		}
 
+		/// <summary>
+		/// The designer plays the level.
+		/// </summary>
 		public void OnPlay()
 		{
+			SingletonGameObject<LevelTestManager>.Instance.ShouldUseAI = false;
 			StartCoroutine(PlayBoard());
 		}
 
@@ -122,17 +132,14 @@ namespace EvtaTix.LevelEditor
 		}
 
 		/// <summary>
-		/// Hides the editing panels and plays the edited level on the board scene.
+		/// Hides the editing panels and plays the edited level on the board scene, which the board's quit
+		/// unloads again.
 		/// </summary>
 		private IEnumerator PlayBoard()
 		{
 			_editorView.SetActive(false);
 			_shownVariation = Instantiate(_variationLabel, transform);
-			if (!SceneManager.GetSceneByName(SceneType.BoardScene.ToString()).isLoaded)
-			{
-				yield return SceneManager.LoadSceneAsync(SceneType.BoardScene.ToString(), LoadSceneMode.Additive);
-			}
-
+			yield return SceneManager.LoadSceneAsync(SceneType.BoardScene.ToString(), LoadSceneMode.Additive);
 			SingletonGameObject<UIManager>.Instance.OpenBoardHUD(true);
 			SingletonGameObject<BoardSceneLoader>.Instance.LoadBoard();
 		}

@@ -1,10 +1,11 @@
 namespace EvtaTix.Match.Core
 {
     /// <summary>
-    /// The level is won. On the first entry the win is recorded and reported and the win popup
-    /// opens. When the popup reaches its reward, the moves left turn into bonuses and the board
-    /// leaves this state to set them off; once the board settles it comes back here, and the popup
-    /// goes on to its stars. A skip in the popup stops waiting for the board.
+    /// The level is won. On the first entry the win is recorded and reported, the level-complete
+    /// text plays over the board and then the win popup opens. When the popup reaches its reward,
+    /// the moves left turn into bonuses and the board leaves this state to set them off; once the
+    /// board settles it comes back here, and the popup goes on to its stars. A skip in the popup
+    /// stops waiting for the board.
     /// </summary>
     public class Success : RGState<BoardManager>
     {
@@ -49,6 +50,13 @@ namespace EvtaTix.Match.Core
                 player.HandleLevelSuccess(session.LevelId, _context.GameRecorder.CurrentRecordingString, session.MovesRemaining);
             }
 
+            PooledItem<UnityEngine.Component> feedback = SingletonGameObject<PoolingManager>.Instance.GetObjectFromPool(nameof(GameBoardAnimator), _context.BoardCenterPosition);
+            ((GameBoardAnimator)feedback.MyComponent).Init(GameFeedbackTextOptions.LevelComplete, null, OpenWinPopup);
+        }
+
+        private void OpenWinPopup()
+        {
+            BoardSessionManager session = _context.CurrentSession;
             _popup = SingletonGameObject<UIManager>.Instance.OpenPopup<PostLevelWinPopupController>();
             _popup.Init(session.LevelId, session.MovesRemaining, OnRewardShown, OnSkip, session.IsLeagueLevel);
         }
