@@ -12,10 +12,10 @@ using EvtaTix.Match.Core;
 using Spine.Unity;
 using UnityEngine;
 using GameConstants = EvtaTix.Constants.Constants;
+using static ContentParts;
 
 public static class BoardEffectsContent
 {
-    private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
     /// <summary>The feedback texts the board shows.</summary>
     private static readonly GameFeedbackTextOptions[] Texts = { GameFeedbackTextOptions.LevelComplete };
 
@@ -53,7 +53,7 @@ public static class BoardEffectsContent
             poolPrefabs.Add(Engine.BuildAsset(() =>
             {
                 var letters = new GameObject("FeedbackText_" + text);
-                letters.AddComponent<SpriteRenderer>().sprite = Art(text.ToString());
+                letters.AddComponent<SpriteRenderer>().sprite = Art(text.ToString(), 4, 1);
                 return letters;
             }));
         }
@@ -113,22 +113,5 @@ public static class BoardEffectsContent
         go.AddComponent<Animator>().runtimeAnimatorController = states;
         Set(go.AddComponent<GameBoardAnimator>(), "_textInfo", infos);
         return go;
-    }
-
-    private static Sprite Art(string name)
-    {
-        Sprite sprite = Sprite.Create(new Texture2D(400, 100), new Rect(0, 0, 400, 100), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
-    }
-
-    private static object Get(object owner, string field)
-    {
-        return owner.GetType().GetField(field, Fields).GetValue(owner);
-    }
-
-    private static void Set(object owner, string field, object value)
-    {
-        owner.GetType().GetField(field, Fields).SetValue(owner, value);
     }
 }

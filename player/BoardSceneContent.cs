@@ -13,6 +13,7 @@ using EvtaTix.Match.Core;
 using EvtaTix.Match.Core.Pieces;
 using UnityEngine;
 using GameConstants = EvtaTix.Constants.Constants;
+using static ContentParts;
 
 public static class BoardSceneContent
 {
@@ -233,40 +234,5 @@ public static class BoardSceneContent
     private static AnimationClip Clip(string name, float length)
     {
         return new AnimationClip { name = name, length = length };
-    }
-
-    private static GameObject Child(Transform parent, string name, Vector2 localPosition)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = localPosition;
-        return go;
-    }
-
-    /// <summary>A blank sprite of the given size in world units.</summary>
-    private static Sprite Art(string name, int width, int height)
-    {
-        Sprite sprite = Sprite.Create(new Texture2D(width * 100, height * 100), new Rect(0, 0, width * 100, height * 100), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
-    }
-
-    private static object Get(object owner, string field)
-    {
-        return owner.GetType().GetField(field, Fields).GetValue(owner);
-    }
-
-    private static void Set(object owner, string field, object value)
-    {
-        for (Type t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(owner, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(owner.GetType().Name, field);
     }
 }

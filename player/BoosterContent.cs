@@ -6,17 +6,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using EvtaTix.Match.Core;
 using EvtaTix.Match.Core.Pieces;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using GameConstants = EvtaTix.Constants.Constants;
+using static ContentParts;
 
 public static class BoosterContent
 {
-    private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
     private const string EffectState = "Play";
 
     public static void Build(List<GameObject> poolPrefabs)
@@ -136,36 +135,5 @@ public static class BoosterContent
             }
             return effect;
         });
-    }
-
-    private static Sprite Art(string name)
-    {
-        Sprite sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
-    }
-
-    private static object Get(object owner, string field)
-    {
-        for (Type t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, field);
-    }
-
-    private static void Set(object owner, string field, object value)
-    {
-        for (Type t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(owner, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(owner.GetType().Name, field);
     }
 }

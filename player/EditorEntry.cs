@@ -11,16 +11,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using EvtaTix.LevelEditor;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static ContentParts;
 
 public static class EditorEntry
 {
-    private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
     /// <summary>The level that `--editor LEVEL` opens, or null for the game's own start.</summary>
     public static int? Level;
 
@@ -40,7 +38,7 @@ public static class EditorEntry
 
     private static void AddConfirmButton()
     {
-        var popups = (List<PopupController>)typeof(UIManager).GetField("_popupControllers", Fields).GetValue(UIManager.Instance);
+        var popups = (List<PopupController>)Get(UIManager.Instance, "_popupControllers");
         LevelEditorEndPopup popup = popups.OfType<LevelEditorEndPopup>().First();
         if (popup.transform.Find("Confirm") == null) Button(popup.gameObject, "Confirm", popup, "Confirm");
     }
@@ -199,12 +197,5 @@ public static class EditorEntry
         var field = Ui(parent, name).AddComponent<InputField>();
         if (target != null) field.onEndEdit.AddPersistentListener(target, method);
         return field;
-    }
-
-    private static void Set(object owner, string field, object value)
-    {
-        FieldInfo f = owner.GetType().GetField(field, Fields);
-        if (f == null) throw new MissingFieldException(owner.GetType().Name, field);
-        f.SetValue(owner, value);
     }
 }

@@ -5,11 +5,11 @@
 // panel that UIManager shows with the map: the panel with its text, two speakers with their name
 // badges and the continue arrow, and the letterbox, on a canvas group that fades them.
 using System.Linq;
-using System.Reflection;
 using EvtaTix.Playmaker.Actions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static ContentParts;
 
 public static class FtueContent
 {
@@ -83,13 +83,4 @@ public static class FtueContent
         go.transform.SetParent(parent, false);
         return go;
     }
-
-    private static FieldInfo Field(object owner, string field)
-    {
-        return owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
-    }
-
-    private static object Get(object owner, string field) { return Field(owner, field).GetValue(owner); }
-
-    private static void Set(object owner, string field, object value) { Field(owner, field).SetValue(owner, value); }
 }

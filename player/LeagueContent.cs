@@ -8,11 +8,11 @@
 // A prefab already complete is left as it is.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using EvtaTix.Playmaker.Actions;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.UI;
+using static ContentParts;
 
 public static class LeagueContent
 {
@@ -129,24 +129,4 @@ public static class LeagueContent
             Finish();
         }
     }
-
-    private static Sprite Art(string name)
-    {
-        Sprite sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
-    }
-
-    private static FieldInfo Field(object owner, string name)
-    {
-        for (System.Type t = owner.GetType(); ; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-    }
-
-    private static object Get(object owner, string field) { return Field(owner, field).GetValue(owner); }
-
-    private static void Set(object owner, string field, object value) { Field(owner, field).SetValue(owner, value); }
 }

@@ -5,10 +5,10 @@
 // the pause popup, closed through the board's pause button, has none either.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Tween;
 using UnityEngine;
 using UnityEngine.UI;
+using static ContentParts;
 
 public static class LevelEndContent
 {
@@ -100,18 +100,5 @@ public static class LevelEndContent
     private static void Path(LeanTweenPath path, Vector3 from, Vector3 to)
     {
         path.vec3 = new[] { from, to + Vector3.up * 100f, from + Vector3.up * 100f, to };
-    }
-
-    private static object Get(object owner, string field) { return Field(owner, field).GetValue(owner); }
-
-    private static void Set(object owner, string field, object value) { Field(owner, field).SetValue(owner, value); }
-
-    private static FieldInfo Field(object owner, string name)
-    {
-        for (System.Type t = owner.GetType(); ; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
     }
 }

@@ -9,12 +9,12 @@
 // the HUD's part shows only when it runs before the map HUD first opens (the game scene's set-up).
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Cinemachine;
 using EvtaTix.Playmaker.Actions;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using UnityEngine.UI;
+using static ContentParts;
 
 public static class MapSceneContent
 {
@@ -251,6 +251,8 @@ public static class MapSceneContent
             new Tween.TweenState { Name = "Enter", ToggleObjects = new[] { badge }, StateFX = new ParticleSystem[0], ToggleImages = new Image[0], TweenData = new Tween.TweenStateData[0] },
             new Tween.TweenState { Name = "Exit", ToggleObjects = new GameObject[0], StateFX = new ParticleSystem[0], ToggleImages = new Image[0], TweenData = new Tween.TweenStateData[0], StopOnComplete = true }
         });
+        // The HUD's own badges outlive a KillTweensEvent, which is meant for the coins and stars that fly.
+        Set(tweener, "_doNotKill", true);
     }
 
     private static RectTransform[] Holders(Transform notices, string side)
@@ -266,27 +268,6 @@ public static class MapSceneContent
         return go;
     }
 
-    private static object Get(object owner, string field) { return Field(owner, field).GetValue(owner); }
-
-    private static void Set(object owner, string field, object value) { Field(owner, field).SetValue(owner, value); }
-
-    private static FieldInfo Field(object owner, string name)
-    {
-        for (System.Type t = owner.GetType(); ; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-    }
-
-    private static GameObject Child(Transform parent, string name, Vector2 localPosition)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = localPosition;
-        return go;
-    }
-
     /// <summary>A prop as the map draws it: a sprite with a 2D collider of its size.</summary>
     private static GameObject Prop(Transform parent, string name, Vector2 localPosition, Vector2 size)
     {
@@ -294,12 +275,5 @@ public static class MapSceneContent
         prop.AddComponent<SpriteRenderer>().sprite = Art(name);
         prop.AddComponent<BoxCollider2D>().size = size;
         return prop;
-    }
-
-    private static Sprite Art(string name)
-    {
-        Sprite sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
     }
 }

@@ -7,10 +7,10 @@
 // already complete is left as it is.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static ContentParts;
 
 public static class SocialContent
 {
@@ -73,18 +73,4 @@ public static class SocialContent
         go.transform.SetParent(parent, false);
         return go;
     }
-
-    private static FieldInfo Field(object owner, string name)
-    {
-        for (System.Type t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        return null;
-    }
-
-    private static object Get(object owner, string field) { return Field(owner, field).GetValue(owner); }
-
-    private static void Set(object owner, string field, object value) { Field(owner, field).SetValue(owner, value); }
 }

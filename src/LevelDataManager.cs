@@ -14,10 +14,19 @@ public class LevelDataManager : VersionableDataManager<LevelData>
 
 	protected override bool ParseDataIntoObject(string jsonData, ref LevelData outData)
 	{
-		LevelData data;
+		return ParseJson(jsonData, ref outData);
+	}
+
+	/// <summary>
+	/// The object that the JSON text holds, for this manager and RegionDataManager; false, and outData
+	/// left as it is, when the text holds none.
+	/// </summary>
+	public static bool ParseJson<T>(string jsonData, ref T outData) where T : class
+	{
+		T data;
 		try
 		{
-			data = JsonConvert.DeserializeObject<LevelData>(jsonData);
+			data = JsonConvert.DeserializeObject<T>(jsonData);
 		}
 		catch (JsonException)
 		{

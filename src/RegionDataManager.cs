@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 
 /// <summary>
 /// The map regions' data: one file a region (Regions/Region{id}.bytes) with the version list
@@ -34,21 +33,7 @@ public class RegionDataManager : VersionableDataManager<RegionData>
 
 	protected override bool ParseDataIntoObject(string jsonData, ref RegionData outData)
 	{
-		RegionData data;
-		try
-		{
-			data = JsonConvert.DeserializeObject<RegionData>(jsonData);
-		}
-		catch (JsonException)
-		{
-			return false;
-		}
-		if (data == null)
-		{
-			return false;
-		}
-		outData = data;
-		return true;
+		return LevelDataManager.ParseJson(jsonData, ref outData);
 	}
 
 	protected override void HandlePendingDataDownloaded()

@@ -21,20 +21,10 @@ public class AnalyticsTests
         return SingletonGameObject<GameManager>.Instance;
     }
 
-    private static GameManager StartToTheMap()
-    {
-        GameManager game = BootAndSignIn();
-        var commands = new PlayerCommands(new StringWriter());
-        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("PlayButton"), 20f));
-        commands.Click("PlayButton");
-        Assert.True(Engine.RunUntil(() => game.IsStartUpCompleted, 20f));
-        return game;
-    }
-
     [Fact]
     public void APlayedLevelSendsItsStatsEventWithWhatHappenedInIt()
     {
-        StartToTheMap();
+        GameRun.StartToMap();
         var commands = new PlayerCommands(new StringWriter());
         commands.Click("PlayButton");
         Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("Play"), 5f));
@@ -85,7 +75,7 @@ public class AnalyticsTests
     [Fact]
     public void OutOfLivesThePauseSchedulesTheLivesNotificationForTheFullRefillAndTheResumeCancelsIt()
     {
-        StartToTheMap();
+        GameRun.StartToMap();
         var lives = SingletonGameObject<PlayerPersistenceManager>.Instance;
         while (lives.HasLives) lives.ConsumeLife();
         int calls = AndroidJavaObject.Calls.Count;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using EvtaTix.Match.Core;
 using Newtonsoft.Json;
@@ -157,61 +156,16 @@ public class BoardTests
 
     // ---- the level, the board and the finger ----
 
-    /// <summary>A level of one board. Rows are given top first: ' ' is no slot, a letter is a gem of that colour
-    /// (B, R, Y, O, G, P), H/V/L/F/S a bonus (rockets, bomb, MatchFive, MatchSix), '.' a gem of a random
-    /// colour; spawners stand on the top row when asked for. Weights are the colours' spawn odds.</summary>
+    /// <summary>A level of one board (see GameRun.Board); weights, when given, are the colours' spawn odds.</summary>
     private static LevelProfile Level(int moves, string objectives, float[] weights, bool spawners, params string[] rows)
     {
-        var board = new BoardProfile(rows.Length, rows[0].Length);
-        board.ColorWeights = weights ?? new[] { 1f, 1f, 1f, 1f, 1f, 1f };
+        BoardProfile board = GameRun.Board(spawners, rows);
+        if (weights != null)
+        {
+            board.ColorWeights = weights;
+        }
         board.BoardObjectives.Objectives = JsonConvert.DeserializeObject<Dictionary<string, int>>(objectives);
-        for (int r = 0; r < board.RowCount; r++)
-        {
-            for (int c = 0; c < board.ColumnCount; c++)
-            {
-                char cell = rows[board.RowCount - 1 - r][c];
-                if (cell == ' ')
-                {
-                    continue;
-                }
-                board.Slots[r, c] = new SlotInfo(r, c, Gravity.Down, false);
-                board.BoardPieces[r, c] = Piece(r, c, cell);
-            }
-        }
-        if (spawners)
-        {
-            for (int c = 0; c < board.ColumnCount; c++)
-            {
-                if (board.Slots[board.RowCount - 1, c] == null)
-                {
-                    continue;
-                }
-                board.Spawners[board.RowCount - 1, c] = new SpawnerInfo(board.RowCount - 1, c, false, null, null);
-            }
-        }
-
-        var level = new LevelProfile();
-        level.SingleLevelData.LevelID = 1;
-        level.SingleLevelData.Moves = moves;
-        level.SingleLevelData.GameType = GameMode.Generic;
-        level.SingleLevelData.LevelBoards.Add(board);
-        return level;
-    }
-
-    private static BoardPieceInfo Piece(int row, int column, char cell)
-    {
-        string colors = "BRYOGP";
-        string bonuses = "HVLFS";
-        if (colors.IndexOf(cell) >= 0)
-        {
-            return new BoardPieceInfo(row, column, 1, BoardPieceType.Gem, BoardPieceColor.Blue + colors.IndexOf(cell));
-        }
-        if (bonuses.IndexOf(cell) >= 0)
-        {
-            var types = new[] { BoardPieceType.HMatchFour, BoardPieceType.VMatchFour, BoardPieceType.MatchL, BoardPieceType.MatchFive, BoardPieceType.MatchSix };
-            return new BoardPieceInfo(row, column, 1, types[bonuses.IndexOf(cell)], BoardPieceColor.NoColor);
-        }
-        return new BoardPieceInfo(row, column, 1, BoardPieceType.Gem, BoardPieceColor.RandomColor);
+        return GameRun.Level(1, moves, board);
     }
 
     /// <summary>Boots the game with the level as level 1 of its data, starts it as the map's Play does
@@ -219,11 +173,7 @@ public class BoardTests
     private static void StartLevel(LevelProfile level)
     {
         GamePlayer.Setup(new GamePlayer.Options { Seed = 1 });
-        string assets = Path.Combine(Application.persistentDataPath, "StreamingAssets");
-        Directory.CreateDirectory(Path.Combine(assets, "Levels"));
-        File.WriteAllText(Path.Combine(assets, "Levels", "LevelHashes.bytes"), "{\"1\":\"test\"}");
-        File.WriteAllText(Path.Combine(assets, "Levels", "Level1.bytes"), JsonConvert.SerializeObject(level));
-        Application.streamingAssetsPath = assets;
+        GameRun.ShipLevel1(level);
         GamePlayer.Boot();
         // The start-up steps are not run: the level's data comes from the test's own folder.
         while (!SceneManager.GetSceneByName("Startup").isLoaded)

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Security.Cryptography;
 using EvtaTix.Match.Core;
 using GameSparks.StandIn;
@@ -148,24 +147,10 @@ public class BoosterTests : IDisposable
     /// three pre-level ones.</summary>
     private static LevelProfile Level(int id, params string[] rows)
     {
-        var board = new BoardProfile(rows.Length, rows[0].Length);
+        BoardProfile board = GameRun.Board(true, rows);
         board.ColorWeights = new[] { 0f, 0f, 0f, 0f, 0f, 1f };
         board.BoardObjectives.Objectives = new System.Collections.Generic.Dictionary<string, int> { { "RedGem", 20 }, { "BlueGem", 20 }, { "YellowGem", 20 } };
-        for (int r = 0; r < board.RowCount; r++)
-        {
-            for (int c = 0; c < board.ColumnCount; c++)
-            {
-                board.Slots[r, c] = new SlotInfo(r, c, Gravity.Down, false);
-                board.BoardPieces[r, c] = new BoardPieceInfo(r, c, 1, BoardPieceType.Gem, BoardPieceColor.Blue + "BRYOGP".IndexOf(rows[board.RowCount - 1 - r][c]));
-            }
-            board.Spawners[board.RowCount - 1, r] = new SpawnerInfo(board.RowCount - 1, r, false, null, null);
-        }
-
-        var level = new LevelProfile();
-        level.SingleLevelData.LevelID = id;
-        level.SingleLevelData.Moves = 20;
-        level.SingleLevelData.GameType = GameMode.Generic;
-        level.SingleLevelData.LevelBoards.Add(board);
+        LevelProfile level = GameRun.Level(id, 20, board);
         level.AllowedBoosters.AddRange(new[] { BoosterType.SINGLE_BREAKER, BoosterType.ROW_BREAKER, BoosterType.COLUMN_BREAKER, BoosterType.X_BREAKER, BoosterType.COLOR_BREAKER });
         level.PrelevelBoosters.AddRange(new[] { BoosterType.MATCH4_RANDOM_REPLACEMENT, BoosterType.MATCH5_RANDOM_REPLACEMENT, BoosterType.MATCHL_RANDOM_REPLACEMENT });
         return level;
@@ -175,7 +160,12 @@ public class BoosterTests : IDisposable
     /// under its id and the new player changed by newPlayer (merged over the stand-in's).</summary>
     private void StartMap(LevelProfile level, string newPlayer)
     {
-        GamePlayer.Setup(new GamePlayer.Options { Seed = 1 });
+        _cmd = GameRun.StartMap(beforeBoot: () => ServeLevel(level, newPlayer));
+    }
+
+    /// <summary>The server stand-in's configuration for the run that StartMap starts.</summary>
+    private void ServeLevel(LevelProfile level, string newPlayer)
+    {
         string dir = Path.Combine(Application.persistentDataPath, "TestLevel");
         Directory.CreateDirectory(dir);
         int id = _levelId = level.SingleLevelData.LevelID;
@@ -192,13 +182,6 @@ public class BoosterTests : IDisposable
         var config = new JObject { { "newPlayer", JObject.Parse(newPlayer) }, { "downloadables", downloadables } };
         Directory.CreateDirectory(Path.GetDirectoryName(GameSparksServer.ConfigPath));
         File.WriteAllText(GameSparksServer.ConfigPath, config.ToString());
-
-        GamePlayer.Boot();
-        _cmd = new PlayerCommands(TextWriter.Null);
-        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("PlayButton"), 30));
-        Do("click PlayButton", "wait 2");
-        // The first visit's tutorial, when it shows, is closed as a player closes it.
-        Do("click FullScreenCloseBtn", "wait 1");
     }
 
     private void Do(params string[] commands)
@@ -223,13 +206,5 @@ public class BoosterTests : IDisposable
         return popup.GetComponentsInChildren<TMP_Text>().Where(t => t.isActiveAndEnabled).Select(t => t.text).ToArray();
     }
 
-    private static T Field<T>(object owner, string name)
-    {
-        for (Type t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(owner);
-        }
-        throw new MissingFieldException(owner.GetType().Name, name);
-    }
+    private static T Field<T>(object owner, string name) { return (T)ContentParts.Get(owner, name); }
 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using EvtaTix.LevelEditor;
 using EvtaTix.Match.Core;
-using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -184,11 +183,7 @@ public class EditorTests
         GamePlayer.Setup(new GamePlayer.Options { Seed = 1 });
         if (level != null)
         {
-            string assets = Path.Combine(Application.persistentDataPath, "StreamingAssets");
-            Directory.CreateDirectory(Path.Combine(assets, "Levels"));
-            File.WriteAllText(Path.Combine(assets, "Levels", "LevelHashes.bytes"), "{\"1\":\"test\"}");
-            File.WriteAllText(Path.Combine(assets, "Levels", "Level1.bytes"), JsonConvert.SerializeObject(level));
-            Application.streamingAssetsPath = assets;
+            GameRun.ShipLevel1(level);
         }
         EditorEntry.Open(1);
         Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("Play"), 5f), "the editor never showed the level");
@@ -199,26 +194,10 @@ public class EditorTests
     /// on the top row.</summary>
     private static LevelProfile Level(int moves, GameMode mode, params string[] rows)
     {
-        int size = rows.Length == 0 ? 9 : rows.Length;
-        var board = new BoardProfile(size, size);
-        board.ColorWeights = new[] { 1f, 1f, 1f, 1f, 1f, 1f };
+        BoardProfile board = GameRun.Board(true, rows.Length == 0 ? Enumerable.Repeat(".........", 9).ToArray() : rows);
         board.BoardObjectives.Objectives["RedGem"] = 40;
-        for (int r = 0; r < size; r++)
-        {
-            for (int c = 0; c < size; c++)
-            {
-                BoardPieceColor color = rows.Length == 0 ? BoardPieceColor.RandomColor : BoardPieceColor.Blue + "BRYOGP".IndexOf(rows[size - 1 - r][c]);
-                board.Slots[r, c] = new SlotInfo(r, c, Gravity.Down, false);
-                board.BoardPieces[r, c] = new BoardPieceInfo(r, c, 1, BoardPieceType.Gem, color);
-            }
-            board.Spawners[size - 1, r] = new SpawnerInfo(size - 1, r, false, null, null);
-        }
-
-        var level = new LevelProfile();
-        level.SingleLevelData.LevelID = 1;
-        level.SingleLevelData.Moves = moves;
+        LevelProfile level = GameRun.Level(1, moves, board);
         level.SingleLevelData.GameType = mode;
-        level.SingleLevelData.LevelBoards.Add(board);
         level.OverallDifficulty = (int)LevelDifficulty.ObjectiveDifficultyType.Hard;
         level.AllowedBoosters.AddRange(new[] { BoosterType.SINGLE_BREAKER, BoosterType.ROW_BREAKER, BoosterType.COLUMN_BREAKER, BoosterType.X_BREAKER, BoosterType.COLOR_BREAKER });
         level.PrelevelBoosters.AddRange(new[] { BoosterType.MATCH4_RANDOM_REPLACEMENT, BoosterType.MATCH5_RANDOM_REPLACEMENT, BoosterType.MATCHL_RANDOM_REPLACEMENT });

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using DeltaDNA;
 using TMPro;
@@ -17,6 +16,7 @@ public class LeagueTests
     private const string LeagueLive = "{\"league\":{\"live\":true},\"newPlayer\":{\"profile\":{\"MaxLevelId\":3}}}";
     private static readonly PlayerCommands Input = new PlayerCommands(TextWriter.Null);
 
+    /// <summary>A new data folder whose GameSparks/config.json changes the server stand-in's configuration.</summary>
     private static string NewDataDir(string serverConfig)
     {
         string dataDir = Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
@@ -25,25 +25,9 @@ public class LeagueTests
         return dataDir;
     }
 
-    /// <summary>From the start to the map, with the server's configuration changed as the data folder's
-    /// GameSparks/config.json says; beforePlay runs once the game manager is up.</summary>
-    private static void StartOnMap(string dataDir, Action beforePlay = null)
-    {
-        GamePlayer.Setup(new GamePlayer.Options { Seed = 1, DataDir = dataDir });
-        GamePlayer.Boot();
-        Assert.True(Engine.RunUntil(() => SingletonGameObject<UIManager>.Exists, 5));
-        beforePlay?.Invoke();
-        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("PlayButton"), 30));
-        Assert.True(Input.Click("PlayButton"));
-        Assert.True(Engine.RunUntil(() => SingletonGameObject<MapController>.Exists && MapController.Instance.MapIsReady, 30));
-    }
-
     private static T Popup<T>() where T : PopupController { return UIManager.Instance.GetActivePopup<T>(); }
 
-    private static T Field<T>(object owner, string name)
-    {
-        for (Type t = owner.GetType(); ; t = t.BaseType) { var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly); if (f != null) return (T)f.GetValue(owner); }
-    }
+    private static T Field<T>(object owner, string name) { return (T)ContentParts.Get(owner, name); }
 
     private static string[] Texts(Component root)
     {
@@ -64,7 +48,7 @@ public class LeagueTests
     [Fact]
     public void ALiveLeagueIntroducesItsLeaderboardAndTheNoticesPlayStartsTheNextLeagueLevel()
     {
-        StartOnMap(NewDataDir(LeagueLive));
+        GameRun.StartToMap(NewDataDir(LeagueLive));
         PlayerEventManager league = PlayerEventManager.Instance;
         Assert.Equal("league_1", league.CurrentLeague.Id);
 
@@ -105,7 +89,7 @@ public class LeagueTests
     {
         // A league of a few seconds that the player has to themself.
         string dataDir = NewDataDir("{\"league\":{\"live\":true,\"durationHours\":0.001,\"competitors\":[]},\"newPlayer\":{\"profile\":{\"MaxLevelId\":3}}}");
-        StartOnMap(dataDir);
+        GameRun.StartToMap(dataDir);
         PlayerEventManager league = PlayerEventManager.Instance;
         LeagueConfig config = league.CurrentLeague;
         Assert.Equal(new[] { 1, 3, 2 }, league.ShuffledLevelIds);
@@ -165,7 +149,7 @@ public class LeagueTests
         // Every level done and the league over, Play has no more levels to give; the next start has no league.
         Assert.True(Engine.RunUntil(() => Input.Click("PlayButton"), 3));
         Assert.True(Engine.RunUntil(() => Popup<EndOfContentPopupController>() != null, 2));
-        StartOnMap(dataDir);
+        GameRun.StartToMap(dataDir);
         Assert.Null(PlayerEventManager.Instance.CurrentLeague);
         Assert.Null(UnityEngine.Object.FindObjectOfType<EndOFContentNotice>());
         Assert.True(Input.Click("PlayButton"));
@@ -176,7 +160,7 @@ public class LeagueTests
     public void QueuedPopupsOpenOneAfterTheOtherEachWhenThePreviousCloses()
     {
         // A deep link on the title screen queues the inbox, which opens on the map.
-        StartOnMap(NewDataDir("{\"newPlayer\":{\"profile\":{\"MaxLevelId\":3}}}"), () =>
+        GameRun.StartToMap(NewDataDir("{\"newPlayer\":{\"profile\":{\"MaxLevelId\":3}}}"), beforePlay: () =>
         {
             GameManager.Instance.gameObject.SendMessage("OnDeepLinkReceived", "evtatix://open/inbox");
             Engine.Run(0.5f);
@@ -223,8 +207,8 @@ public class LeagueTests
             + "{\"cost\":{\"HARD_CURRENCY\":10},\"rewardTable\":[{\"rewardMap\":{\"HARD_CURRENCY_TOKEN\":15}}]}]}");
         // Closed in code, the gate keeps the wheel from a returning player; opened, the wheel comes with the
         // next status the game fetches (here after the connection comes back).
-        StartOnMap(dataDir);
-        StartOnMap(dataDir);
+        GameRun.StartToMap(dataDir);
+        GameRun.StartToMap(dataDir);
         Engine.Run(1f);
         Assert.Null(GameManager.Instance.DailySpinManager.Status);
         GameManager.Instance.FeatureGates.Clear();

@@ -128,28 +128,19 @@ public class LevelEndTests
     /// closes the first tutorial, and starts the level from the map.</summary>
     private void StartLevel(int moves, string bottomRow)
     {
-        GamePlayer.Setup(new GamePlayer.Options { Seed = 1 });
-        string assets = Path.Combine(Application.persistentDataPath, "StreamingAssets");
-        foreach (string file in Directory.GetFiles(Application.streamingAssetsPath, "*", SearchOption.AllDirectories))
+        GameRun.StartMap(beforeBoot: () =>
         {
-            string copy = Path.Combine(assets, Path.GetRelativePath(Application.streamingAssetsPath, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
-        string[] rows = { "BYBYBY", "YBYBYB", "BYBYBY", "YBYBYB", "BYBYBY", bottomRow };
-        File.WriteAllText(Path.Combine(assets, "Levels", "Level1.bytes"), JsonConvert.SerializeObject(Level(moves, rows)));
-        Application.streamingAssetsPath = assets;
-        GamePlayer.Boot();
-
-        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("PlayButton"), 20f));
-        _commands.Click("PlayButton");
-        Assert.True(Engine.RunUntil(() => SingletonGameObject<GameManager>.Instance.IsStartUpCompleted, 20f));
-        Engine.Run(3f);
-        if (PlayerCommands.Shows("Cancel"))
-        {
-            _commands.Click("Cancel");
-            Engine.Run(1f);
-        }
+            string assets = Path.Combine(Application.persistentDataPath, "StreamingAssets");
+            foreach (string file in Directory.GetFiles(Application.streamingAssetsPath, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(assets, Path.GetRelativePath(Application.streamingAssetsPath, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            string[] rows = { "BYBYBY", "YBYBYB", "BYBYBY", "YBYBYB", "BYBYBY", bottomRow };
+            File.WriteAllText(Path.Combine(assets, "Levels", "Level1.bytes"), JsonConvert.SerializeObject(Level(moves, rows)));
+            Application.streamingAssetsPath = assets;
+        });
         Assert.True(_commands.Click("PlayButton"));
         Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("Play"), 5f));
         Assert.True(_commands.Click("Play"));
@@ -158,28 +149,9 @@ public class LevelEndTests
 
     private static LevelProfile Level(int moves, string[] rows)
     {
-        var board = new BoardProfile(rows.Length, rows[0].Length);
-        board.ColorWeights = new[] { 1f, 1f, 1f, 1f, 1f, 1f };
+        BoardProfile board = GameRun.Board(true, rows);
         board.BoardObjectives.Objectives = new Dictionary<string, int> { { "RedGem", 3 } };
-        for (int r = 0; r < board.RowCount; r++)
-        {
-            for (int c = 0; c < board.ColumnCount; c++)
-            {
-                board.Slots[r, c] = new SlotInfo(r, c, Gravity.Down, false);
-                board.BoardPieces[r, c] = new BoardPieceInfo(r, c, 1, BoardPieceType.Gem, BoardPieceColor.Blue + "BRYOGP".IndexOf(rows[board.RowCount - 1 - r][c]));
-            }
-        }
-        for (int c = 0; c < board.ColumnCount; c++)
-        {
-            board.Spawners[board.RowCount - 1, c] = new SpawnerInfo(board.RowCount - 1, c, false, null, null);
-        }
-
-        var level = new LevelProfile();
-        level.SingleLevelData.LevelID = 1;
-        level.SingleLevelData.Moves = moves;
-        level.SingleLevelData.GameType = GameMode.Generic;
-        level.SingleLevelData.LevelBoards.Add(board);
-        return level;
+        return GameRun.Level(1, moves, board);
     }
 
     private static void Tap(int row, int column)

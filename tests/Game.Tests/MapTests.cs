@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Cinemachine;
 using UnityEngine;
@@ -13,16 +12,7 @@ public class MapTests
 
     private void StartMap()
     {
-        GamePlayer.Setup(new GamePlayer.Options { Seed = 1 });
-        GamePlayer.Boot();
-        Assert.True(Engine.RunUntil(() => SingletonGameObject<UIManager>.Exists, 5));
-        _cmd = new PlayerCommands(TextWriter.Null);
-        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("PlayButton"), 30));
-        Assert.True(_cmd.Run("click PlayButton"));
-        Engine.Run(2f);
-        // A new profile's first map visit shows the first tutorial's message.
-        _cmd.Run("click FullScreenCloseBtn");
-        Engine.Run(1f);
+        _cmd = GameRun.StartMap();
     }
 
     private void Do(params string[] commands)

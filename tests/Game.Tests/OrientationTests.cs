@@ -9,10 +9,7 @@ public class OrientationTests
 {
     private const string CanAutoRotate = "com.evtatix.redemption.NativeUtils.canAutoRotate";
 
-    private static void Set(object owner, string field, object value)
-    {
-        owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
-    }
+    private static void Set(object owner, string field, object value) { ContentParts.Set(owner, field, value); }
 
     private static void Boot()
     {

@@ -12,19 +12,11 @@ public class SocialTests
 {
     private const string Jamie = "100000000000002", Priya = "100000000000003";
 
-    private readonly PlayerCommands _cmd = new PlayerCommands(TextWriter.Null);
+    private PlayerCommands _cmd;
 
     private void StartMap(string dataDir = null)
     {
-        GamePlayer.Setup(new GamePlayer.Options { Seed = 1, DataDir = dataDir });
-        GamePlayer.Boot();
-        Assert.True(Engine.RunUntil(() => SingletonGameObject<UIManager>.Exists, 5));
-        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("PlayButton"), 30));
-        Assert.True(_cmd.Click("PlayButton"));
-        Assert.True(Engine.RunUntil(() => GameManager.Instance.IsStartUpCompleted, 20));
-        Engine.Run(2f);
-        // A new profile's first map visit shows the first tutorial's message.
-        if (UIManager.Instance.IsPopupActive<FTUEDialoguePopup>()) Do("click FullScreenCloseBtn", "wait 1");
+        _cmd = GameRun.StartMap(dataDir);
     }
 
     private void Do(params string[] commands)

@@ -13,15 +13,7 @@ public class StoreTests
 
     private void StartMap(string dataDir = null, bool offline = false)
     {
-        GamePlayer.Setup(new GamePlayer.Options { Seed = 1, DataDir = dataDir, Offline = offline });
-        GamePlayer.Boot();
-        Assert.True(Engine.RunUntil(() => SingletonGameObject<UIManager>.Exists, 5));
-        _cmd = new PlayerCommands(TextWriter.Null);
-        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("PlayButton"), 30));
-        Assert.True(_cmd.Run("click PlayButton"));
-        Engine.Run(2f);
-        // The first visit's tutorial, once the player shows it, is closed as a player closes it.
-        Do("click FullScreenCloseBtn", "wait 1");
+        _cmd = GameRun.StartMap(dataDir, offline);
     }
 
     private void Do(params string[] commands)

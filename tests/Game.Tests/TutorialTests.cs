@@ -15,26 +15,6 @@ public class TutorialTests
     private const string FirstTutorial = "FTUE_Map_Level1";
     private static readonly PlayerCommands Input = new PlayerCommands(TextWriter.Null);
 
-    /// <summary>From the start to the first map visit of the profile kept in dataDir (a new one when null).</summary>
-    private static void StartToMap(string dataDir, Action beforePlay = null)
-    {
-        GamePlayer.Setup(new GamePlayer.Options { Seed = 1, DataDir = dataDir });
-        GamePlayer.Boot();
-        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("PlayButton"), 30));
-        beforePlay?.Invoke();
-        Assert.True(Input.Click("PlayButton"));
-        Assert.True(Engine.RunUntil(() => SingletonGameObject<MapController>.Exists && MapController.Instance.MapIsReady, 30));
-    }
-
-    /// <summary>A new profile on the map, its first tutorial closed.</summary>
-    private static void StartOnMap(Action beforePlay = null)
-    {
-        StartToMap(null, beforePlay);
-        Assert.True(Engine.RunUntil(() => UIManager.Instance.IsPopupActive<FTUEDialoguePopup>(), 5));
-        Assert.True(Input.Click("FullScreenCloseBtn"));
-        Assert.True(Engine.RunUntil(() => UIManager.Instance.PopupCount == 0 && !GameManager.Instance.Commands.IsExecuting, 5));
-    }
-
     private static PlayMakerFSM NewFsm(string name, params NamedVariable[] variables)
     {
         var fsm = new GameObject(name).AddComponent<PlayMakerFSM>();
@@ -72,7 +52,7 @@ public class TutorialTests
     public void ANewProfilesFirstMapVisitShowsTheFirstTutorialUntilAClickAndNotAfterANewStart()
     {
         string data = Path.Combine(Path.GetTempPath(), "tutorial-" + Guid.NewGuid().ToString("N"));
-        StartToMap(data);
+        GameRun.StartToMap(data);
         Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("Welcome to town!"), 5));
         Assert.True(Input.Click("FullScreenCloseBtn"));
         Assert.True(Engine.RunUntil(() => !UIManager.Instance.IsPopupActive<FTUEDialoguePopup>() && !GameManager.Instance.Commands.IsExecuting, 2));
@@ -80,7 +60,7 @@ public class TutorialTests
         string server = Path.Combine(data, "GameSparks", "server.json");
         Assert.True(Engine.RunUntil(() => File.ReadAllText(server).Contains("\"" + FirstTutorial + "\""), 2));
 
-        StartToMap(data);
+        GameRun.StartToMap(data);
         Engine.Run(2f);
         Assert.False(UIManager.Instance.IsPopupActive<FTUEDialoguePopup>());
         Assert.False(GameManager.Instance.Commands.IsExecuting);
@@ -101,7 +81,7 @@ public class TutorialTests
     [Fact]
     public void ADialogueSequenceTypesItsLinesTakesATapAndASkipAndCompletesItsCommand()
     {
-        StartOnMap();
+        GameRun.StartMap();
         Character2D joy = Speaker("Joy"), max = Speaker("Max");
         GameObject cinematicText = Engine.BuildAsset(() => new GameObject("CinematicText"));
         GameObject sequencePrefab = Engine.BuildAsset(() =>
@@ -170,7 +150,7 @@ public class TutorialTests
     [Fact]
     public void TheCharacterMapQuestAudioInterfaceAndBoardActionsRunTheirGraphsToTheEnd()
     {
-        StartOnMap();
+        GameRun.StartMap();
         CharacterMover joy = CharacterManager.Instance.MainCharacter;
 
         var locator = new GameObject("StartLocator");
@@ -244,7 +224,7 @@ public class TutorialTests
     public void TheWaitActionsFinishOnTheirOwnEventOnly()
     {
         PlayMakerFSM startup = null;
-        StartOnMap(() =>
+        GameRun.StartMap(beforePlay: () =>
         {
             startup = NewFsm("Startup");
             startup.AddState("Startup", new WaitForStartupCompleteEvent());

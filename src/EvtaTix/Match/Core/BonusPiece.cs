@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace EvtaTix.Match.Core
 {
@@ -8,6 +10,14 @@ namespace EvtaTix.Match.Core
     /// </summary>
     public class BonusPiece : BoardBaseObject
     {
+        private bool _fired;
+
+        public override void Init(Board board, BoardPieceInfo info, bool placeholder = false)
+        {
+            base.Init(board, info, placeholder);
+            _fired = false;
+        }
+
         public override void Matched(bool isAdjacentMatch = false, float visualDelay = 0f)
         {
             if (IsDestroyed || GameBoard == null)
@@ -46,6 +56,45 @@ namespace EvtaTix.Match.Core
                 default:
                     return null;
             }
+        }
+
+        /// <summary>
+        /// Whether the bonus's effect goes off now: only the first match of a piece still on a board fires it.
+        /// </summary>
+        protected bool Fire()
+        {
+            if (_fired || IsDestroyed || GameBoard == null)
+            {
+                return false;
+            }
+
+            _fired = true;
+            return true;
+        }
+
+        /// <summary>
+        /// Breaks the pieces that a bonus affects among those given, other than this one, each after its delay.
+        /// </summary>
+        protected void BreakPieces(List<BoardBaseObject> pieces, Func<BoardBaseObject, float> delay)
+        {
+            foreach (BoardBaseObject piece in pieces)
+            {
+                if (piece == this || piece.IsDestroyed || !BoardPieceUtilities.ShouldAffectByBonus(piece.Info.Type))
+                {
+                    continue;
+                }
+
+                piece.Matched(false, delay(piece));
+            }
+        }
+
+        /// <summary>
+        /// The other pieces of the colour on the board that a colour breaker affects.
+        /// </summary>
+        protected List<BoardBaseObject> ColorTargets(BoardPieceColor color)
+        {
+            return GameBoard.FindAllVisiblePieces(color)
+                .Where(p => p != this && !p.IsDestroyed && BoardPieceUtilities.IsAffectByColorBreaker(p.Info.Type)).ToList();
         }
 
         protected void LockSlots(List<Slot> slots, float duration)

@@ -8,22 +8,13 @@ namespace EvtaTix.Match.Core.Pieces
     /// </summary>
     public class BombPiece : BonusPiece
     {
-        private bool _fired;
-
-        public override void Init(Board board, BoardPieceInfo info, bool placeholder = false)
-        {
-            base.Init(board, info, placeholder);
-            _fired = false;
-        }
-
         public override void Matched(bool isAdjacentMatch = false, float visualDelay = 0f)
         {
-            if (_fired || IsDestroyed || GameBoard == null)
+            if (!Fire())
             {
                 return;
             }
 
-            _fired = true;
             List<BoardBaseObject> pieces = new List<BoardBaseObject>();
             List<Slot> slots = new List<Slot>();
             List<BoardBaseObject> ripple = new List<BoardBaseObject>();
@@ -33,15 +24,7 @@ namespace EvtaTix.Match.Core.Pieces
             SingletonGameObject<VFXManager>.Instance.InitAoe3Explosion(transform.position, slots.ConvertAll(s => s.transform.position), visualDelay, true, ripple, this);
             LockSlots(slots, visualDelay + EvtaTix.Constants.Constants.AOE3ExplosionDuration);
 
-            foreach (BoardBaseObject piece in pieces)
-            {
-                if (piece == this || piece.IsDestroyed || !BoardPieceUtilities.ShouldAffectByBonus(piece.Info.Type))
-                {
-                    continue;
-                }
-
-                piece.Matched(false, visualDelay + EvtaTix.Constants.Constants.AOE3ExplosionDuration / 2f);
-            }
+            BreakPieces(pieces, _ => visualDelay + EvtaTix.Constants.Constants.AOE3ExplosionDuration / 2f);
 
             base.Matched(isAdjacentMatch, visualDelay);
         }

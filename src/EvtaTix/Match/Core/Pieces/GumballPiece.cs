@@ -12,24 +12,20 @@ namespace EvtaTix.Match.Core.Pieces
     /// </summary>
     public class GumballPiece : BonusPiece
     {
-        private bool _fired;
-
         public override void Init(Board board, BoardPieceInfo info, bool placeholder = false)
         {
             base.Init(board, info, placeholder);
-            _fired = false;
             _contentID = BoardPieceUtilities.GetRainbowPieceID(Info.Type, Info.SecondaryColor);
             UpdateSprite(ContentManager.Instance.GetSprite(_contentID));
         }
 
         public override void Matched(bool isAdjacentMatch = false, float visualDelay = 0f)
         {
-            if (_fired || IsDestroyed || GameBoard == null)
+            if (!Fire())
             {
                 return;
             }
 
-            _fired = true;
             BoardPieceColor color = Info.SecondaryColor;
             List<BoardBaseObject> targets = ColorTargets(color);
 
@@ -76,12 +72,6 @@ namespace EvtaTix.Match.Core.Pieces
             }
 
             base.Matched(isAdjacentMatch, visualDelay + breakTime);
-        }
-
-        private List<BoardBaseObject> ColorTargets(BoardPieceColor color)
-        {
-            return GameBoard.FindAllVisiblePieces(color)
-                .Where(p => p != this && !p.IsDestroyed && BoardPieceUtilities.IsAffectByColorBreaker(p.Info.Type)).ToList();
         }
     }
 }

@@ -8,22 +8,13 @@ namespace EvtaTix.Match.Core.Pieces
     /// </summary>
     public class RocketPiece : BonusPiece
     {
-        private bool _fired;
-
-        public override void Init(Board board, BoardPieceInfo info, bool placeholder = false)
-        {
-            base.Init(board, info, placeholder);
-            _fired = false;
-        }
-
         public override void Matched(bool isAdjacentMatch = false, float visualDelay = 0f)
         {
-            if (_fired || IsDestroyed || GameBoard == null)
+            if (!Fire())
             {
                 return;
             }
 
-            _fired = true;
             bool horizontal = Info.Type == BoardPieceType.HMatchFour;
             float speed = 2f * EvtaTix.Constants.Constants.BonusTrailMoveSpeed;
             List<BoardBaseObject> pieces = new List<BoardBaseObject>();
@@ -41,15 +32,7 @@ namespace EvtaTix.Match.Core.Pieces
             float length = horizontal ? GameBoard.ColCount : GameBoard.RowCount;
             LockSlots(slots, visualDelay + length / speed + EvtaTix.Constants.Constants.BonusTrailFreezeDuration);
 
-            foreach (BoardBaseObject piece in pieces)
-            {
-                if (piece == this || piece.IsDestroyed || !BoardPieceUtilities.ShouldAffectByBonus(piece.Info.Type))
-                {
-                    continue;
-                }
-
-                piece.Matched(false, visualDelay + (piece.transform.position - transform.position).magnitude / speed);
-            }
+            BreakPieces(pieces, piece => visualDelay + (piece.transform.position - transform.position).magnitude / speed);
 
             base.Matched(isAdjacentMatch, visualDelay);
         }

@@ -10,27 +10,22 @@ namespace EvtaTix.Match.Core.Pieces
     /// </summary>
     public class SprinklePiece : BonusPiece
     {
-        private bool _fired;
-
         public override void Init(Board board, BoardPieceInfo info, bool placeholder = false)
         {
             base.Init(board, info, placeholder);
-            _fired = false;
             _contentID = BoardPieceUtilities.GetRainbowPieceID(Info.Type, Info.SecondaryColor);
             UpdateSprite(ContentManager.Instance.GetSprite(_contentID));
         }
 
         public override void Matched(bool isAdjacentMatch = false, float visualDelay = 0f)
         {
-            if (_fired || IsDestroyed || GameBoard == null)
+            if (!Fire())
             {
                 return;
             }
 
-            _fired = true;
             BoardPieceColor color = Info.SecondaryColor;
-            List<BoardBaseObject> targets = GameBoard.FindAllVisiblePieces(color)
-                .Where(p => p != this && !p.IsDestroyed && BoardPieceUtilities.IsAffectByColorBreaker(p.Info.Type)).ToList();
+            List<BoardBaseObject> targets = ColorTargets(color);
             float sweepTime = 0f;
             if (targets.Count > 0)
             {
