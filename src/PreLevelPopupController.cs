@@ -81,6 +81,12 @@ public class PreLevelPopupController : PopupController
 
 	public void OnPlay()
 	{
+		// A level needs a life to spend (ConsumeLife never goes below zero): without one, the refill opens.
+		if (!PlayerPersistenceManager.Instance.HasLives)
+		{
+			SingletonGameObject<UIManager>.Instance.OpenPopup<LifeRefillPopupController>(null, false).Init();
+			return;
+		}
 		PlayerPersistenceManager.Instance.LastPlayedLevel.PrelevelBoosters = _boosterSlots.FindAll(slot => slot.Selected).ConvertAll(slot => slot.Type);
 		ClosePopup(() =>
 		{

@@ -194,6 +194,18 @@ public class StoreTests
         Assert.NotNull(Popup<MessagePopupController>());
     }
 
+    /// <summary>With no life left, the pre-level popup's Play opens the life refill instead of a level.</summary>
+    [Fact]
+    public void WithNoLifeLeftPlayOpensTheRefillInsteadOfALevel()
+    {
+        StartMap();
+        for (int i = 0; i < 5; i++) Player.ConsumeLife();
+        Do("click PlayButton", "wait 1", "click Play", "wait 1");
+        Assert.NotNull(Popup<LifeRefillPopupController>());
+        Assert.Equal(0, Player.CurrentLives);
+        Assert.False(GameSceneManager.Instance.CurrentSceneType == SceneType.BoardScene);
+    }
+
     /// <summary>
     /// A level's start takes a life and starts a 30-minute clock that gives it back; after time
     /// away the lives due are given at once; unlimited lives take none.
