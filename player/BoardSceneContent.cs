@@ -93,6 +93,14 @@ public static class BoardSceneContent
         yield return Piece(BoardPieceType.Collectible.ToString(), typeof(Collectible), "COLLECTIBLE_PIECE");
         yield return Piece(BoardPieceType.Spreader.ToString(), typeof(Spreader), "SPREADER_PIECE");
         yield return Piece(BoardPieceType.LighthouseBlocker.ToString(), typeof(LighthouseBlocker), "LIGHTHOUSE_PIECE");
+        // The clear-behind blocker lies under its cell's piece: a sprite, off the raycast layer, showing the goal it is.
+        yield return Engine.BuildAsset(() =>
+        {
+            var blocker = new GameObject(BoardPieceType.MLayeredBehindBoardBlocker.ToString());
+            blocker.AddComponent<SpriteRenderer>().sprite = Art(blocker.name, 1, 1);
+            Set(blocker.AddComponent<MLayeredBehindBoardBlocker>(), "_contentID", "JELLY_BLOCKER");
+            return blocker;
+        });
         // The piece that stands for two bonus pieces played together draws on a child renderer.
         yield return Engine.BuildAsset(() =>
         {

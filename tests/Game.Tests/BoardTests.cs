@@ -154,6 +154,24 @@ public class BoardTests
         Assert.True((bool)typeof(BoardManager).GetMethod("IsBoardInState").MakeGenericMethod(end).Invoke(Board, null));
     }
 
+    [Fact]
+    public void AClearBehindLevelBuildsItsBlockerUnderItsCellAndPlays()
+    {
+        LevelProfile level = Level(5, "{\"JELLY_BLOCKER\":2}", null, false, "RRRBYB");
+        level.SingleLevelData.GameType = GameMode.ClearBehindBoard;
+        level.SingleLevelData.LevelBoards[0].BehindBoardPieces[0, 1] = new BehindBoardPieceInfo(0, 1, 2, BoardPieceType.MLayeredBehindBoardBlocker, BoardPieceColor.RandomColor);
+        StartLevel(level);
+
+        BehindBoardBaseObject blocker = Board.CurrentBoard.GetBehindBoardPiece(0, 1);
+        Assert.Equal(2, blocker.CurrentLayer);
+        Assert.Equal("JELLY_BLOCKER", blocker.ContentID);
+        Assert.Same(Board.CurrentBoard.GetSlot(0, 1).CachedTransform, blocker.CachedTransform.parent);
+        Assert.Equal(2, Board.CurrentSession.TotalTargets["JELLY_BLOCKER"]);
+
+        Tap(0, 0);
+        Assert.Equal(4, Board.CurrentSession.Moves);
+    }
+
     // ---- the level, the board and the finger ----
 
     /// <summary>A level of one board (see GameRun.Board); weights, when given, are the colours' spawn odds.</summary>
