@@ -18,16 +18,25 @@ public class LevelEndTests
     private static PlayerPersistenceManager Player { get { return SingletonGameObject<PlayerPersistenceManager>.Instance; } }
     private readonly PlayerCommands _commands = new PlayerCommands(new StringWriter());
 
-    [Fact]
-    public void TheWinReportsTheLevelGrantsItsRewardAndLeavesForTheMap()
+    private int _bonuses;
+
+    /// <summary>Level 5 is won by its first tap and the win popup opens; _bonuses counts the bonuses the
+    /// board then sets off. Answers the coins held before the win.</summary>
+    private int WinLevel()
     {
         StartLevel(5, "RRRBYB");
         int coins = Player.HardCurrencyBalance;
-        int bonuses = 0;
-        Events.Instance.AddListener<MatchEvent>(e => { if (MatchEvent.Type.SpecialBonus.Equals(e.EventType)) bonuses++; });
+        Events.Instance.AddListener<MatchEvent>(e => { if (MatchEvent.Type.SpecialBonus.Equals(e.EventType)) _bonuses++; });
 
         Tap(0, 0);
         Assert.True(Engine.RunUntil(() => Popup<PostLevelWinPopupController>() != null, 10f));
+        return coins;
+    }
+
+    [Fact]
+    public void TheWinReportsTheLevelGrantsItsRewardAndLeavesForTheMap()
+    {
+        int coins = WinLevel();
         Assert.Equal(1, Player.HighestCompletedLevelId);
         Assert.True(Player.LastPlayedLevel.Success);
         // The level's reward bundle (one coin token, one star) and a coin for each of the 4 moves left.
@@ -39,7 +48,7 @@ public class LevelEndTests
         // The moves left turn into bonuses that the board sets off; the popup then shows its stars and waits.
         Animator animator = PopupAnimator(Popup<PostLevelWinPopupController>());
         Assert.True(Engine.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"), 30f));
-        Assert.Equal(4, bonuses);
+        Assert.Equal(4, _bonuses);
         Assert.True(_commands.Click("Skip"));
         Assert.True(Engine.RunUntil(() => Board.CurrentSession == null && SingletonGameObject<UIManager>.Instance.PopupCount == 0, 5f));
         Engine.Run(1f);
@@ -50,18 +59,12 @@ public class LevelEndTests
     [Fact]
     public void ASkipOfTheBannerGoesOnToTheStarsWithoutTheBonuses()
     {
-        StartLevel(5, "RRRBYB");
-        int coins = Player.HardCurrencyBalance;
-        int bonuses = 0;
-        Events.Instance.AddListener<MatchEvent>(e => { if (MatchEvent.Type.SpecialBonus.Equals(e.EventType)) bonuses++; });
-
-        Tap(0, 0);
-        Assert.True(Engine.RunUntil(() => Popup<PostLevelWinPopupController>() != null, 10f));
+        int coins = WinLevel();
         Animator animator = PopupAnimator(Popup<PostLevelWinPopupController>());
         Assert.True(Engine.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName("Banner"), 2f));
         Assert.True(_commands.Click("Skip"));
         Assert.True(Engine.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"), 5f));
-        Assert.Equal(0, bonuses);
+        Assert.Equal(0, _bonuses);
         Assert.True(_commands.Click("Skip"));
         Assert.True(Engine.RunUntil(() => Board.CurrentSession == null && SingletonGameObject<UIManager>.Instance.PopupCount == 0, 5f));
         Assert.Equal(coins + 5, Player.HardCurrencyBalance);
