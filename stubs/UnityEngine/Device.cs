@@ -2,7 +2,8 @@
 // name unless a test sets it), Handheld (vibrations are counted), and Android's Java bridge
 // (AndroidJavaClass/Object/Proxy), which has no Java behind it here: it records and prints each call
 // (AndroidJavaObject.Calls) and answers the plain default (a Java object result is a new bridge object),
-// or what AndroidJavaObject.Answers holds for that member.
+// or what AndroidJavaObject.Answers holds for that member. The game's permissions plug-in asks the user,
+// who allows unless DenyPermissions is set, and answers the next frame with UnitySendMessage.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -94,12 +95,36 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { Record(methodName, args); }
         public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
-        public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
+        public void CallStatic(string methodName, params object[] args)
+        {
+            Record(methodName, args);
+            if (_className + "." + methodName == "com.evtatix.redemption.Permissions.requestPermissions") AnswerPermissions((string)args[0]);
+        }
         public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
         public T Get<T>(string fieldName) { Record("get " + fieldName, null); return Answer<T>(fieldName); }
         public void Set<T>(string fieldName, T val) { Record("set " + fieldName, new object[] { val }); }
         public T GetStatic<T>(string fieldName) { Record("get " + fieldName, null); return Answer<T>(fieldName); }
         public void SetStatic<T>(string fieldName, T val) { Record("set " + fieldName, new object[] { val }); }
+        /// <summary>Whether the user denies the permissions the game asks for (a device's user allows them).</summary>
+        public static bool DenyPermissions;
+        static AndroidJavaObject() { Engine.RunReset += () => DenyPermissions = false; }
+
+        private static void AnswerPermissions(string permissions)
+        {
+            string status = DenyPermissions ? "Denied" : "Granted";
+            string results = "[" + string.Join(",", permissions.Split(',').Select(p => "{\"Permission\":\"" + p + "\",\"Status\":\"" + status
+                + "\",\"ShouldShowRequestPermissionRationale\":" + (DenyPermissions ? "true" : "false") + "}")) + "]";
+            new AsyncOperation(() => UnitySendMessage("GameManager", "OnRequestPermissionsResult", results));
+        }
+
+        /// <summary>What the Java side's UnityPlayer.UnitySendMessage does: the named active object's scripts get the message.</summary>
+        public static bool UnitySendMessage(string gameObject, string methodName, string message)
+        {
+            GameObject target = GameObject.Find(gameObject);
+            if (target != null) target.SendMessage(methodName, message);
+            return target != null;
+        }
+
         public IntPtr GetRawObject() { return IntPtr.Zero; }
         public IntPtr GetRawClass() { return IntPtr.Zero; }
         public override string ToString() { return _className; }

@@ -99,19 +99,21 @@ public class AnalyticsTests
     }
 
     [Fact]
-    public void ADeepLinkOrAnOpenedNotificationQueuesTheCommandItLeadsTo()
+    public void ADeepLinkWaitsInTheQueueUntilTheMapAndAnOpenedNotificationOpensItsPopup()
     {
-        GameManager game = BootAndSignIn();
+        PlayerCommands commands = GameRun.StartMap(beforePlay: () =>
+        {
+            GameManager.Instance.gameObject.SendMessage("OnDeepLinkReceived", "evtatix://open/inbox?campaign=spring");
+            Assert.True(GameManager.Instance.Commands.IsCommandTypeInQueue<OpenDeepLinkInboxCommand>());
+        });
+        Assert.True(Engine.RunUntil(() => UIManager.Instance.IsPopupActive<InboxPopupController>(), 5f));
+
+        Assert.True(commands.Click("Cancel"));
+        Engine.Run(1f);
         int events = DDNAStandIn.Events.Count;
-
-        game.gameObject.SendMessage("OnDeepLinkReceived", "evtatix://open/store?campaign=spring");
-        Assert.True(game.Commands.IsCommandTypeInQueue<OpenDeepLinkStoreCommand>());
-        Assert.False(game.Commands.IsCommandTypeInQueue<OpenDeepLinkInboxCommand>());
-
-        game.gameObject.SendMessage("OnLocalNotification", "{\"Id\":1,\"Action\":\"inbox\"}");
-        Assert.True(game.Commands.IsCommandTypeInQueue<OpenDeepLinkInboxCommand>());
-        var opened = DDNAStandIn.Events[events].Value;
-        Assert.Equal("local_notification", DDNAStandIn.Events[events].Key);
+        GameManager.Instance.gameObject.SendMessage("OnLocalNotification", "{\"Id\":1,\"Action\":\"store\"}");
+        Assert.True(Engine.RunUntil(() => UIManager.Instance.IsPopupActive<StorePopupController>(), 5f));
+        var opened = DDNAStandIn.Events.Skip(events).First(e => e.Key == "local_notification").Value;
         Assert.Equal("opened", opened["notification_status"]);
         Assert.Equal("Lives", opened["notification_type"]);
     }
@@ -150,21 +152,26 @@ public class AnalyticsTests
     }
 
     [Fact]
-    public void TheFaqOpensOnceTheStoragePermissionIsGrantedAndADenialAsksAgain()
+    public void SettingsHelpOpensTheFaqOnceTheDeviceAllowsStorageAndADenialAsksAgain()
     {
-        GameManager game = BootAndSignIn();
-        int calls = HelpshiftStandIn.Calls.Count;
-        SingletonGameObject<SDKManager>.Instance.ShowFaq();
-        Assert.Contains("com.evtatix.redemption.Permissions.requestPermissions(android.permission.WRITE_EXTERNAL_STORAGE)", AndroidJavaObject.Calls.Last());
-        Assert.Equal(calls, HelpshiftStandIn.Calls.Count);
-
-        game.gameObject.SendMessage("OnRequestPermissionsResult", "[{\"Permission\":\"android.permission.WRITE_EXTERNAL_STORAGE\",\"Status\":\"Denied\",\"ShouldShowRequestPermissionRationale\":true}]");
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<MessagePopupController>());
-        Assert.Equal(calls, HelpshiftStandIn.Calls.Count);
-
-        SingletonGameObject<SDKManager>.Instance.ShowFaq();
-        game.gameObject.SendMessage("OnRequestPermissionsResult", "[{\"Permission\":\"android.permission.WRITE_EXTERNAL_STORAGE\",\"Status\":\"Granted\"}]");
+        PlayerCommands commands = GameRun.StartMap();
+        Assert.True(commands.Click("SettingsButton"));
+        Engine.Run(0.5f);
+        Assert.True(commands.Click("HelpBtnClicked"));
+        Engine.Run(0.5f);
+        Assert.Contains("com.evtatix.redemption.Permissions.requestPermissions(android.permission.WRITE_EXTERNAL_STORAGE)", AndroidJavaObject.Calls);
         Assert.StartsWith("showFAQs", HelpshiftStandIn.Calls.Last());
+
+        int calls = HelpshiftStandIn.Calls.Count;
+        AndroidJavaObject.DenyPermissions = true;
+        Assert.True(commands.Click("HelpBtnClicked"));
+        Engine.Run(0.5f);
+        Assert.Equal(calls, HelpshiftStandIn.Calls.Count);
+
+        AndroidJavaObject.DenyPermissions = false;
+        Assert.True(commands.Click("ConfirmButton"));
+        Engine.Run(0.5f);
+        Assert.Equal(calls + 1, HelpshiftStandIn.Calls.Count);
     }
 
     [Fact]
