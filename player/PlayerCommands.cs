@@ -1,5 +1,6 @@
 // The player's input commands (README): each line drives the stand-in engine as a person would.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -23,11 +24,14 @@ public class PlayerCommands
         {
             case "wait": Engine.Run(F(w[1])); break;
             case "until": Until(w); break;
-            case "click": Click(rest); break;
+            case "click": if (w.Length > 2 && int.TryParse(w[w.Length - 1], out int n)) Click(rest.Substring(0, rest.LastIndexOf(' ')).TrimEnd(), n); else Click(rest); break;
             case "type": Type(w[1], rest.Substring(w[1].Length).Trim()); break;
             case "touch": Touch(F(w[1]), F(w[2]), 0f); break;
             case "hold": Touch(F(w[1]), F(w[2]), F(w[3])); break;
             case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); break;
+            case "pinch": PlayerInput.Pinch(new Vector2(F(w[1]), F(w[2])), F(w[3]), F(w[4])); break;
+            case "send": Send(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : null); break;
+            case "permissions": AndroidJavaObject.DenyPermissions = w[1] == "deny"; break;
             case "rotate": PlayerInput.Rotate(); Engine.Run(0.5f); break;
             case "back": PlayerInput.Back(); break;
             case "pause": Engine.SetPaused(true); Engine.Step(); break;
@@ -54,21 +58,25 @@ public class PlayerCommands
         return ScreenPrinter.VisibleTexts().Any(t => t.Contains(text)) || ScreenPrinter.VisibleButtons().Any(b => b.name == text);
     }
 
-    /// <summary>Presses the active Button or Toggle named NAME that no scrim or fader blocks, in the topmost popup first.</summary>
-    public bool Click(string name)
+    /// <summary>Presses the active Button or Toggle named NAME that no scrim or fader blocks, in the topmost popup first;
+    /// of several of that name, the which-th in the screen's order. A button that is not interactable is refused.</summary>
+    public bool Click(string name, int which = 1)
     {
-        Selectable target = null;
-        foreach (PopupController p in ScreenPrinter.Popups())
-        {
-            target = p.GetComponentsInChildren<Selectable>().FirstOrDefault(s => s.name == name && (s is Button || s is Toggle) && s.isActiveAndEnabled && !ScreenPrinter.Blocked(s));
-            if (target != null) break;
-        }
-        if (target == null) target = ScreenPrinter.VisibleButtons().FirstOrDefault(s => s.name == name);
-        if (target == null) { _out.WriteLine("no active button named " + name); return false; }
+        List<Selectable> named = ScreenPrinter.Popups().Select(p => p.GetComponentsInChildren<Selectable>()
+            .Where(s => s.name == name && (s is Button || s is Toggle) && s.isActiveAndEnabled && !ScreenPrinter.Blocked(s)).ToList())
+            .FirstOrDefault(l => l.Count > 0) ?? ScreenPrinter.VisibleButtons().Where(s => s.name == name).ToList();
+        Selectable target = named.ElementAtOrDefault(which - 1);
+        if (target == null) { _out.WriteLine("no active button named " + name + (which > 1 ? " number " + which : "")); return false; }
         if (ScreenPrinter.Blocked(target)) { _out.WriteLine(name + " is blocked: something drawn over it takes the touch (the scrim, the fader)"); return false; }
-        if (target is Button b) b.Press(); else ((Toggle)target).Press();
+        if (!(target is Button b ? b.Press() : ((Toggle)target).Press())) { _out.WriteLine(name + " is not interactable"); return false; }
         Engine.Step();
         return true;
+    }
+
+    private void Send(string objectName, string method, string argument)
+    {
+        if (!AndroidJavaObject.UnitySendMessage(objectName, method, argument)) _out.WriteLine("no active object named " + objectName);
+        Engine.Step();
     }
 
     private void Type(string name, string text)

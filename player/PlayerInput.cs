@@ -1,4 +1,5 @@
 // Feeds the stand-in Input as a finger, the back key and the device's turning would.
+using System.Linq;
 using UnityEngine;
 
 public static class PlayerInput
@@ -21,18 +22,28 @@ public static class PlayerInput
     }
 
     /// <summary>A finger drags between two world points over half a second.</summary>
-    public static void Drag(Vector2 fromWorld, Vector2 toWorld)
+    public static void Drag(Vector2 fromWorld, Vector2 toWorld) { Move(new[] { fromWorld }, new[] { toWorld }); }
+
+    /// <summary>Two fingers on either side of a world point move from one distance apart to another (world units).</summary>
+    public static void Pinch(Vector2 world, float fromApart, float toApart)
     {
-        Vector2 from = ToScreen(fromWorld), to = ToScreen(toWorld);
-        Input.TouchDown(0, from);
+        var half = new Vector2(0.5f, 0f);
+        Move(new[] { world - half * fromApart, world + half * fromApart }, new[] { world - half * toApart, world + half * toApart });
+    }
+
+    /// <summary>Fingers go down on world points together, move to others over half a second and lift.</summary>
+    private static void Move(Vector2[] fromWorld, Vector2[] toWorld)
+    {
+        Vector2[] from = fromWorld.Select(ToScreen).ToArray(), to = toWorld.Select(ToScreen).ToArray();
+        for (int f = 0; f < from.Length; f++) Input.TouchDown(f, from[f]);
         Engine.Step();
         const int steps = 30;
         for (int i = 1; i <= steps; i++)
         {
-            Input.TouchMove(0, Vector2.Lerp(from, to, (float)i / steps));
+            for (int f = 0; f < from.Length; f++) Input.TouchMove(f, Vector2.Lerp(from[f], to[f], (float)i / steps));
             Engine.Step();
         }
-        Input.TouchUp(0);
+        for (int f = 0; f < from.Length; f++) Input.TouchUp(f);
         Engine.Run(0.5f);
     }
 

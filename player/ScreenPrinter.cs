@@ -1,7 +1,7 @@
 // What the screen shows, as text: loaded scenes, open popups (top first), visible texts and buttons,
-// and the visible tappable sprites with their world positions. What an opaque screen-sized image drawn
-// later covers (the title screen, the screen fader) is not shown; a button under a screen-sized element
-// that takes touches (the scrim) is shown as blocked.
+// and the visible tappable sprites with their world positions (one drawn see-through is marked faded).
+// What an opaque screen-sized image drawn later covers (the title screen, the screen fader) is not shown;
+// a button under a screen-sized element that takes touches (the scrim) is shown as blocked.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,14 +107,14 @@ public static class ScreenPrinter
         foreach (string s in VisibleTexts()) sb.AppendLine("  " + s.Replace("\n", " "));
         sb.AppendLine("buttons:");
         foreach (Selectable s in VisibleButtons())
-            sb.AppendLine("  " + s.name + (s is Toggle tg ? (tg.isOn ? " [on]" : " [off]") : "") + (s.interactable ? "" : " (disabled)") + (Blocked(s) ? " (blocked)" : ""));
+            sb.AppendLine("  " + s.name + (s is Toggle tg ? (tg.isOn ? " [on]" : " [off]") : "") + (s.IsInteractable() ? "" : " (disabled)") + (Blocked(s) ? " (blocked)" : ""));
         sb.AppendLine("sprites:");
         // World sprites are drawn below every canvas: a cover hides them all.
         foreach (SpriteRenderer r in Screens().Any(Opaque) ? new SpriteRenderer[0] : Object.FindObjectsOfType<SpriteRenderer>())
         {
             if (!r.enabled || !r.gameObject.activeInHierarchy || r.GetComponent<Collider2D>() == null && r.GetComponentInParent<Collider2D>() == null) continue;
             Vector3 p = r.transform.position;
-            sb.AppendLine(string.Format("  {0} at {1:0.##},{2:0.##}", r.name, p.x, p.y));
+            sb.AppendLine(string.Format("  {0} at {1:0.##},{2:0.##}", r.name, p.x, p.y) + (r.color.a < 1f ? string.Format(" (faded {0:0.##})", r.color.a) : ""));
         }
         Camera cam = Camera.main;
         if (cam != null) sb.AppendLine(string.Format("camera: at {0:0.##},{1:0.##} size {2:0.##}", cam.transform.position.x, cam.transform.position.y, cam.orthographicSize));
