@@ -97,12 +97,13 @@ namespace EvtaTix.Match.Core
         }
 
         /// <summary>
-        /// Content id of a rainbow bonus in a colour, e.g. "RED_MATCH_FIVE_PIECE".
+        /// Content id of a rainbow bonus in a colour, e.g. "RED_MATCH_FIVE_PIECE"; with no regular
+        /// colour (a bonus made by a combo), the plain one, e.g. "MATCH_FIVE_PIECE".
         /// </summary>
         public static string GetRainbowPieceID(BoardPieceType type, BoardPieceColor color)
         {
             string typeName = type == BoardPieceType.MatchSix ? "MATCH_SIX" : "MATCH_FIVE";
-            return color.ToString().ToUpper() + "_" + typeName + "_PIECE";
+            return (IsRegularColor(color) ? color.ToString().ToUpper() + "_" : "") + typeName + "_PIECE";
         }
 
         /// <summary>
