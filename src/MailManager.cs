@@ -12,12 +12,22 @@ public class MailManager
 {
 	public List<InboxItem> Mail { get; private set; } = new List<InboxItem>();
 
+	public MailManager()
+	{
+		Events.Instance.AddListener<SocialEvent>(OnSocialEvent);
+	}
+
 	/// <summary>
-	/// Fetches the inbox again: each server message is a row, and the Facebook requests of one kind
-	/// share a row. Raises MailUpdatedEvent and NewMailHUDEvent.
+	/// Fetches the inbox again (not offline): each server message is a row, and the Facebook requests
+	/// of one kind share a row. Raises MailUpdatedEvent and NewMailHUDEvent.
 	/// </summary>
 	public void FetchMail()
 	{
+		if (SingletonGameObject<GameManager>.Instance.IsOffline)
+		{
+			return;
+		}
+
 		SingletonGameObject<SocialManager>.Instance.FetchFbRequests();
 		PlayerTransactionManager.GetMessages(result =>
 		{
@@ -41,20 +51,36 @@ public class MailManager
 				mail.Add(item);
 			}
 
-			foreach (IGrouping<FbRequestType, FbRequest> requests in SingletonGameObject<SocialManager>.Instance.Requests.Values.GroupBy(request => request.Data.Type))
-			{
-				InboxItem item = new InboxItem { messageType = InboxItem.MessageType.Facebook };
-				foreach (FbRequest request in requests)
-				{
-					item.Messages.Add(new FacebookInboxMessage { Id = request.Id, Message = request.Message, From = request.From, Type = request.Data.Type });
-				}
-				mail.Add(item);
-			}
-
-			Mail = mail;
-			Events.Instance.Raise(new MailUpdatedEvent());
-			Events.Instance.Raise(new NewMailHUDEvent { Enable = Mail.Count > 0 });
+			UpdateMail(mail);
 		});
+	}
+
+	/// <summary>
+	/// The Facebook requests arrive on their own (after a login too): their rows are made again.
+	/// </summary>
+	private void OnSocialEvent(SocialEvent evt)
+	{
+		if (evt.EventType == SocialEvent.Type.Requests)
+		{
+			UpdateMail(Mail.Where(item => item.messageType == InboxItem.MessageType.GameSparks).ToList());
+		}
+	}
+
+	private void UpdateMail(List<InboxItem> mail)
+	{
+		foreach (IGrouping<FbRequestType, FbRequest> requests in SingletonGameObject<SocialManager>.Instance.Requests.Values.GroupBy(request => request.Data.Type))
+		{
+			InboxItem item = new InboxItem { messageType = InboxItem.MessageType.Facebook };
+			foreach (FbRequest request in requests)
+			{
+				item.Messages.Add(new FacebookInboxMessage { Id = request.Id, Message = request.Message, From = request.From, Type = request.Data.Type });
+			}
+			mail.Add(item);
+		}
+
+		Mail = mail;
+		Events.Instance.Raise(new MailUpdatedEvent());
+		Events.Instance.Raise(new NewMailHUDEvent { Enable = Mail.Count > 0 });
 	}
 
 	/// <summary>
