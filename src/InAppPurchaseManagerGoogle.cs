@@ -22,6 +22,7 @@ public class InAppPurchaseManagerGoogle : InAppPurchaseManager
 	public override void Init()
 	{
 		base.Init();
+		Events.Instance.AddListener<PlayerDataLoadedEvent>(OnPlayerDataLoaded);
 		GoogleIABManager.billingSupportedEvent += OnBillingSupported;
 		GoogleIABManager.billingNotSupportedEvent += OnBillingNotSupported;
 		GoogleIABManager.queryInventorySucceededEvent += OnQueryInventorySucceeded;
@@ -44,8 +45,16 @@ public class InAppPurchaseManagerGoogle : InAppPurchaseManager
 		GoogleIAB.queryInventory(productIds.ToArray());
 	}
 
+	/// <summary>
+	/// Held until the player's data is loaded, as a validation's grant is applied to it.
+	/// </summary>
 	protected override void ProcessPendingTransactions()
 	{
+		if (SingletonGameObject<PlayerPersistenceManager>.Instance.PlayerData == null)
+		{
+			return;
+		}
+
 		foreach (GooglePendingTransaction transaction in _pendingTransactions.ToList())
 		{
 			ValidatePendingTransaction(transaction);
@@ -56,6 +65,11 @@ public class InAppPurchaseManagerGoogle : InAppPurchaseManager
 	{
 		_pendingTransactions.Remove(intent as GooglePendingTransaction);
 		GoogleIAB.consumeProduct(intent.ProductId);
+	}
+
+	private void OnPlayerDataLoaded(PlayerDataLoadedEvent evt)
+	{
+		ProcessPendingTransactions();
 	}
 
 	private void OnBillingSupported()

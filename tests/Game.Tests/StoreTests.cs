@@ -112,6 +112,40 @@ public class StoreTests
         Assert.Equal(196, Player.HardCurrencyBalance);
     }
 
+    /// <summary>
+    /// A paid purchase that the server could not validate stays owned; at the next start it is
+    /// validated once the player's data is loaded (not before: that threw), granted and consumed,
+    /// and a later start grants nothing more.
+    /// </summary>
+    [Fact]
+    public void APurchaseOwnedAtStartIsGrantedOnceThePlayersDataIsLoaded()
+    {
+        string data = Path.Combine(Path.GetTempPath(), "store-" + Guid.NewGuid().ToString("N"));
+        StartMap(data);
+        GameSparksServer.Reachable = false;
+        Engine.Run(0.5f);
+        Prime31.GoogleIAB.SetNextPurchasePaidForTest();
+        InAppPurchaseManager.Instance.PurchaseProduct("com.evtatix.game.hard_currency_pack_2", "store");
+        Engine.Run(1f);
+        Assert.Equal(50, Player.HardCurrencyBalance);
+        Application.Quit();
+        Engine.Run(0.1f);
+
+        var exceptions = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (message, trace, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        Application.logMessageReceived += log;
+        StartMap(data);
+        Engine.Run(1f);
+        Application.logMessageReceived -= log;
+        Assert.Empty(exceptions);
+        Assert.Equal(600, Player.HardCurrencyBalance);
+        Application.Quit();
+        Engine.Run(0.1f);
+        StartMap(data);
+        Engine.Run(1f);
+        Assert.Equal(600, Player.HardCurrencyBalance);
+    }
+
     [Fact]
     public void AffordabilityFollowsTheWalletAndTheKindOfGood()
     {
