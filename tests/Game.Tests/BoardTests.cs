@@ -154,22 +154,29 @@ public class BoardTests
         Assert.True((bool)typeof(BoardManager).GetMethod("IsBoardInState").MakeGenericMethod(end).Invoke(Board, null));
     }
 
+    /// <summary>Each match on the blocker's cell takes one of its layers, each layer counts down the goal, and
+    /// the level is won when the last one goes with the blocker.</summary>
     [Fact]
-    public void AClearBehindLevelBuildsItsBlockerUnderItsCellAndPlays()
+    public void AClearBehindLevelIsWonByMatchesOnItsBlockersCellEachTakingALayer()
     {
-        LevelProfile level = Level(5, "{\"JELLY_BLOCKER\":2}", null, false, "RRRBYB");
+        LevelProfile level = Level(5, "{\"JELLY_BLOCKER\":2}", null, false, "BBBYRY", "RRRYBY");
         level.SingleLevelData.GameType = GameMode.ClearBehindBoard;
         level.SingleLevelData.LevelBoards[0].BehindBoardPieces[0, 1] = new BehindBoardPieceInfo(0, 1, 2, BoardPieceType.MLayeredBehindBoardBlocker, BoardPieceColor.RandomColor);
         StartLevel(level);
 
         BehindBoardBaseObject blocker = Board.CurrentBoard.GetBehindBoardPiece(0, 1);
-        Assert.Equal(2, blocker.CurrentLayer);
         Assert.Equal("JELLY_BLOCKER", blocker.ContentID);
         Assert.Same(Board.CurrentBoard.GetSlot(0, 1).CachedTransform, blocker.CachedTransform.parent);
-        Assert.Equal(2, Board.CurrentSession.TotalTargets["JELLY_BLOCKER"]);
 
         Tap(0, 0);
+        Assert.Equal(1, blocker.CurrentLayer);
+        Assert.Equal(1, Board.CurrentSession.TotalTargets["JELLY_BLOCKER"]);
         Assert.Equal(4, Board.CurrentSession.Moves);
+
+        PlayerInput.Touch(Board.CurrentBoard.GetSlot(0, 0).CachedTransform.position, 0f);
+        Assert.True(Engine.RunUntil(() => Board.IsBoardInState<Success>(), 10f));
+        Assert.Null(Board.CurrentBoard.GetBehindBoardPiece(0, 1));
+        Assert.Equal(0, Board.CurrentSession.TotalTargets["JELLY_BLOCKER"]);
     }
 
     // ---- the level, the board and the finger ----

@@ -32,6 +32,13 @@ namespace EvtaTix.Match.Core
                 Events.Instance.Raise(new CollectEvent(objectiveName, transform.position, visualDelay, spriteId));
             }
 
+            // The match reaches the blocker under its cell.
+            BehindBoardBaseObject behind = GameBoard.GetBehindBoardPiece(Info.Row, Info.Column);
+            if (behind != null)
+            {
+                behind.Matched(visualDelay);
+            }
+
             base.Matched(isAdjacentMatch, visualDelay);
         }
 
