@@ -147,11 +147,9 @@ public class SocialTests
         Player.ConsumeLife();
         Engine.Run(0.5f);
         int lives = Player.CurrentLives;
+        // The friend's life that the login fetched is listed at once, under the server's mail.
         InboxPopupController inbox = OpenInbox();
-        // Accepting one mail fetches the inbox again, now with the requests of the friends.
-        inbox.GetComponentInChildren<InboxMailComponent>().GetComponentInChildren<Button>().Press();
-        Engine.Run(1f);
-        Assert.Equal(new[] { "Accept", "Jamie Chen sent you a life!", "Here is a life for you!" }, Texts(inbox.GetComponentInChildren<InboxMailComponent>()));
+        Assert.Equal(new[] { "Accept", "Jamie Chen sent you a life!", "Here is a life for you!" }, Texts(inbox.GetComponentsInChildren<InboxMailComponent>()[1]));
 
         Do("click AcceptAll", "wait 1");
         Assert.Equal(lives + 1, Player.CurrentLives);
