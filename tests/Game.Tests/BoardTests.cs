@@ -154,8 +154,8 @@ public class BoardTests
         Assert.True((bool)typeof(BoardManager).GetMethod("IsBoardInState").MakeGenericMethod(end).Invoke(Board, null));
     }
 
-    /// <summary>Each match on the blocker's cell takes one of its layers, each layer counts down the goal, and
-    /// the level is won when the last one goes with the blocker.</summary>
+    /// <summary>Each match on the blocker's cell takes one of its layers with a burst, each layer counts down
+    /// the goal, and the level is won when the last one goes with the blocker.</summary>
     [Fact]
     public void AClearBehindLevelIsWonByMatchesOnItsBlockersCellEachTakingALayer()
     {
@@ -168,7 +168,10 @@ public class BoardTests
         Assert.Equal("JELLY_BLOCKER", blocker.ContentID);
         Assert.Same(Board.CurrentBoard.GetSlot(0, 1).CachedTransform, blocker.CachedTransform.parent);
 
-        Tap(0, 0);
+        PlayerInput.Touch(Board.CurrentBoard.GetSlot(0, 0).CachedTransform.position, 0f);
+        Engine.Run(0.2f);
+        Assert.NotNull(GameObject.Find(EvtaTix.Constants.Constants.WrapperBreakingName));
+        RunUntilMatchable();
         Assert.Equal(1, blocker.CurrentLayer);
         Assert.Equal(1, Board.CurrentSession.TotalTargets["JELLY_BLOCKER"]);
         Assert.Equal(4, Board.CurrentSession.Moves);
