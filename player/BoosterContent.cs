@@ -1,8 +1,7 @@
 // What the boosters' prefabs hold, as they are saved: the interface prefabs that UIManager holds (the
-// in-level booster button and the pre-level booster slot, each a button as a whole; the purchase popup's
-// buy button) and, for the pool, the pieces the breaker boosters set on the board, the boosters'
-// animated effects, whose clips end with the animation event that calls their script back, and the
-// shadow of a pre-level booster's flying piece.
+// in-level booster button and the pre-level booster slot, each a button as a whole) and, for the pool,
+// the pieces the breaker boosters set on the board, the boosters' animated effects, whose clips end with
+// the animation event that calls their script back, and the shadow of a pre-level booster's flying piece.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,14 +45,6 @@ public static class BoosterContent
                 button.onClick.AddPersistentListener(slot, "ToggleSelected");
                 Set(slot, "_button", button);
                 ((Component)Get(slot, "_countText")).transform.SetParent(((GameObject)Get(slot, "_count")).transform, false);
-            }
-
-            var purchase = (BoosterPurchasePopupController)((List<PopupController>)Get(ui, "_popupControllers")).First(p => p is BoosterPurchasePopupController);
-            Transform extra = purchase.transform.Find("ConfirmBoosterPurchase");
-            if (extra != null)
-            {
-                Object.DestroyImmediate(extra.gameObject);
-                ((Button)Get(purchase, "_buyButton")).onClick.AddPersistentListener(purchase, "OnConfirmBoosterPurchase");
             }
             return ui;
         });

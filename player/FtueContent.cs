@@ -1,7 +1,7 @@
 // What the tutorials' and the dialogue's assets hold, as they are saved: the first tutorial's prefab,
 // which the FTUE content list (src/Resources/Content/FTUEElements.json) names by its path (its PlayMaker
-// graph opens the tutorial's message and ends when the message is closed); the tutorial message popup's
-// full-screen button, which closes it; the end-of-day popup's three reward slots; and the dialogue
+// graph opens the tutorial's message and ends when the message is closed); the end-of-day popup's
+// three reward slots; and the dialogue
 // panel that UIManager shows with the map: the panel with its text, two speakers with their name
 // badges and the continue arrow, and the letterbox, on a canvas group that fades them.
 using System.Linq;
@@ -21,8 +21,6 @@ public static class FtueContent
             Resources.Register("FTUE/" + FirstTutorial, Engine.BuildAsset(BuildFirstTutorial));
         Set(ui, "_characterDialogPrefab", DialogPanelPrefab());
         var popups = (System.Collections.Generic.List<PopupController>)Get(ui, "_popupControllers");
-        FTUEDialoguePopup message = popups.OfType<FTUEDialoguePopup>().First();
-        ((Button)Get(message, "_fullScreenCloseBtn")).onClick.AddPersistentListener(message, "OnCancel");
         EndOfDayPopupController endOfDay = popups.OfType<EndOfDayPopupController>().First();
         Engine.BuildAsset(() =>
         {

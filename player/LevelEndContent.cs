@@ -1,7 +1,7 @@
 // The end-of-level popups as their prefabs hold them: the win popup's animator (its stages Enter, Banner,
 // Reward, StarEnter, StarTween, each telling the popup of itself, and Exit), the coin it sends flying with
 // the tween states it plays (to Joy, from the board to Joy, to the HUD), its star and trophy tweens, the
-// coin caps and paths; the out-of-moves popup's confirm button, which buys the moves, and no close button;
+// coin caps and paths; the out-of-moves popup, which has no close button;
 // the pause popup, closed through the board's pause button, has none either.
 using System.Collections.Generic;
 using System.Linq;
@@ -72,11 +72,8 @@ public static class LevelEndContent
         Set(trophy, "_tweenStates", new[] { State("Enter", false, false, Tween(TweenStateData.TweenTypeEnum.Scale, 0.3f, false, Vector3.one)) });
         Set(trophy, "_doNotKill", true);
 
-        // The out-of-moves popup's confirm button is the one that buys the moves; it has no close button: the
-        // player buys the moves or gives up.
-        OutOfMovesPopupController outOfMoves = popups.OfType<OutOfMovesPopupController>().First();
-        foreach (string made in new[] { "ContinuePlaying", "Cancel" }) Object.DestroyImmediate(outOfMoves.transform.Find(made).gameObject);
-        ((Button)Get(outOfMoves, "_confirmButton")).onClick.AddPersistentListener(outOfMoves, "OnContinuePlaying");
+        // The out-of-moves popup has no close button: the player buys the moves or gives up.
+        Object.DestroyImmediate(popups.OfType<OutOfMovesPopupController>().First().transform.Find("Cancel").gameObject);
 
         // The pause popup closes as it opens, through the board's pause button (or a tap on its background).
         Object.DestroyImmediate(popups.OfType<PausePopupController>().First().transform.Find("Cancel").gameObject);

@@ -1,6 +1,7 @@
 // Builds what Unity keeps as prefab assets: a GameObject for a component type, its serialized object
 // fields filled with blank placeholders named after the field, and its buttons wired to the handler
-// methods they are named after (a field _playButton or a method OnPlayButton gives a button "PlayButton").
+// methods they are named after (a field _playButton or a method OnPlayButton gives a button "PlayButton"),
+// or, where the code names them apart, to the handler it means; a method that the code calls back gets no button.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +17,21 @@ public static class PrefabBuilder
 {
     private static readonly Assembly GameAssembly = typeof(GameManager).Assembly;
     private static readonly string[] UnityMessages = { "OnEnable", "OnDisable", "OnDestroy", "OnApplicationPause", "OnApplicationQuit", "OnApplicationFocus", "OnValidate" };
+
+    /// <summary>The handler of a Button or Toggle field (type.field) whose name differs from its handler's.</summary>
+    private static readonly Dictionary<string, string> Handlers = new Dictionary<string, string>
+    {
+        { "MapHUD._questButton", "OnQuestPanelButton" }, { "MapHUD._livesButton", "OnLifePanelClicked" }, { "MapHUD._starsButton", "OnStarPanelClicked" },
+        { "QuestPanelPopupController._claimButton", "ProgressionBundleClaimButton" }, { "ItemSelectComponent._button", "OnSelect" },
+        { "NewQuestPopupController._button", "OnPopupClicked" }, { "LifeRefillPopupController._buyButton", "OnConfirmRefill" },
+        { "BoosterPurchasePopupController._buyButton", "OnConfirmBoosterPurchase" }, { "OutOfMovesPopupController._confirmButton", "OnContinuePlaying" },
+        { "ChatBubblePopupController._closeButton", "OnButtonPressed" }, { "FTUEDialoguePopup._fullScreenCloseBtn", "OnCancel" }
+    };
+
+    /// <summary>Methods that no button calls: a request's answers, an animation event, the quest panel's IAP test, and the chat
+    /// bubble's cancel (the back button's; its close button closes it with its callback).</summary>
+    private static readonly string[] NoButton = { "QuestPanelPopupController.OnProgressionBundleClaimed", "QuestPanelPopupController.OnProgressionBundleClaimFailed",
+        "QuestPanelPopupController.OnClaim", "ObjectiveItemComponent.OnAnimatedOutComplete", "ChatBubblePopupController.OnCancel" };
 
     /// <summary>A prefab asset holding a component of the type: its scripts do not run until it is instantiated.</summary>
     public static GameObject BuildPrefab(Type componentType)
@@ -106,12 +122,12 @@ public static class PrefabBuilder
             if (made != null) f.SetValue(c, made);
             GameObject madeGo = made as GameObject ?? (made as Component)?.gameObject;
             Selectable sel = madeGo == null ? null : madeGo.GetComponent<Selectable>();
-            if (sel != null) buttons[Stem(f.Name)] = sel;
+            if (sel != null) buttons[Stem(Handlers.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string handler) ? handler : f.Name)] = sel;
         }
         if (depth > 3 || c.gameObject.GetComponent<RectTransform>() == null && !(c is MonoBehaviour)) return;
         var handlers = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.ReturnType == typeof(void) && !m.IsSpecialName
             && !UnityMessages.Contains(m.Name) && m.DeclaringType.Assembly == GameAssembly && !m.Name.StartsWith("OnAnimation") && !m.Name.StartsWith("OnState")
-            && (m.GetParameters().Length == 0 || m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(bool))).ToList();
+            && !NoButton.Contains(c.GetType().Name + "." + m.Name) && (m.GetParameters().Length == 0 || m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(bool))).ToList();
         var wired = new HashSet<Selectable>();
         // A handler named On... gets its button, made if the prefab has no field for it; another handler only a button field named after it.
         foreach (MethodInfo m in handlers.Where(h => h.Name.StartsWith("On")).Concat(handlers.Where(h => !h.Name.StartsWith("On"))))
@@ -131,7 +147,7 @@ public static class PrefabBuilder
             }
             else if (wired.Contains(sel)) continue;
             if (sel is Button b && !toggle) b.onClick.AddPersistentListener(c, m.Name);
-            else if (sel is Toggle t && toggle) t.onValueChanged.AddPersistentListener(c, m.Name);
+            else if (sel is Toggle t) t.onValueChanged.AddPersistentListener(c, m.Name);
             else continue;
             wired.Add(sel);
         }

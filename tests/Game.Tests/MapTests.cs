@@ -67,7 +67,7 @@ public class MapTests
         Events.Instance.Raise(new PlayerInventoryUpdatedEvent());
         Assert.Equal("7", hud.EnergyAmount.text);
 
-        Do("click StarPanelClicked", "wait 0.5");
+        Do("click StarsButton", "wait 0.5");
         Assert.NotNull(Popup<CoreLoopPopupController>());
         UIManager.Instance.ClosePopupsOfType<CoreLoopPopupController>();
         Do("wait 1", "click SettingsButton", "wait 0.5");
@@ -75,10 +75,10 @@ public class MapTests
         UIManager.Instance.ClosePopupsOfType<SettingsPopupController>();
         Engine.Run(1f);
         // With full lives there is nothing to refill.
-        Do("click LifePanelClicked", "wait 0.5");
+        Do("click LivesButton", "wait 0.5");
         Assert.Null(Popup<LifeRefillPopupController>());
         Player.PlayerData.CurrentLives = 4;
-        Do("click LifePanelClicked", "wait 0.5");
+        Do("click LivesButton", "wait 0.5");
         Assert.NotNull(Popup<LifeRefillPopupController>());
         UIManager.Instance.ClosePopupsOfType<LifeRefillPopupController>();
         Engine.Run(1f);
@@ -166,7 +166,7 @@ public class MapTests
         picker = Popup<ItemSelectPopupController>();
         Assert.False(picker.transform.Find("CloseButton").gameObject.activeSelf);
         Assert.False(picker.ConfirmButton.interactable);
-        picker.GridObject.GetComponentsInChildren<ItemSelectComponent>()[1].OnSelect();
+        picker.GridObject.GetComponentsInChildren<ItemSelectComponent>()[1].Button.Press();
         Do("click ConfirmButton", "wait 1.5");
         Assert.Null(Popup<ItemSelectPopupController>());
         Assert.Contains("Fountain_2 at 0,2.5", ScreenPrinter.Describe());
@@ -264,7 +264,7 @@ public class MapTests
     {
         StartMap();
 
-        Do("click QuestPanelButton", "wait 1");
+        Do("click QuestButton", "wait 1");
         QuestPanelPopupController panel = Popup<QuestPanelPopupController>();
         Assert.NotNull(panel);
         string[] texts = Texts(panel);
@@ -279,7 +279,7 @@ public class MapTests
         Assert.Equal("4", UIManager.Instance.MapHUD.EnergyAmount.text);
 
         // Reopened, the panel shows the completed quest leave the list and takes input again.
-        Do("click QuestPanelButton", "wait 2");
+        Do("click QuestButton", "wait 2");
         panel = Popup<QuestPanelPopupController>();
         Assert.DoesNotContain("Fix the Fountain", Texts(panel));
         Assert.Equal(2, panel.GetQuestListObject().GetComponentsInChildren<QuestPanelItemComponent>().Length);
@@ -292,7 +292,7 @@ public class MapTests
         StartMap();
         Player.ModifyItemBalance("ENERGY", -5);
 
-        Do("click QuestPanelButton", "wait 1", "click StartButton", "wait 0.5");
+        Do("click QuestButton", "wait 1", "click StartButton", "wait 0.5");
         Assert.NotNull(Popup<NotEnoughStarsPopupController>());
         Assert.Empty(Player.PlayerData.CompletedQuests);
 
@@ -344,11 +344,9 @@ public class MapTests
         bool closed = false;
         Events.Instance.AddListener<ProgressionBonusPopupClosedEvent>(e => closed = true);
 
-        Do("click QuestPanelButton", "wait 1.5");
+        Do("click QuestButton", "wait 1.5");
         Assert.Contains("10/10", Texts(Popup<QuestPanelPopupController>()));
-        // The claim button's handler, as the panel's prefab wires it.
-        Popup<QuestPanelPopupController>().ProgressionBundleClaimButton();
-        Engine.Run(1f);
+        Do("click ClaimButton", "wait 1");
         ProgressionBonusPopup bonus = Popup<ProgressionBonusPopup>();
         Assert.NotNull(bonus);
         Assert.Equal(new[] { "x10", "x1" }, Texts(bonus));
@@ -370,7 +368,7 @@ public class MapTests
         banner.Init("Q1_Garden", false);
         Engine.Run(0.5f);
         Assert.Contains("Plant the Garden", Texts(banner));
-        Do("click PopupClicked", "wait 1");
+        Do("click Button", "wait 1");
         Assert.NotNull(Popup<QuestPanelPopupController>());
         Assert.Null(Popup<NewQuestPopupController>());
 

@@ -103,7 +103,7 @@ public class SocialTests
         LogInWithFacebookFromTheSettings();
         int sent = FacebookStandIn.SentRequests.Count;
         Player.ConsumeLife();
-        Do("click LifePanelClicked", "wait 0.5", "click FbAskFriends", "wait 0.5");
+        Do("click LivesButton", "wait 0.5", "click FbAskFriends", "wait 0.5");
         MultiFriendSelectorController picker = Popup<MultiFriendSelectorController>();
         // The friends who play the game; the others are only invitable.
         Assert.Equal(new[] { "Ask for Lives", "Jamie C", "Priya N" }, Texts(picker));

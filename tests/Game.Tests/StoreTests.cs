@@ -72,10 +72,10 @@ public class StoreTests
         StartMap();
         Player.ConsumeLife();
         Engine.Run(0.5f);
-        Do("click LifePanelClicked", "wait 1");
+        Do("click LivesButton", "wait 1");
         LifeRefillPopupController refill = Popup<LifeRefillPopupController>();
         Assert.Contains("12", Texts(refill));
-        Do("click ConfirmRefill", "wait 2");
+        Do("click BuyButton", "wait 2");
         Assert.Equal(5, Player.CurrentLives);
         Assert.Equal(38, Player.HardCurrencyBalance);
         Assert.Equal(0, Player.PlayerData.NextLifeMs);
@@ -88,7 +88,7 @@ public class StoreTests
         Economy.PurchaseVGBundle("ROW_BREAKER_BUNDLE");
         Engine.Run(0.5f);
         Assert.Equal(8, Player.HardCurrencyBalance);
-        Do("click LifePanelClicked", "wait 1", "click ConfirmRefill", "wait 1");
+        Do("click LivesButton", "wait 1", "click BuyButton", "wait 1");
         refill = Popup<LifeRefillPopupController>();
         Assert.NotNull(Popup<StorePopupController>());
         Assert.False(Interactable(refill, "BuyButton"));
@@ -97,7 +97,7 @@ public class StoreTests
         Assert.True(Interactable(refill, "BuyButton"));
         Assert.Equal(3, Player.CurrentLives);
 
-        Do("click ConfirmRefill", "wait 1");
+        Do("click BuyButton", "wait 1");
         Prime31.GoogleIAB.SetNextPurchasePaidForTest();
         Do("click BuyButton", "wait 2");
         Assert.Null(Popup<StorePopupController>());
