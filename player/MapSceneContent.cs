@@ -5,7 +5,8 @@
 // camera that follows the camera target inside the map's bounds, the cinematic camera) and the touch
 // input controller. The character's idle behaviour is its PlayMaker graph.
 // BuildMapUI completes the map's interface prefabs that UIManager holds (the HUD's lives panel, badges
-// and notices; the quest panel's reward slots, flying star and animator states) as the prefabs hold them;
+// and notices, and its top, bottom and notices parts under their animators, which show or hide them; the
+// quest panel's reward slots, flying star and animator states) as the prefabs hold them;
 // the HUD's part shows only when it runs before the map HUD first opens (the game scene's set-up).
 using System.Collections.Generic;
 using System.Linq;
@@ -187,6 +188,14 @@ public static class MapSceneContent
             var hud = ((GameObject)Get(ui, "_mapHUDPrefab")).GetComponent<MapHUD>();
             Transform lives = ((Button)Get(hud, "_livesButton")).transform;
             if (lives.GetComponent<MapLivesPanel>() == null) PrefabBuilder.Fill(lives.gameObject.AddComponent<MapLivesPanel>(), 1);
+            if (((Animator)Get(hud, "_topHUDAnimator")).runtimeAnimatorController == null)
+            {
+                HudPart(hud, "_topHUDAnimator", "_topLeftHUDGroup", "_topRightHUDGroup");
+                HudGroup(hud, "_topLeftHUDGroup", "_livesButton", "_energyAmount", "_currencyButton", "_hardCurrencyAmount");
+                HudGroup(hud, "_topRightHUDGroup", "_starsButton", "_settingsButton");
+                HudPart(hud, "_bottomHUDAnimator", "_questButton", "_playButton", "_playButtonImage", "_levelNumberText");
+                HudPart(hud, "_noticesAnimator", "_noticesController");
+            }
             Badge((Tween.TweenController)Get(hud, "_newQuestTweener"), "NewQuestBadge");
             Badge((Tween.TweenController)Get(hud, "_newBonusTweener"), "NewBonusBadge");
             var notices = (NoticesController)Get(hud, "_noticesController");
@@ -237,6 +246,37 @@ public static class MapSceneContent
             }
             return hud;
         });
+    }
+
+    /// <summary>A part of the HUD under its animator, whose flag active drives its states: Shown, and Hidden, whose
+    /// clip fades the part out and lets no tap reach it.</summary>
+    private static void HudPart(MapHUD hud, string animatorField, params string[] fields)
+    {
+        var animator = (Animator)Get(hud, animatorField);
+        HudGroup(hud, animatorField, fields);
+        animator.gameObject.AddComponent<CanvasGroup>();
+        var states = new RuntimeAnimatorController("MapHUDPart");
+        states.AddParameter("active", AnimatorControllerParameterType.Bool).defaultBool = true;
+        foreach (bool shown in new[] { true, false })
+        {
+            AnimatorState state = states.AddState(shown ? "Shown" : "Hidden", 0.25f, null, true);
+            state.transitions.Add(new AnimatorTransition { parameter = "active", value = !shown, destination = shown ? "Hidden" : "Shown" });
+            foreach (string property in new[] { "alpha", "interactable", "blocksRaycasts" })
+                state.values.Add(new AnimatedValue { type = typeof(CanvasGroup), propertyName = property, value = shown ? 1f : 0f });
+        }
+        animator.runtimeAnimatorController = states;
+    }
+
+    /// <summary>Puts the HUD's elements held in those fields under the object held in the group's field.</summary>
+    private static void HudGroup(MapHUD hud, string groupField, params string[] fields)
+    {
+        object group = Get(hud, groupField);
+        Transform parent = group is GameObject g ? g.transform : ((Component)group).transform;
+        foreach (string field in fields)
+        {
+            object element = Get(hud, field);
+            (element is GameObject e ? e.transform : ((Component)element).transform).SetParent(parent, false);
+        }
     }
 
     /// <summary>A HUD badge: Enter shows it and holds until Exit hides it.</summary>

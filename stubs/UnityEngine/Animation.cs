@@ -1,5 +1,6 @@
 // Stand-in for Unity's animation: Animator with its parameters and current state, a controller that
-// lists states (with a length, the state they pass to when they end, and their clip's events),
+// lists states (with a length, the state they pass to when they end, their transitions on a bool
+// parameter, and their clip's events and the values it sets),
 // StateMachineBehaviour called on entering, updating and leaving a state; the legacy Animation with its
 // clips; AnimationCurve.
 // Nothing is drawn: state and clip times advance with the frames.
@@ -36,7 +37,27 @@ namespace UnityEngine
         public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         /// <summary>The events of the state's clip: each is sent to the animator's object when the state's time passes it.</summary>
         public readonly List<AnimationEvent> events = new List<AnimationEvent>();
+        /// <summary>The transitions out of the state, each taken as soon as its bool parameter has its value.</summary>
+        public readonly List<AnimatorTransition> transitions = new List<AnimatorTransition>();
+        /// <summary>The values that the state's clip sets on the animated object as the state starts.</summary>
+        public readonly List<AnimatedValue> values = new List<AnimatedValue>();
         public int nameHash { get { return Animator.StringToHash(name); } }
+    }
+
+    /// <summary>A transition to the destination state, on the condition that a bool parameter has a value.</summary>
+    public sealed class AnimatorTransition
+    {
+        public string destination;
+        public string parameter;
+        public bool value;
+    }
+
+    /// <summary>A curve of a clip, held at one value: a property of the animated object's component of that type (a bool is on when not 0).</summary>
+    public sealed class AnimatedValue
+    {
+        public Type type;
+        public string propertyName;
+        public float value;
     }
 
     /// <summary>An event of a clip: at that time the function of that name is called on the components of the animated object.</summary>
@@ -263,6 +284,12 @@ namespace UnityEngine
                 return;
             }
             if (_state == null) return;
+            AnimatorTransition taken = _state.transitions.FirstOrDefault(t => GetBool(t.parameter) == t.value);
+            if (taken != null)
+            {
+                EnterState(_controller.states.First(s => s.name == taken.destination));
+                return;
+            }
             AnimatorState current = _state;
             float from = _stateTime;
             _stateTime += deltaTime * speed;
@@ -328,6 +355,11 @@ namespace UnityEngine
             if (_state != null) ExitState();
             _state = target;
             _stateTime = 0f;
+            foreach (AnimatedValue v in target.values)
+            {
+                System.Reflection.PropertyInfo p = v.type.GetProperty(v.propertyName);
+                p.SetValue(GetComponent(v.type), p.PropertyType == typeof(bool) ? (object)(v.value != 0f) : v.value);
+            }
             AnimatorStateInfo info = new AnimatorStateInfo(target, 0f, speed);
             foreach (StateMachineBehaviour b in BehavioursOf(target))
             {

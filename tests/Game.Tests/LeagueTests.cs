@@ -68,7 +68,8 @@ public class LeagueTests
         Assert.True(Input.Click("Cancel"));
         Assert.True(Engine.RunUntil(() => !GameManager.Instance.Commands.IsExecuting && UIManager.Instance.PopupCount == 0, 5));
 
-        // The map's league notice counts down and opens the leaderboard; its Play opens the next league level.
+        // The map's league notice, back with the HUD, counts down and opens the leaderboard; its Play opens the next league level.
+        Engine.Run(0.5f);
         var notice = UnityEngine.Object.FindObjectOfType<EndOFContentNotice>();
         Assert.True(notice.NoticeActive);
         Assert.Contains("2d 23h", Texts(notice));

@@ -60,7 +60,7 @@ public class MapTests
     {
         StartMap();
         MapHUD hud = UIManager.Instance.MapHUD;
-        Assert.Equal(new[] { "1", "50", "5" }, Texts(hud).Take(3));
+        Assert.Equal(new[] { "5", "Full", "5", "50", "1" }, Texts(hud).Take(5));
         Assert.True(hud.transform.Find("PlayBtnArrow").gameObject.activeSelf);
 
         Player.ModifyItemBalance("ENERGY", 2);
@@ -84,6 +84,21 @@ public class MapTests
         Engine.Run(1f);
         Do("click PlayButton", "wait 0.5");
         Assert.NotNull(Popup<PreLevelPopupController>());
+    }
+
+    [Fact]
+    public void AHiddenHudIsNotDrawnAndTakesNoClick()
+    {
+        StartMap();
+        MapHUD hud = UIManager.Instance.MapHUD;
+        var play = hud.PlayButton.GetComponent<Button>();
+        hud.ShowMapHUDUI(false);
+        Engine.Step();
+        Assert.DoesNotContain(play, ScreenPrinter.VisibleButtons());
+        Assert.False(play.Press());
+        hud.ShowMapHUDUI(true);
+        Engine.Step();
+        Assert.True(play.Press());
     }
 
     [Fact]
