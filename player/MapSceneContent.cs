@@ -63,7 +63,10 @@ public static class MapSceneContent
         cameraGroup.gameObject.SetActive(false);
         cinematic.SetActive(false);
 
-        var input = new GameObject("Map2DInputController").AddComponent<Map2DInputController>();
+        // The touch input's object holds Lean Touch, which reads the fingers only while the map's input is on.
+        var inputObject = new GameObject("Map2DInputController");
+        inputObject.AddComponent<Lean.Touch.LeanTouch>();
+        var input = inputObject.AddComponent<Map2DInputController>();
         Set(input, "_mapCamera", mapCamera);
         Set(input, "_collisionMask", (LayerMask)(-1));
 
