@@ -9,8 +9,8 @@ public static class StartupFsm
     public static readonly string[] Steps =
     {
         "ConnectionTest", "Authenticate", "DownloadDataVersion", "DownloadAssetVersion", "DownloadManifest", "DownloadLanguages",
-        "DownloadSharedAssets", "DownloadGameVariables", "DownloadEconomyData", "DownloadFtueData", "DownloadLevelData",
-        "DownloadRegionData", "DownloadPlayerData", "DownloadCampaignData", "InitializeGameDataManager", "InitializeEventManager",
+        "DownloadSharedAssets", "DownloadCampaignData", "InitializeGameDataManager", "DownloadGameVariables", "DownloadEconomyData",
+        "DownloadFtueData", "DownloadLevelData", "DownloadRegionData", "DownloadPlayerData", "InitializeEventManager",
         "LoadMapScene"
     };
 

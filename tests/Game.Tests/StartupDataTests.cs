@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using DeltaDNA;
 using GameSparks.StandIn;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -129,5 +132,43 @@ public class StartupDataTests
             foreach (int id in new[] { 1, 2, 3 }) File.Delete(EvtaTix.Constants.Constants.AssetCachePath + "Level" + id + ".bytes");
             Directory.Delete(tmp, true);
         }
+    }
+
+    /// <summary>
+    /// Each step reads what the steps before it prepare: the campaign names the game variables' variant, the game data
+    /// manager brings the server's newer copy of it, and the variables read then switch the league off, so that
+    /// same start asks for no league config.
+    /// </summary>
+    [Fact]
+    public void TheServersGameVariablesOfTheCampaignsVariantReachTheSameStart()
+    {
+        Setup();
+        string dir = Path.GetDirectoryName(GameSparksServer.ConfigPath);
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "versions.json"), "{\"variables\":\"2\",\"ftue\":\"1\"}");
+        File.WriteAllText(Path.Combine(dir, "variables.json"), "{\"DisabledFeatures\":[\"EVENTS\"]}");
+        var files = (JArray)JObject.Parse(File.ReadAllText(GameSparksServer.DataFile))["downloadables"];
+        files.First(d => (string)d["shortCode"] == "gameDataVersions_1")["file"] = Path.Combine(dir, "versions.json");
+        files.Add(new JObject { ["shortCode"] = "variables_off_1", ["file"] = Path.Combine(dir, "variables.json") });
+        File.WriteAllText(GameSparksServer.ConfigPath, new JObject { ["downloadables"] = files }.ToString());
+        DDNAStandIn.SetResponseForTest("GameStart", new Dictionary<string, object>
+        {
+            { "parameters", new Dictionary<string, object> { { "data_experiment", "{\"gameData\":{\"variables\":\"off\"}}" } } }
+        });
+        var sent = new List<string>();
+        Application.LogCallback log = (message, stack, type) => sent.Add(message);
+        Application.logMessageReceived += log;
+        try
+        {
+            GamePlayer.Boot();
+            Assert.Equal("LoadMapScene", RunStartupTo("LoadMapScene"));
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+            DDNAStandIn.ClearResponsesForTest();
+        }
+        Assert.True(GameManager.Instance.FeatureGates.IsFeatureDisabled(FeatureGates.FeatureType.EVENTS));
+        Assert.DoesNotContain("[GameSparks] LogEventRequest GET_LEAGUE_CONFIG", sent);
     }
 }
