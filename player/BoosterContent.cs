@@ -67,8 +67,9 @@ public static class BoosterContent
         }
         yield return Piece(BoosterType.COLOR_BREAKER, typeof(ColorBreakerBoosterPiece));
 
-        // The single breaker flies in from its button and strikes as its flight ends; the line breakers burst where they stand.
-        yield return Effect(GameConstants.SingleBreakerBoosterEffectName, typeof(BoosterEffect), GameConstants.MoveDuration + 0.3f);
+        // The single breaker flies in from its button and strikes as its flight ends (its clip's event there calls
+        // OnAnimationEvent); the line breakers burst where they stand.
+        yield return Effect(GameConstants.SingleBreakerBoosterEffectName, typeof(BoosterEffect), GameConstants.MoveDuration + 0.3f, GameConstants.MoveDuration);
         yield return Effect(GameConstants.RowBreakerBoosterEffectName, typeof(BoosterEffect), 0.6f);
         yield return Effect(GameConstants.ColumnBreakerBoosterEffectName, typeof(BoosterEffect), 0.6f);
         yield return Effect(GameConstants.XBreakerBoosterEffectName, typeof(BoosterEffect), 0.6f);
@@ -101,9 +102,9 @@ public static class BoosterContent
     }
 
     /// <summary>An effect: an animator whose trigger plays a clip of that length (an event at its end calls
-    /// OnAnimationEnd; a clip of no length has none) and the script. The colour breaker's effect
+    /// OnAnimationEnd; a clip of no length has none; an event at strike, if given, calls OnAnimationEvent) and the script. The colour breaker's effect
     /// also holds an effect for each colour, a sprite for each colour, a shadow and its end explosion.</summary>
-    private static GameObject Effect(string name, Type script, float length)
+    private static GameObject Effect(string name, Type script, float length, float strike = 0f)
     {
         return Engine.BuildAsset(() =>
         {
@@ -112,6 +113,7 @@ public static class BoosterContent
             controller.AddState("Idle", 1f, null, true);
             AnimatorState play = controller.AddState(EffectState, Math.Max(length, 0.5f));
             if (length > 0f) play.events.Add(new AnimationEvent { functionName = "OnAnimationEnd", time = length });
+            if (strike > 0f) play.events.Add(new AnimationEvent { functionName = "OnAnimationEvent", time = strike });
             effect.AddComponent<Animator>().runtimeAnimatorController = controller;
             Component c = effect.AddComponent(script);
             PrefabBuilder.Fill(c, 0);

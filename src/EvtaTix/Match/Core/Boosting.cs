@@ -63,7 +63,7 @@ namespace EvtaTix.Match.Core
                 }
                 else
                 {
-                    SingletonGameObject<VFXManager>.Instance.InitBoosterEffect(type, firstBoardPiece.transform.position, () =>
+                    SingletonGameObject<VFXManager>.Instance.InitBoosterEffect(type, firstBoardPiece.transform.position, null, () =>
                     {
                         _machine.ChangeState<Matching>();
 
