@@ -12,6 +12,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using EvtaTix.LevelEditor;
+using EvtaTix.Utilities;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -22,7 +23,8 @@ public static class EditorEntry
     /// <summary>The level that `--editor LEVEL` opens, or null for the game's own start.</summary>
     public static int? Level;
 
-    /// <summary>Boots the game's managers, then opens the editor scene on the level in place of the start-up steps.</summary>
+    /// <summary>Boots the game's managers, then opens the editor scene on the level in place of the start-up steps, and loads the
+    /// shared content as start-up does.</summary>
     public static void Open(int level)
     {
         Engine.RegisterScene("LevelEditor", () => Build(level));
@@ -34,6 +36,17 @@ public static class EditorEntry
         AddConfirmButton();
         SceneManager.LoadScene("LevelEditor");
         Engine.Step();
+        // The shared content (the boosters' and currencies' entries) that start-up's DownloadSharedAssets step loads, from
+        // the shipped copy.
+        string shared = GameSceneManager.GetSharedUIAssetBundleName();
+        bool done = false;
+        AssetBundleCache.LoadLatestAssetBundle(shared, true, bundle =>
+        {
+            ContentManager.Instance.LoadFromDownloadedAssetBundle(bundle, shared);
+            bundle.Unload(false);
+            done = true;
+        }, () => done = true);
+        Engine.RunUntil(() => done, 5);
     }
 
     private static void AddConfirmButton()
