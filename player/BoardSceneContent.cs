@@ -71,6 +71,9 @@ public static class BoardSceneContent
         BoosterContent.Build(prefabs);
         BoardEffectsContent.Build(board.transform, vfx, prefabs);
         pool.Init();
+        // The goal counter's bump as its count changes.
+        var goal = (Animation)Get(((List<ComponentController>)Get(UIManager.Instance, "_componentControllers")).OfType<ObjectiveItemComponent>().First(), "_gemAnimation");
+        if (goal.GetClip(GameConstants.GoalBumpAnimationName) == null) goal.AddClip(Clip(GameConstants.GoalBumpAnimationName, 0.3f), GameConstants.GoalBumpAnimationName);
         LevelEndContent.Register(SingletonGameObject<UIManager>.Instance);
     }
 

@@ -165,6 +165,11 @@ public static class GamePlayer
         controller.gameObject.AddComponent<Canvas>().sortingOrder = 15;
         Stretch(controller.transform);
         Stretch(controller.transform.Find("StartupScreenBackground").gameObject.AddComponent<UnityEngine.UI.Image>().transform);
+        // The title's tweens: once Play shows, the background settles, then the logo grows in.
+        ContentParts.Set(ContentParts.Get(controller, "_backgroundTweener"), "_tweenStates", new[] { LevelEndContent.State("Enter", false, false,
+            LevelEndContent.Tween(Tween.TweenStateData.TweenTypeEnum.Scale, 0.5f, true, Vector3.one)) });
+        ContentParts.Set(ContentParts.Get(controller, "_logoTweener"), "_tweenStates", new[] { LevelEndContent.State("Enter", false, false,
+            LevelEndContent.Tween(Tween.TweenStateData.TweenTypeEnum.Scale, 0.5f, false, Vector3.one)) });
         StartupFsm.Build(controller);
     }
 }

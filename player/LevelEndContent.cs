@@ -82,7 +82,7 @@ public static class LevelEndContent
         Object.DestroyImmediate(popups.OfType<PausePopupController>().First().transform.Find("Cancel").gameObject);
     }
 
-    private static TweenState State(string name, bool playNext, bool destroy, params TweenStateData[] tweens)
+    public static TweenState State(string name, bool playNext, bool destroy, params TweenStateData[] tweens)
     {
         return new TweenState
         {
@@ -91,13 +91,13 @@ public static class LevelEndContent
         };
     }
 
-    private static TweenStateData Tween(TweenStateData.TweenTypeEnum type, float seconds, bool callback, Vector3 target = default)
+    public static TweenStateData Tween(TweenStateData.TweenTypeEnum type, float seconds, bool callback, Vector3 target = default)
     {
         return new TweenStateData { TweenType = type, Time = new Vector2(0f, seconds), PostTweenCallback = callback, TargetVector3 = target };
     }
 
     /// <summary>A curve from the start point to the end point, bent by the two control points between.</summary>
-    private static void Path(LeanTweenPath path, Vector3 from, Vector3 to)
+    public static void Path(LeanTweenPath path, Vector3 from, Vector3 to)
     {
         path.vec3 = new[] { from, to + Vector3.up * 100f, from + Vector3.up * 100f, to };
     }

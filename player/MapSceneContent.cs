@@ -5,7 +5,8 @@
 // camera that follows the camera target inside the map's bounds, the cinematic camera) and the touch
 // input controller. The character's idle behaviour is its PlayMaker graph.
 // BuildMapUI completes the map's interface prefabs that UIManager holds (the HUD's lives panel, badges
-// and notices; the quest panel's reward slots, flying star and animator states) as the prefabs hold them;
+// and notices; the quest panel's reward slots, flying star, its path and animator states; the quest row's
+// button tween) as the prefabs hold them;
 // the HUD's part shows only when it runs before the map HUD first opens (the game scene's set-up).
 using System.Collections.Generic;
 using System.Linq;
@@ -218,14 +219,15 @@ public static class MapSceneContent
                 Transform tips = ((GameObject)Get(questPanel, "_bonusLayoutRoot")).transform;
                 Set(questPanel, "_bonusTipImages", Enumerable.Range(1, 3).Select(i => UIChild(tips, "BonusTip" + i).AddComponent<Image>()).ToArray());
                 Set(questPanel, "_bonusTipCountTexts", Enumerable.Range(1, 3).Select(i => UIChild(tips, "BonusTipCount" + i).AddComponent<TMPro.TextMeshProUGUI>()).ToArray());
-                // The star that flies from the panel's counter to the quest it is spent on, then goes.
+                // The star that flies along the panel's path from its counter to the quest it is spent on, then goes; the
+                // quest's button answers as it lands.
                 var star = ((GameObject)Get(questPanel, "_starPrefab")).AddComponent<Tween.TweenController>();
-                Set(star, "_tweenStates", new[] { new Tween.TweenState
-                {
-                    Name = "Fly", ToggleObjects = new GameObject[0], StateFX = new ParticleSystem[0], ToggleImages = new Image[0],
-                    TweenData = new[] { new Tween.TweenStateData { TweenType = Tween.TweenStateData.TweenTypeEnum.Scale, Time = new Vector2(0f, 0.5f), PostTweenCallback = true } },
-                    DestroyOnComplete = true, DontWaitForParticles = true
-                } });
+                Set(star, "_tweenStates", new[] { LevelEndContent.State("Fly", false, true,
+                    LevelEndContent.Tween(Tween.TweenStateData.TweenTypeEnum.Scale, 0.5f, true), LevelEndContent.Tween(Tween.TweenStateData.TweenTypeEnum.Move, 0.5f, false)) });
+                LevelEndContent.Path((LeanTweenPath)Get(questPanel, "_starPath"), new Vector3(0f, -300f, 0f), new Vector3(-300f, 200f, 0f));
+                var item = ((List<ComponentController>)Get(ui, "_componentControllers")).OfType<QuestPanelItemComponent>().First();
+                Set(Get(item, "_buttonTween"), "_tweenStates", new[] { LevelEndContent.State("Press", false, false,
+                    LevelEndContent.Tween(Tween.TweenStateData.TweenTypeEnum.Scale, 0.2f, false, Vector3.one)) });
                 // Its animator tells the panel of the states it enters (the panel starts its transitions at Idle).
                 var animator = (Animator)Get(questPanel, "_animator");
                 foreach (AnimatorState state in animator.runtimeAnimatorController.states.Where(st => !st.behaviours.OfType<UIStateBehaviour>().Any()))
