@@ -88,7 +88,7 @@ public static class LeagueContent
         });
     }
 
-    /// <summary>The speaker says a line, the leaderboard opens, and once it closes (and the ending has
+    /// <summary>The speaker says a line (which Skip ends too), the leaderboard opens, and once it closes (and the ending has
     /// claimed the rewards) the map's input and HUD come back and the dialogue panel closes.</summary>
     private static GameObject Sequence(string name, Character2D speaker, string line, EndOfContentLeaguePopupController leaderboard, bool claim)
     {
@@ -111,6 +111,7 @@ public static class LeagueContent
             fsm.AddState(steps[i].Item1, steps[i].Item2);
             if (i > 0) fsm.AddTransition(steps[i - 1].Item1, "FINISHED", steps[i].Item1);
         }
+        fsm.AddTransition("Line", "SKIP", "Hide");
         return fsm.gameObject;
     }
 
