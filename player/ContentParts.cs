@@ -1,5 +1,5 @@
 // What the scenes' and prefabs' contents share: the serialized fields that Unity fills from a saved scene
-// or prefab, blank sprites, and plain child objects.
+// or prefab, blank sprites, PlayMaker graphs, and plain child objects.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -27,6 +27,16 @@ public static class ContentParts
         Sprite sprite = Sprite.Create(new Texture2D(width * 100, height * 100), new Rect(0, 0, width * 100, height * 100), new Vector2(0.5f, 0.5f));
         sprite.name = name;
         return sprite;
+    }
+
+    /// <summary>A PlayMaker graph of that name on the object, with the analytics that record its states, as a graph's asset
+    /// carries them.</summary>
+    public static PlayMakerFSM Graph(GameObject owner, string name)
+    {
+        var fsm = owner.AddComponent<PlayMakerFSM>();
+        fsm.FsmName = name;
+        Set(owner.AddComponent<PlayMakerAnalytics>(), "_fsmComponent", fsm);
+        return fsm;
     }
 
     public static GameObject Child(Transform parent, string name, Vector2 localPosition)

@@ -35,8 +35,7 @@ public static class FtueContent
     private static GameObject BuildFirstTutorial()
     {
         var tutorial = new GameObject(FirstTutorial);
-        var fsm = tutorial.AddComponent<PlayMakerFSM>();
-        fsm.FsmName = FirstTutorial;
+        PlayMakerFSM fsm = Graph(tutorial, FirstTutorial);
         fsm.AddState("Message", new OpenFTUEMessagePopup { locString = FirstTutorial + "_Message" });
         fsm.AddState("Wait For Close", new WaitForPopupEvent
         {

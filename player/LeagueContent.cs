@@ -92,8 +92,7 @@ public static class LeagueContent
     /// claimed the rewards) the map's input and HUD come back and the dialogue panel closes.</summary>
     private static GameObject Sequence(string name, Character2D speaker, string line, EndOfContentLeaguePopupController leaderboard, bool claim)
     {
-        var fsm = new GameObject(name).AddComponent<PlayMakerFSM>();
-        fsm.FsmName = name;
+        PlayMakerFSM fsm = Graph(new GameObject(name), name);
         var steps = new List<(string, FsmStateAction)>
         {
             ("Setup", new SetupQuestSequence { characters = new[] { speaker } }),

@@ -150,8 +150,7 @@ public static class MapSceneContent
         var inventory = character.AddComponent<CharacterInventory>();
         Set(inventory, "_props", new System.Collections.Generic.List<GameObject> { wateringCan });
 
-        var idle = character.AddComponent<PlayMakerFSM>();
-        idle.FsmName = "Idle Behavior";
+        PlayMakerFSM idle = Graph(character, "Idle Behavior");
         idle.AddVariable(new FsmString("animationTrigger"));
         idle.AddState("Idle");
         idle.AddState("Chat", new OpenCharacterChatBubblePopup { locString = "Chat_Joy_Tap", autoDestroyDelay = 2f });

@@ -1,5 +1,5 @@
 // The startup PlayMakerFSM as its asset holds it: one state a start-up step, in the order their data
-// needs, each moving on with "StateComplete".
+// needs, each moving on with "StateComplete"; and the analytics that record its states.
 using System;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -17,6 +17,7 @@ public static class StartupFsm
     public static void Build(StartupScreenController controller)
     {
         PlayMakerFSM fsm = controller.GetComponent<PlayMakerFSM>();
+        ContentParts.Set(controller.gameObject.AddComponent<PlayMakerAnalytics>(), "_fsmComponent", fsm);
         fsm.Fsm.AddVariable(new FsmBool("UseLocalData"));
         fsm.Fsm.AddVariable(new FsmBool("UseLocalAsset"));
         string previous = null;
