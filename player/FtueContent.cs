@@ -1,11 +1,15 @@
 // What the tutorials' and the dialogue's assets hold, as they are saved: the first tutorial's prefab,
 // which the FTUE content list (src/Resources/Content/FTUEElements.json) names by its path (its PlayMaker
-// graph opens the tutorial's message and ends when the message is closed); the tutorial message popup's
-// full-screen button, which closes it; the end-of-day popup's three reward slots; and the dialogue
-// panel that UIManager shows with the map: the panel with its text, two speakers with their name
-// badges and the continue arrow, and the letterbox, on a canvas group that fades them.
+// graph opens the tutorial's message and ends when the message is closed); level 1's board tutorial, named
+// there too (board input goes only to the cells it shows, its message says so, and the player's first red
+// gem cleared gives the board back); each shipped quest's sequence, which the shared content names by its
+// entry (it shows Joy again, whom the quest panel hid, and does what the quest's result needs); the
+// tutorial message popup's full-screen button, which closes it; the end-of-day popup's three reward slots;
+// and the dialogue panel that UIManager shows with the map: the panel with its text, two speakers with
+// their name badges and the continue arrow, and the letterbox, on a canvas group that fades them.
 using System.Linq;
 using EvtaTix.Playmaker.Actions;
+using HutongGames.PlayMaker;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,11 +18,22 @@ using static ContentParts;
 public static class FtueContent
 {
     public const string FirstTutorial = "FTUE_Map_Level1";
+    public const string BoardTutorial = "FTUE_Board_Level1";
 
     public static void Register(UIManager ui)
     {
         if (Resources.Load<GameObject>("FTUE/" + FirstTutorial) == null)
+        {
             Resources.Register("FTUE/" + FirstTutorial, Engine.BuildAsset(BuildFirstTutorial));
+            Resources.Register("FTUE/" + BoardTutorial, Engine.BuildAsset(() => Steps(BoardTutorial,
+                ("Restrict", new RestrictBoardInput { Coordinates = new FsmVector2[] { new Vector2(0f, 3f), new Vector2(0f, 4f), new Vector2(0f, 5f) }, Restrict = true }),
+                ("Message", new OpenFTUEMessagePopup { locString = BoardTutorial + "_Message" }),
+                ("Wait For Collect", new WaitForCollectEvent { CollectedPieceName = "RedGem" }),
+                ("Unrestrict", new RestrictBoardInput { Coordinates = new FsmVector2[0], Restrict = false }))));
+            QuestSequence("Quest_Q1_Fountain", ("Select Fountain", new SelectQuestItem { questItem = "Fountain", selectedItemConfig = new FsmInt() }));
+            QuestSequence("Quest_Q1_Garden", ("Clear Weeds", new ObstacleGroupUpdate { questId = "Q1_Garden" }));
+            QuestSequence("Quest_Q1_Bench");
+        }
         Set(ui, "_characterDialogPrefab", DialogPanelPrefab());
         var popups = (System.Collections.Generic.List<PopupController>)Get(ui, "_popupControllers");
         FTUEDialoguePopup message = popups.OfType<FTUEDialoguePopup>().First();
@@ -44,6 +59,25 @@ public static class FtueContent
         });
         fsm.AddTransition("Message", "FINISHED", "Wait For Close");
         return tutorial;
+    }
+
+    /// <summary>A quest's sequence: Joy shows again, then the steps of the quest's result.</summary>
+    private static void QuestSequence(string name, params (string, FsmStateAction)[] result)
+    {
+        Resources.Register("Quests/" + name, Engine.BuildAsset(() => Steps(name, result.Prepend(("Show Joy", new ShowCharacter { characterName = Characters.Joy })).ToArray())));
+    }
+
+    /// <summary>A graph whose states run one after the other, each on to the next when it finishes.</summary>
+    private static GameObject Steps(string name, params (string, FsmStateAction)[] steps)
+    {
+        var owner = new GameObject(name);
+        PlayMakerFSM fsm = Graph(owner, name);
+        for (int i = 0; i < steps.Length; i++)
+        {
+            fsm.AddState(steps[i].Item1, steps[i].Item2);
+            if (i > 0) fsm.AddTransition(steps[i - 1].Item1, "FINISHED", steps[i].Item1);
+        }
+        return owner;
     }
 
     public static GameObject DialogPanelPrefab()

@@ -160,7 +160,11 @@ public class BoosterTests : IDisposable
     /// under its id and the new player changed by newPlayer (merged over the stand-in's).</summary>
     private void StartMap(LevelProfile level, string newPlayer)
     {
-        _cmd = GameRun.StartMap(beforeBoot: () => ServeLevel(level, newPlayer));
+        _cmd = GameRun.StartMap(beforeBoot: () =>
+        {
+            ServeLevel(level, newPlayer);
+            GameRun.BoardTutorialDone();
+        });
     }
 
     /// <summary>The server stand-in's configuration for the run that StartMap starts.</summary>

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using EvtaTix.Match.Core;
+using GameSparks.StandIn;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +40,17 @@ public static class GameRun
             Engine.Run(1f);
         }
         return commands;
+    }
+
+    /// <summary>The run's new player has done level 1's board tutorial, for a test of another job on level 1's board; merged
+    /// into the run's server configuration, so call it after GamePlayer.Setup and after the test's own configuration.</summary>
+    public static void BoardTutorialDone()
+    {
+        string path = GameSparksServer.ConfigPath;
+        JObject config = File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+        config.Merge(new JObject { ["newPlayer"] = new JObject { ["profile"] = new JObject { ["CompletedFTUEs"] = new JArray(FtueContent.BoardTutorial) } } });
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, config.ToString());
     }
 
     /// <summary>A board of the rows, given top first: ' ' is no slot, a letter a gem of that colour (B, R, Y, O, G, P),

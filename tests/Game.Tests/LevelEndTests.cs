@@ -143,6 +143,7 @@ public class LevelEndTests
             string[] rows = { "BYBYBY", "YBYBYB", "BYBYBY", "YBYBYB", "BYBYBY", bottomRow };
             File.WriteAllText(Path.Combine(assets, "Levels", "Level1.bytes"), JsonConvert.SerializeObject(Level(moves, rows)));
             Application.streamingAssetsPath = assets;
+            GameRun.BoardTutorialDone();
         });
         Assert.True(_commands.Click("PlayButton"));
         Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("Play"), 5f));

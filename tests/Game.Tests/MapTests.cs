@@ -277,6 +277,9 @@ public class MapTests
         Assert.Contains("Q1_Fountain", Player.PlayerData.CompletedQuests);
         Assert.Equal(4, Player.EnergyBalance);
         Assert.Equal("4", UIManager.Instance.MapHUD.EnergyAmount.text);
+        // The quest's sequence asks for the new fountain to be picked.
+        Popup<ItemSelectPopupController>().GridObject.GetComponentsInChildren<ItemSelectComponent>()[0].OnSelect();
+        Do("click ConfirmButton", "wait 1.5");
 
         // Reopened, the panel shows the completed quest leave the list and takes input again.
         Do("click QuestPanelButton", "wait 2");

@@ -66,6 +66,31 @@ public class TutorialTests
         Assert.False(GameManager.Instance.Commands.IsExecuting);
     }
 
+    /// <summary>Level 1's board tutorial: its message, then board taps reach only the red gems it shows until they are
+    /// collected; then every cell takes taps again, and the tutorial is done.</summary>
+    [Fact]
+    public void Level1sBoardTutorialTakesTapsOnlyOnTheCellsItShowsUntilTheirCollect()
+    {
+        GameRun.StartMap();
+        Assert.True(Input.Click("PlayButton"));
+        Assert.True(Engine.RunUntil(() => Input.Click("Play"), 2));
+        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("Clear the three red gems at the bottom!"), 10));
+        Assert.True(Engine.RunUntil(() => Input.Click("FullScreenCloseBtn"), 2));
+        BoardManager board = BoardManager.Instance;
+        Assert.True(Engine.RunUntil(() => board.IsBoardInState<Matchable>() && UIManager.Instance.PopupCount == 0, 2));
+        Func<BoardBaseObject> outside = () => board.CurrentBoard.GetAllPieces()
+            .First(p => (p.Info.Row > 0 || p.Info.Column < 3) && MatchSolver.GetMatches(board.CurrentBoard, p) != null);
+
+        PlayerInput.Touch(outside().CachedTransform.position, 0f);
+        Engine.Run(1f);
+        Assert.Equal(20, board.CurrentSession.Moves);
+        PlayerInput.Touch(board.CurrentBoard.GetPiece(0, 4).CachedTransform.position, 0f);
+        Assert.True(Engine.RunUntil(() => board.IsBoardInState<Matchable>() && board.CurrentSession.Moves == 19, 5));
+        Assert.Contains(FtueContent.BoardTutorial, PlayerPersistenceManager.Instance.PlayerData.CompletedFTUEs);
+        PlayerInput.Touch(outside().CachedTransform.position, 0f);
+        Assert.True(Engine.RunUntil(() => board.CurrentSession.Moves == 18, 5));
+    }
+
     private static Character2D Speaker(string nameKey)
     {
         return Engine.BuildAsset(() =>
