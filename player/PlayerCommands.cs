@@ -59,7 +59,8 @@ public class PlayerCommands
     }
 
     /// <summary>Presses the active Button or Toggle named NAME that no scrim or fader blocks, in the topmost popup first;
-    /// of several of that name, the which-th in the screen's order. A button that is not interactable is refused.</summary>
+    /// of several of that name, the which-th in the screen's order. One that is blocked gets a second to clear, as a
+    /// person waits for a closing popup's fade; one that is not interactable is refused.</summary>
     public bool Click(string name, int which = 1)
     {
         List<Selectable> named = ScreenPrinter.Popups().Select(p => p.GetComponentsInChildren<Selectable>()
@@ -67,6 +68,7 @@ public class PlayerCommands
             .FirstOrDefault(l => l.Count > 0) ?? ScreenPrinter.VisibleButtons().Where(s => s.name == name).ToList();
         Selectable target = named.ElementAtOrDefault(which - 1);
         if (target == null) { _out.WriteLine("no active button named " + name + (which > 1 ? " number " + which : "")); return false; }
+        Engine.RunUntil(() => !ScreenPrinter.Blocked(target), 1f);
         if (ScreenPrinter.Blocked(target)) { _out.WriteLine(name + " is blocked: something drawn over it takes the touch (the scrim, the fader)"); return false; }
         if (!(target is Button b ? b.Press() : ((Toggle)target).Press())) { _out.WriteLine(name + " is not interactable"); return false; }
         Engine.Step();
