@@ -1,15 +1,12 @@
 // Stand-in for Prime31's Google Play billing plug-in (Prime31 GoogleIAB, GoogleIABManager events,
 // GooglePurchase, GoogleSkuInfo, IAPProduct): billing is supported; the product list is the catalogue's
 // in-app products (their Play listing in stubs/GameSparks/Data/server.json); every purchase answers
-// unpaid (purchaseFailedEvent, cancelled) unless a test has called SetNextPurchasePaidForTest. A paid
-// purchase carries a signature that the game's server checks (VerifyPurchase); unconsumed purchases are
-// kept under persistentDataPath, as the store keeps them.
+// unpaid (purchaseFailedEvent, cancelled) unless a test has called SetNextPurchasePaidForTest. The game's
+// server accepts (VerifyPurchase) only a purchase made paid that way in this process; unconsumed purchases
+// are kept in memory for each persistentDataPath.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using GameSparks.StandIn;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -101,34 +98,26 @@ namespace Prime31
     {
         private const int UserCancelled = -1005;
         private const int ItemUnavailable = 4;
-        private const string StoreKey = "stand-in Play Store signing key";
 
         private static bool _nextPurchasePaid;
+        private static readonly List<GooglePurchase> _issued = new List<GooglePurchase>();
         private static List<GooglePurchase> _owned;
         private static string _ownedPath;
 
         // A new run of the app starts unpaid, whatever an earlier test asked for.
         static GoogleIAB() { Engine.RunReset += () => _nextPurchasePaid = false; }
 
-        private static string OwnedPath { get { return Path.Combine(Application.persistentDataPath, "Prime31", "purchases.json"); } }
-
         private static List<GooglePurchase> Owned
         {
             get
             {
-                if (_owned == null || _ownedPath != OwnedPath)
+                if (_owned == null || _ownedPath != Application.persistentDataPath)
                 {
-                    _ownedPath = OwnedPath;
-                    _owned = File.Exists(_ownedPath) ? JsonConvert.DeserializeObject<List<GooglePurchase>>(File.ReadAllText(_ownedPath)) : new List<GooglePurchase>();
+                    _ownedPath = Application.persistentDataPath;
+                    _owned = new List<GooglePurchase>();
                 }
                 return _owned;
             }
-        }
-
-        private static void Save()
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(_ownedPath));
-            File.WriteAllText(_ownedPath, JsonConvert.SerializeObject(_owned, Formatting.Indented));
         }
 
         private static void Record(string call) { Debug.Log("[Prime31] " + call); }
@@ -164,7 +153,7 @@ namespace Prime31
                 if (!paid) { GoogleIABManager.PurchaseFailed("Purchase cancelled: no payment is made on this machine", UserCancelled); return; }
                 GooglePurchase purchase = Paid(sku, developerPayload);
                 Owned.Add(purchase);
-                Save();
+                _issued.Add(purchase);
                 GoogleIABManager.PurchaseSucceeded(purchase);
             });
         }
@@ -177,7 +166,6 @@ namespace Prime31
                 GooglePurchase purchase = Owned.FirstOrDefault(p => string.Equals(p.productId, sku, StringComparison.OrdinalIgnoreCase));
                 if (purchase == null) { GoogleIABManager.ConsumeFailed("Item not owned: " + sku); return; }
                 Owned.Remove(purchase);
-                Save();
                 GoogleIABManager.ConsumeSucceeded(purchase);
             });
         }
@@ -212,22 +200,14 @@ namespace Prime31
             {
                 purchase.orderId, purchase.packageName, purchase.productId, purchase.purchaseTime, purchaseState = 0, purchase.developerPayload, purchase.purchaseToken
             });
-            purchase.signature = Sign(purchase.originalJson);
+            purchase.signature = Guid.NewGuid().ToString("N");
             return purchase;
         }
 
-        private static string Sign(string data)
-        {
-            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(StoreKey)))
-                return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(data)));
-        }
-
-        /// <summary>The purchase a receipt describes when its signature is the store's, else null.</summary>
+        /// <summary>The paid purchase this process issued with that receipt and signature, else null.</summary>
         internal static GooglePurchase VerifyPurchase(string originalJson, string signature)
         {
-            if (string.IsNullOrEmpty(originalJson) || signature != Sign(originalJson)) return null;
-            var purchase = JsonConvert.DeserializeObject<GooglePurchase>(originalJson);
-            return purchase.purchaseState == GooglePurchaseState.Purchased ? purchase : null;
+            return _issued.FirstOrDefault(p => p.originalJson == originalJson && p.signature == signature);
         }
     }
 }
