@@ -303,7 +303,6 @@ namespace GameSparks.StandIn
                 { "inventory", GSJson.FromObject(p.virtualGoods) },
                 { "currency", new Dictionary<string, object> { { "named", GSJson.FromObject(p.currencies) } } }
             };
-            if (!string.IsNullOrEmpty(p.profile.ActiveSubscriptionProduct)) result["activeSubscriptionProduct"] = p.profile.ActiveSubscriptionProduct;
             return result;
         }
 
@@ -365,37 +364,25 @@ namespace GameSparks.StandIn
             return new Dictionary<string, object> { { "scriptData", InventoryReturn(p) } };
         }
 
+        /// <summary>Redeems a Google Play purchase: the signed data and signature must be those of a purchase
+        /// the billing stand-in made paid, not redeemed before, for a product in the catalogue.</summary>
         private static Dictionary<string, object> GooglePlayBuyGoods(GSData request, PlayerRecord p)
         {
-            string orderId;
-            VirtualGoodData good;
-            Dictionary<string, object> error = RedeemGooglePurchase(request.GetString("signedData"), request.GetString("signature"), p, out orderId, out good);
-            if (error != null) return error;
+            Prime31.GooglePurchase purchase = Prime31.GoogleIAB.VerifyPurchase(request.GetString("signedData"), request.GetString("signature"));
+            if (purchase == null) return Fail("verificationError", "INVALID_SIGNATURE");
+            string orderId = purchase.orderId;
+            if (State.redeemedOrders.Contains(orderId)) return Fail("verificationError", "ALREADY_REDEEMED");
+            string productId = purchase.productId;
+            VirtualGoodData good = Data.virtualGoods.FirstOrDefault(g => string.Equals(g.googlePlayProductId, productId, StringComparison.OrdinalIgnoreCase));
+            if (good == null) return Fail("verificationError", "NO_MATCHING_GOOD");
+            State.redeemedOrders.Add(orderId);
+            Grant(p, good, 1);
             return new Dictionary<string, object>
             {
                 { "boughtItems", new List<object> { new Dictionary<string, object> { { "shortCode", good.shortCode }, { "quantity", 1L } } } },
                 { "transactionIds", new List<object> { orderId } },
                 { "scriptData", InventoryReturn(p) }
             };
-        }
-
-        /// <summary>Redeems a Google Play purchase: the signed data and signature must be those of a purchase
-        /// the billing stand-in made paid, not redeemed before, for a product in the catalogue. Answers the
-        /// error, or null when the good was given.</summary>
-        internal static Dictionary<string, object> RedeemGooglePurchase(string signedData, string signature, PlayerRecord p, out string orderId, out VirtualGoodData good)
-        {
-            orderId = null;
-            good = null;
-            Prime31.GooglePurchase purchase = Prime31.GoogleIAB.VerifyPurchase(signedData, signature);
-            if (purchase == null) return Fail("verificationError", "INVALID_SIGNATURE");
-            orderId = purchase.orderId;
-            if (State.redeemedOrders.Contains(orderId)) return Fail("verificationError", "ALREADY_REDEEMED");
-            string productId = purchase.productId;
-            good = Data.virtualGoods.FirstOrDefault(g => string.Equals(g.googlePlayProductId, productId, StringComparison.OrdinalIgnoreCase));
-            if (good == null) return Fail("verificationError", "NO_MATCHING_GOOD");
-            State.redeemedOrders.Add(orderId);
-            Grant(p, good, 1);
-            return null;
         }
 
         private static Dictionary<string, object> GetDownloadable(GSData request)

@@ -84,7 +84,6 @@ namespace GameSparks.StandIn
         public List<string> CompletedFTUEs = new List<string>();
         public Dictionary<string, int> MaxEventLevels = new Dictionary<string, int>();
         public Dictionary<string, int> EquippedItems = new Dictionary<string, int>();
-        public string ActiveSubscriptionProduct = "";
     }
 
     internal class MessageRecord { public string messageId, title, subTitle, summary; public Dictionary<string, int> rewards = new Dictionary<string, int>(); }

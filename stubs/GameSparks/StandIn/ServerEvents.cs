@@ -126,18 +126,6 @@ namespace GameSparks.StandIn
                 case "CLAIM_LEAGUE_REWARD": return ClaimLeagueReward(p);
                 case "GET_DAILY_SPIN": return DailySpin(p);
                 case "CLAIM_DAILY_SPIN": return ClaimDailySpin(p, Int(r, "SPIN_ID"));
-                case "ANDROID_IAP_PROCESS_RECEIPT":
-                {
-                    string orderId;
-                    VirtualGoodData good;
-                    var error = GameSparksServer.RedeemGooglePurchase(Str(r, "RECEIPT"), Str(r, "SIGNATURE"), p, out orderId, out good);
-                    if (error != null) throw new EventError("RECEIPT", "INVALID");
-                    return GameSparksServer.InventoryReturn(p);
-                }
-                case "IOS_IAP_PROCESS_RECEIPT":
-                    // No App Store on this machine: no receipt verifies.
-                    Str(r, "RECEIPT");
-                    throw new EventError("RECEIPT", "INVALID");
                 default:
                     throw new EventError("eventKey", "INVALID");
             }
