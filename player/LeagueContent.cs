@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EvtaTix.Playmaker.Actions;
 using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using UnityEngine.UI;
 using static ContentParts;
@@ -112,21 +113,5 @@ public static class LeagueContent
             if (i > 0) fsm.AddTransition(steps[i - 1].Item1, "FINISHED", steps[i].Item1);
         }
         return fsm.gameObject;
-    }
-
-    /// <summary>A graph's Call Method step (PlayMaker's stock action): a method of the game's active
-    /// component of the named type, called with the parameters.</summary>
-    public class CallMethod : FsmStateAction
-    {
-        public string behaviour;
-        public string methodName;
-        public object[] parameters = new object[0];
-
-        public override void OnEnter()
-        {
-            System.Type type = typeof(GameManager).Assembly.GetType(behaviour);
-            type.GetMethod(methodName).Invoke(Object.FindObjectOfType(type), parameters);
-            Finish();
-        }
     }
 }
