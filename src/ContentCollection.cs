@@ -8,19 +8,8 @@ public class ContentCollection<T> : ScriptableObject where T : ContentEntry
 {
 	public List<T> ContentItems = new List<T>();
 
-	/// <summary>
-	/// Called once the content manager holds the entries; collections that prepare their entries
-	/// override it.
-	/// </summary>
-	public virtual void OnContentAdded()
-	{
-	}
-
-	/// <summary>
-	/// Called when the content manager drops the collection; collections that hold loaded assets
-	/// release them here.
-	/// </summary>
-	public virtual void UnloadContent()
-	{
-	}
+	// The content manager calls these when it has added the collection and when it drops it; the
+	// collections here prepare and release nothing.
+	public void OnContentAdded() { }
+	public void UnloadContent() { }
 }

@@ -28,10 +28,8 @@ namespace EvtaTix.SD.UI { }
 namespace EvtaTix.SocialData { }
 namespace EvtaTix.Tournaments { }
 namespace EvtaTix.UI { }
-namespace EvtaTix.Match.Core.Pieces { }
 namespace EvtaTix.Match.Managers { }
 namespace EvtaTix.Match.Modifier { }
 namespace MatchGame.Commands { }
-namespace Orientation { }
 namespace Phoenix { }
 namespace Utilities { }
