@@ -354,8 +354,8 @@ public class PostLevelWinPopupController : PopupController {
     /// _winState so OnSkip knows which trigger to fire.
     /// </summary>
     public override void StateBehaviorOnEnter(string stringValue, AnimatorStateInfo stateInfo) {              
-        // These defaults mean one coin worth 1 per unit of currency. They are only replaced when
-        // the amount is above the coin cap.
+        // These defaults mean one coin worth 1 per unit of currency. Banner always replaces the coin
+        // count with the reward, and the worth of each coin only when the reward is above the coin cap.
         var coinTweenNumber = _currencyTotalAmount;
         var coinTweenQuantityPerCoin = 1;
         var coinTweenMod = 0;
