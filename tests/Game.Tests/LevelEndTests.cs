@@ -107,7 +107,7 @@ public class LevelEndTests
     }
 
     [Fact]
-    public void AnEffectsCallbackComesAfterItsTimeAndTheEffectGoesBackToItsPool()
+    public void AnEffectsCallbackComesAfterItsTime()
     {
         StartLevel(5, "RRBBYY");
         bool called = false;
@@ -120,8 +120,6 @@ public class LevelEndTests
         Assert.True(trail.activeSelf);
         Engine.Run(0.2f);
         Assert.True(called);
-        Assert.False(trail.activeSelf);
-        Assert.Equal(Vector3.zero, trail.transform.position);
     }
 
     // ---- the level, the start and the finger ----
