@@ -1,6 +1,6 @@
 // Stand-in for the Adjust attribution SDK (com.adjust.sdk Adjust, AdjustConfig, AdjustEvent,
-// AdjustAttribution, AdjustEnvironment, AdjustLogLevel): what the game sends is recorded
-// (AdjustStandIn.Calls) and printed; no attribution is answered on this machine unless a test gives one.
+// AdjustAttribution, AdjustEnvironment, AdjustLogLevel): what the game sends is printed;
+// no attribution is answered on this machine unless a test gives one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,11 +81,6 @@ namespace com.adjust.sdk
 
     public static class AdjustStandIn
     {
-        private static readonly List<string> _calls = new List<string>();
-
-        /// <summary>What the game sent to Adjust, in order.</summary>
-        public static IReadOnlyList<string> Calls { get { return _calls; } }
-
         internal static AdjustConfig Config;
 
         /// <summary>For a test: the install's attribution arrives, as Adjust's servers would send it.</summary>
@@ -96,7 +91,6 @@ namespace com.adjust.sdk
 
         internal static void Record(string call)
         {
-            _calls.Add(call);
             Debug.Log("[Adjust] " + call);
         }
     }

@@ -1,20 +1,15 @@
 // Stand-in for the Bugsnag error-reporting notifier for Unity (Bugsnag): once created, the log messages
-// at or above NotifyLevel are what it would send; they are recorded (Bugsnag.Notifications) and printed.
-using System.Collections.Generic;
+// at or above NotifyLevel are what it would send; they are printed.
 using UnityEngine;
 
 public class Bugsnag : MonoBehaviour
 {
     public enum LogSeverity { Log, Warning, Assert, Error, Exception }
 
-    private static readonly List<string> _notifications = new List<string>();
     private static string _user = "";
 
     public static LogSeverity NotifyLevel { get; set; } = LogSeverity.Exception;
     public static string ReleaseStage { get; set; } = "production";
-
-    /// <summary>The reports sent, in order (severity, message, user, release stage).</summary>
-    public static IReadOnlyList<string> Notifications { get { return _notifications; } }
 
     public static void createBugsnagInstance(GameObject gameObject, string apiKey)
     {
@@ -38,7 +33,6 @@ public class Bugsnag : MonoBehaviour
             : type == LogType.Assert ? LogSeverity.Assert : type == LogType.Warning ? LogSeverity.Warning : LogSeverity.Log;
         if (severity < NotifyLevel || condition.StartsWith("[Bugsnag]")) return;
         string report = severity + ": " + condition + " (user " + _user + ", stage " + ReleaseStage + ")";
-        _notifications.Add(report);
         Debug.Log("[Bugsnag] notify " + report);
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Facebook's service behind the SDK: the local stand-in account and its friends and
 // incoming app requests (stubs/Facebook/Data/facebook.json), the access tokens it issued, the session
 // the SDK keeps and the requests sent (a file under persistentDataPath), and the Graph API answers for
-// the queries the game makes (/me with fields, /me/apprequests). Every SDK call is recorded and printed.
+// the queries the game makes (/me with fields, /me/apprequests). Every SDK call is printed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,7 +25,6 @@ namespace Facebook.Unity
             public int nextRequest;
         }
 
-        private static readonly List<string> _calls = new List<string>();
         private static JObject _data;
         private static string _dataPath;
         private static Session _session;
@@ -37,15 +36,11 @@ namespace Facebook.Unity
         /// <summary>The stand-in account, its friends and its incoming app requests.</summary>
         public static string DataFile { get; set; } = Path.Combine(AppContext.BaseDirectory, "Facebook", "Data", "facebook.json");
 
-        /// <summary>Every SDK call made, in order.</summary>
-        public static IReadOnlyList<string> Calls { get { return _calls; } }
-
         /// <summary>The app requests sent (to, message, title, data), kept with the session.</summary>
         public static IReadOnlyList<JObject> SentRequests { get { return State.sentRequests; } }
 
         internal static void Record(string call)
         {
-            _calls.Add(call);
             Debug.Log("[Facebook] " + call);
         }
 

@@ -33,14 +33,12 @@ namespace HutongGames.PlayMaker
         public GameObject GameObject { get { return owner == null ? null : owner.gameObject; } }
         public string OwnerName { get { return owner == null ? "" : owner.name; } }
         public FsmState[] States { get { return states; } }
-        public FsmTransition[] GlobalTransitions { get { return globalTransitions; } }
         public FsmVariables Variables { get { return variables; } }
         /// <summary>The state the FSM enters when it starts: the first state added unless set.</summary>
         public string StartState { get { return startState; } set { startState = value; } }
         public FsmState ActiveState { get { return activeState; } }
         public string ActiveStateName { get { return activeState == null ? "" : activeState.Name; } }
         public FsmState PreviousActiveState { get { return previousActiveState; } }
-        public bool Started { get { return started; } }
         /// <summary>The FSM reached a finished state that no transition leads out of, and left it.</summary>
         public bool Finished { get { return finished; } }
 
@@ -76,12 +74,7 @@ namespace HutongGames.PlayMaker
         // ---- variables ----
         public FsmBool GetFsmBool(string varName) { return variables.GetFsmBool(varName); }
         public FsmInt GetFsmInt(string varName) { return variables.GetFsmInt(varName); }
-        public FsmFloat GetFsmFloat(string varName) { return variables.GetFsmFloat(varName); }
-        public FsmString GetFsmString(string varName) { return variables.GetFsmString(varName); }
-        public FsmGameObject GetFsmGameObject(string varName) { return variables.GetFsmGameObject(varName); }
         public FsmObject GetFsmObject(string varName) { return variables.GetFsmObject(varName); }
-        public FsmVector2 GetFsmVector2(string varName) { return variables.GetFsmVector2(varName); }
-        public FsmVector3 GetFsmVector3(string varName) { return variables.GetFsmVector3(varName); }
 
         public GameObject GetOwnerDefaultTarget(FsmOwnerDefault ownerDefault)
         {
@@ -187,11 +180,6 @@ namespace HutongGames.PlayMaker
         public void BroadcastEvent(string eventName)
         {
             foreach (PlayMakerFSM f in UnityEngine.Object.FindObjectsOfType<PlayMakerFSM>()) f.Fsm.Event(eventName);
-        }
-
-        public void BroadcastEvent(FsmEvent fsmEvent)
-        {
-            if (fsmEvent != null) BroadcastEvent(fsmEvent.Name);
         }
 
         private void ExitState(FsmState s)

@@ -11,13 +11,11 @@ namespace HutongGames.PlayMaker
         private static readonly Dictionary<string, FsmEvent> _events = new Dictionary<string, FsmEvent>();
 
         private string name;
-        private bool isGlobal;
 
         private FsmEvent() { }
         public FsmEvent(string name) { this.name = name; }
 
         public string Name { get { return name; } }
-        public bool IsGlobal { get { return isGlobal; } set { isGlobal = value; } }
 
         /// <summary>Sent by a state once all its actions have finished.</summary>
         public static FsmEvent Finished { get { return GetFsmEvent("FINISHED"); } }
@@ -42,7 +40,6 @@ namespace HutongGames.PlayMaker
         public FsmTransition(string eventName, string toState) { this.eventName = eventName; this.toState = toState; }
 
         public string EventName { get { return eventName; } }
-        public FsmEvent FsmEvent { get { return FsmEvent.GetFsmEvent(eventName); } }
         public string ToState { get { return toState; } }
     }
 }

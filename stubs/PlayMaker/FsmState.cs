@@ -29,7 +29,6 @@ namespace HutongGames.PlayMaker
         public FsmTransition[] Transitions { get { return transitions; } }
         /// <summary>The actions run one after another: each is entered when the one before it finishes.</summary>
         public bool IsSequence { get { return isSequence; } set { isSequence = value; } }
-        public bool Active { get { return active; } }
         /// <summary>Real time since startup when the state was last entered.</summary>
         public float RealStartTime { get { return realStartTime; } }
         /// <summary>Seconds spent in the state since it was last entered (until it was left).</summary>

@@ -17,9 +17,6 @@ namespace HutongGames.PlayMaker
 
         public Fsm Fsm { get { return fsm; } }
         public FsmState State { get { return state; } }
-        /// <summary>The GameObject that owns the FSM.</summary>
-        public GameObject Owner { get { return fsm == null ? null : fsm.GameObject; } }
-        public string Name { get { return GetType().Name; } }
         public bool Finished { get { return finished; } }
         /// <summary>Entered and not yet finished or exited.</summary>
         public bool Active { get { return entered && !finished; } }
@@ -47,6 +44,5 @@ namespace HutongGames.PlayMaker
         public void Finish() { finished = true; }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return fsm.Owner.StartCoroutine(routine); }
-        public void StopCoroutine(Coroutine routine) { fsm.Owner.StopCoroutine(routine); }
     }
 }

@@ -46,7 +46,6 @@ namespace HutongGames.PlayMaker
     {
         private float value;
         public FsmFloat() { }
-        public FsmFloat(string name) : base(name) { }
         public float Value { get { return value; } set { this.value = value; } }
         public override object RawValue { get { return value; } set { this.value = (float)value; } }
         public static implicit operator FsmFloat(float value) { return new FsmFloat { Value = value }; }
@@ -82,7 +81,6 @@ namespace HutongGames.PlayMaker
         public FsmObject(string name) : base(name) { }
         public UnityEngine.Object Value { get { return value; } set { this.value = value; } }
         public override object RawValue { get { return value; } set { this.value = (UnityEngine.Object)value; } }
-        public static implicit operator FsmObject(UnityEngine.Object value) { return new FsmObject { Value = value }; }
     }
 
     [Serializable]
@@ -90,7 +88,6 @@ namespace HutongGames.PlayMaker
     {
         private Vector2 value;
         public FsmVector2() { }
-        public FsmVector2(string name) : base(name) { }
         public Vector2 Value { get { return value; } set { this.value = value; } }
         public override object RawValue { get { return value; } set { this.value = (Vector2)value; } }
         public static implicit operator FsmVector2(Vector2 value) { return new FsmVector2 { Value = value }; }
@@ -101,7 +98,6 @@ namespace HutongGames.PlayMaker
     {
         private Vector3 value;
         public FsmVector3() { }
-        public FsmVector3(string name) : base(name) { }
         public Vector3 Value { get { return value; } set { this.value = value; } }
         public override object RawValue { get { return value; } set { this.value = (Vector3)value; } }
         public static implicit operator FsmVector3(Vector3 value) { return new FsmVector3 { Value = value }; }
@@ -125,16 +121,12 @@ namespace HutongGames.PlayMaker
     {
         private List<NamedVariable> variables = new List<NamedVariable>();
 
-        public NamedVariable[] GetAllNamedVariables() { return variables.ToArray(); }
-
         public T AddVariable<T>(T variable) where T : NamedVariable
         {
             variables.RemoveAll(v => v.Name == variable.Name && v.GetType() == variable.GetType());
             variables.Add(variable);
             return variable;
         }
-
-        public NamedVariable GetVariable(string name) { return variables.Find(v => v.Name == name); }
 
         internal NamedVariable Find(string name, Type type) { return variables.Find(v => v.Name == name && v.GetType() == type); }
 
@@ -146,11 +138,7 @@ namespace HutongGames.PlayMaker
 
         public FsmBool GetFsmBool(string name) { return Get<FsmBool>(name); }
         public FsmInt GetFsmInt(string name) { return Get<FsmInt>(name); }
-        public FsmFloat GetFsmFloat(string name) { return Get<FsmFloat>(name); }
         public FsmString GetFsmString(string name) { return Get<FsmString>(name); }
-        public FsmGameObject GetFsmGameObject(string name) { return Get<FsmGameObject>(name); }
         public FsmObject GetFsmObject(string name) { return Get<FsmObject>(name); }
-        public FsmVector2 GetFsmVector2(string name) { return Get<FsmVector2>(name); }
-        public FsmVector3 GetFsmVector3(string name) { return Get<FsmVector3>(name); }
     }
 }

@@ -9,7 +9,6 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] private string _text = "";
-        [SerializeField] private float _fontSize = 36f;
         [SerializeField] private Material _fontSharedMaterial;
         [SerializeField] private int _pageToDisplay = 1;
         [SerializeField] private int _maxVisibleCharacters = 99999;
@@ -21,13 +20,6 @@ namespace TMPro
             set { _text = value ?? ""; _textInfo = null; }
         }
         public void SetText(string sourceText) { text = sourceText; }
-
-        public float fontSize { get { return _fontSize; } set { _fontSize = value; } }
-        public float alpha
-        {
-            get { return color.a; }
-            set { Color c = color; c.a = value; color = c; }
-        }
         public Material fontSharedMaterial { get { return _fontSharedMaterial; } set { _fontSharedMaterial = value; } }
         public int pageToDisplay { get { return _pageToDisplay; } set { _pageToDisplay = value; } }
         public int maxVisibleCharacters { get { return _maxVisibleCharacters; } set { _maxVisibleCharacters = value; } }

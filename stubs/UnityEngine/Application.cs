@@ -5,7 +5,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
     public enum ThreadPriority { Low, BelowNormal, Normal, High = 4 }
@@ -18,7 +17,6 @@ namespace UnityEngine
         public static event LogCallback logMessageReceivedThreaded;
         public static event Func<bool> wantsToQuit;
         public static event Action quitting;
-        public static event Action<bool> focusChanged;
 
         /// <summary>Whether log lines are printed to standard output (the tests may turn it off).</summary>
         public static bool PrintLog { get; set; } = true;
@@ -38,24 +36,13 @@ namespace UnityEngine
             set { _persistentDataPath = value; Directory.CreateDirectory(value); PlayerPrefs.Reload(); }
         }
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string dataPath { get; set; } = AppContext.BaseDirectory;
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return true; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isFocused { get { return !Engine.Paused; } }
-        public static string version { get; set; } = "1.0.0";
-        public static string unityVersion { get { return "2019.4.0f1"; } }
         public static string identifier { get; set; } = "com.evtatix.game";
-        public static string productName { get; set; } = "Game";
-        public static string companyName { get; set; } = "EvtaTix";
-        public static string buildGUID { get { return "00000000000000000000000000000000"; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = 60;
-        public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; }
 
         private static bool _inLogCallback;
@@ -85,7 +72,5 @@ namespace UnityEngine
         /// <summary>What OpenURL was last asked to open; nothing is opened on this machine.</summary>
         public static string LastOpenedUrl { get; private set; }
         public static void OpenURL(string url) { LastOpenedUrl = url; Debug.Log("OpenURL: " + url); }
-
-        internal static void RaiseFocus(bool focus) { focusChanged?.Invoke(focus); }
     }
 }

@@ -29,36 +29,9 @@ namespace UnityEngine
 
         private AssetBundle() { }
 
-        public bool isStreamedSceneAssetBundle { get { return false; } }
-
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() { return _loadedBundles.ToList(); }
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (AssetBundle b in _loadedBundles.ToList()) b.Unload(unloadAllObjects); }
-
-        public static AssetBundle LoadFromFile(string path) { return LoadFromFile(path, 0, 0); }
-        public static AssetBundle LoadFromFile(string path, uint crc) { return LoadFromFile(path, crc, 0); }
-        public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
-        {
-            if (Directory.Exists(path))
-            {
-                var bundle = new AssetBundle { name = Path.GetFileName(path.TrimEnd('/', '\\')), _folder = path };
-                foreach (string f in Directory.GetFiles(path, "*", SearchOption.AllDirectories).OrderBy(f => f))
-                    bundle._entries[Path.GetFileNameWithoutExtension(f)] = new Entry { file = Path.GetRelativePath(path, f) };
-                return Register(bundle);
-            }
-            if (!File.Exists(path))
-            {
-                Debug.LogError("Unable to open archive file: " + path);
-                return null;
-            }
-            return Parse(File.ReadAllBytes(path), Path.GetDirectoryName(Path.GetFullPath(path)), Path.GetFileNameWithoutExtension(path));
-        }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return AssetBundleCreateRequest.Start(() => LoadFromFile(path)); }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc) { return LoadFromFileAsync(path); }
-
         public static AssetBundle LoadFromMemory(byte[] binary) { return LoadFromMemory(binary, 0); }
         public static AssetBundle LoadFromMemory(byte[] binary, uint crc) { return Parse(binary, Application.streamingAssetsPath, "Memory"); }
         public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return AssetBundleCreateRequest.Start(() => LoadFromMemory(binary)); }
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary, uint crc) { return LoadFromMemoryAsync(binary); }
 
         private static AssetBundle Parse(byte[] data, string folder, string fallbackName)
         {
@@ -92,9 +65,6 @@ namespace UnityEngine
             return bundle;
         }
 
-        public string[] GetAllAssetNames() { return _entries.Keys.ToArray(); }
-        public bool Contains(string name) { return _entries.ContainsKey(name); }
-
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
         public Object LoadAsset(string name, Type type)
@@ -111,17 +81,6 @@ namespace UnityEngine
             _objects[key] = asset;
             return asset;
         }
-
-        public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return LoadAssetAsync(name, typeof(T)); }
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) { return AssetBundleRequest.Start(() => new[] { LoadAsset(name, type) }); }
-
-        public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
-        public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
-        public Object[] LoadAllAssets(Type type) { return _entries.Keys.Select(n => LoadAsset(n, type)).Where(o => o != null).ToArray(); }
-        public AssetBundleRequest LoadAllAssetsAsync() { return LoadAllAssetsAsync(typeof(Object)); }
-        public AssetBundleRequest LoadAllAssetsAsync<T>() where T : Object { return LoadAllAssetsAsync(typeof(T)); }
-        public AssetBundleRequest LoadAllAssetsAsync(Type type) { return AssetBundleRequest.Start(() => LoadAllAssets(type)); }
 
         /// <summary>Unloads the bundle; with true, the objects loaded from it are destroyed as well.</summary>
         public void Unload(bool unloadAllLoadedObjects)
@@ -169,20 +128,6 @@ namespace UnityEngine
         {
             AssetBundleCreateRequest r = null;
             r = new AssetBundleCreateRequest(() => r.assetBundle = load());
-            return r;
-        }
-    }
-
-    public class AssetBundleRequest : AsyncOperation
-    {
-        private AssetBundleRequest(Action work) : base(work) { }
-        public Object[] allAssets { get; private set; }
-        public Object asset { get { return allAssets != null && allAssets.Length > 0 ? allAssets[0] : null; } }
-
-        internal static AssetBundleRequest Start(Func<Object[]> load)
-        {
-            AssetBundleRequest r = null;
-            r = new AssetBundleRequest(() => r.allAssets = load());
             return r;
         }
     }

@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -19,11 +18,6 @@ namespace UnityEngine
             return new AssetBundleManifest { _hashes = JsonConvert.DeserializeObject<Dictionary<string, string>>(json) };
         }
 
-        public string[] GetAllAssetBundles() { return _hashes.Keys.ToArray(); }
-        public string[] GetAllAssetBundlesWithVariant() { return new string[0]; }
-        public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
-        public string[] GetDirectDependencies(string assetBundleName) { return new string[0]; }
-
         public Hash128 GetAssetBundleHash(string assetBundleName)
         {
             string hash;
@@ -36,8 +30,6 @@ namespace UnityEngine
         private readonly ulong _high, _low;
 
         public Hash128(ulong u64_0, ulong u64_1) { _high = u64_0; _low = u64_1; }
-
-        public bool isValid { get { return _high != 0 || _low != 0; } }
 
         /// <summary>Reads up to 32 hex digits, as ToString writes them.</summary>
         public static Hash128 Parse(string hashString)

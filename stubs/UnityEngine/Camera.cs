@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
 
     public class Camera : Behaviour
     {
@@ -19,32 +18,20 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture { get; set; }
-        public DepthTextureMode depthTextureMode { get; set; }
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public bool useOcclusionCulling { get; set; } = true;
 
         public float aspect { get { return _aspect > 0 ? _aspect : (float)pixelWidth / pixelHeight; } set { _aspect = value; } }
-        public void ResetAspect() { _aspect = -1f; }
         public int pixelWidth { get { return Mathf.RoundToInt((targetTexture != null ? targetTexture.width : Screen.width) * rect.width); } }
         public int pixelHeight { get { return Mathf.RoundToInt((targetTexture != null ? targetTexture.height : Screen.height) * rect.height); } }
         public Rect pixelRect { get { return new Rect(rect.x * pixelWidth / rect.width, rect.y * pixelHeight / rect.height, pixelWidth, pixelHeight); } }
-        public Vector3 velocity { get { return Vector3.zero; } }
 
         public static Camera main
         {
             get { return Engine.FindAll(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); }
         }
-        public static Camera current { get { return main; } }
-        public static Camera[] allCameras { get { return Engine.FindAll(typeof(Camera), false).Cast<Camera>().ToArray(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         // Half the height of the view at that distance in front of the camera.
         private float HalfHeight(float distance)
@@ -76,9 +63,6 @@ namespace UnityEngine
             Vector3 origin = ViewportToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
             return new Ray(origin, orthographic ? transform.forward : origin - transform.position);
         }
-
-        /// <summary>Renders the camera's view: nothing is drawn in the stand-in.</summary>
-        public void Render() { }
     }
 
     public struct Ray
@@ -98,26 +82,17 @@ namespace UnityEngine
 
         public Vector3 center { get { return _center; } set { _center = value; } }
         public Vector3 extents { get { return _extents; } set { _extents = value; } }
-        public Vector3 size { get { return _extents * 2f; } set { _extents = value * 0.5f; } }
         public Vector3 min { get { return _center - _extents; } set { SetMinMax(value, max); } }
         public Vector3 max { get { return _center + _extents; } set { SetMinMax(min, value); } }
 
         public void SetMinMax(Vector3 min, Vector3 max) { _extents = (max - min) * 0.5f; _center = min + _extents; }
         public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
         public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-        public void Expand(float amount) { _extents += Vector3.one * (amount * 0.5f); }
-        public void Expand(Vector3 amount) { _extents += amount * 0.5f; }
         public bool Contains(Vector3 p)
         {
             Vector3 lo = min, hi = max;
             return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
         }
-        public bool Intersects(Bounds b)
-        {
-            return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
-        }
-        public Vector3 ClosestPoint(Vector3 p) { return Vector3.Min(Vector3.Max(p, min), max); }
-        public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
         /// <summary>Whether the ray meets the box, and how far along it (0 when it starts inside).</summary>
         public bool IntersectRay(Ray ray, out float distance)
         {
@@ -139,7 +114,6 @@ namespace UnityEngine
             distance = tmin;
             return true;
         }
-        public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
 
         public static bool operator ==(Bounds a, Bounds b) { return a._center == b._center && a._extents == b._extents; }
         public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }

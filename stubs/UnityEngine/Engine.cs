@@ -49,8 +49,6 @@ namespace UnityEngine
             if (!_sceneBuilders.ContainsKey(name)) _sceneOrder.Add(name);
             _sceneBuilders[name] = build;
         }
-        public static IEnumerable<string> RegisteredScenes { get { return _sceneOrder; } }
-        internal static string SceneNameAt(int buildIndex) { return buildIndex >= 0 && buildIndex < _sceneOrder.Count ? _sceneOrder[buildIndex] : null; }
         internal static bool HasScene(string name) { return _sceneBuilders.ContainsKey(name); }
 
         /// <summary>Builds objects that belong to no scene (prefab assets): their scripts never run.</summary>
@@ -279,10 +277,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour mb, string method)
         {
             _invokes.RemoveAll(i => i.target == (object)mb && (method == null || i.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return _invokes.Any(i => i.target == (object)mb && (method == null || i.method == method));
         }
 
         // ---- the frame ----

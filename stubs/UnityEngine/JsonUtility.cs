@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.JsonUtility, handed on to Newtonsoft.Json with Unity's rule for what is
-// serialized: public fields and [SerializeField] private ones.
+// Unity's rule for what is serialized (public fields and [SerializeField] private ones), handed on to
+// Newtonsoft.Json for the JSON assets that Resources reads into ScriptableObjects.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,23 +58,5 @@ namespace UnityEngine
             placeholder.name = path;
             return placeholder;
         }
-    }
-
-    public static class JsonUtility
-    {
-        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
-        {
-            ContractResolver = UnityContractResolver.Instance,
-            ReferenceLoopHandling = ReferenceLoopHandling.Ignore
-        };
-
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
-        }
-        public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, Settings); }
-        public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, Settings); }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, Settings); }
     }
 }

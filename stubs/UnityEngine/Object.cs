@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get { return _name; } set { _name = value; } }
         public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() { return _id; }
         public override int GetHashCode() { return _id; }
         public override bool Equals(object other) { return other is Object o ? this == o : (other == null && !this); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -53,23 +51,14 @@ namespace UnityEngine
         {
             return (T)Instantiate((Object)original, parent, worldPositionStays);
         }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation);
-        }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             return (T)Instantiate((Object)original, position, rotation, parent);
         }
         public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
         {
             return Cloner.Clone(original, parent, instantiateInWorldSpace, null);
-        }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Clone(original, null, false, t => { t.position = position; t.rotation = rotation; });
         }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
         {
@@ -77,11 +66,8 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return (T)Engine.FindAll(typeof(T), includeInactive).FirstOrDefault(); }
         public static Object FindObjectOfType(Type type) { return Engine.FindAll(type, false).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindAll(typeof(T), false).Cast<T>().ToArray(); }
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return Engine.FindAll(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return Engine.FindAll(type, false).ToArray(); }
     }
 
     [Flags]

@@ -28,17 +28,11 @@ namespace UnityEngine
         internal static void Reload() { _values = null; }
 
         public static void SetInt(string key, int value) { Values[key] = (long)value; Save(); }
-        public static void SetFloat(string key, float value) { Values[key] = (double)value; Save(); }
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
         public static int GetInt(string key, int defaultValue = 0)
         {
             object v;
             return Values.TryGetValue(key, out v) && (v is long || v is double) ? System.Convert.ToInt32(v) : defaultValue;
-        }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && (v is long || v is double) ? System.Convert.ToSingle(v) : defaultValue;
         }
         public static string GetString(string key, string defaultValue = "")
         {
@@ -47,7 +41,6 @@ namespace UnityEngine
         }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values)); }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's art objects and renderers: Texture, Texture2D, RenderTexture, Sprite, Material,
-// Shader, Font, Renderer, SpriteRenderer, MeshRenderer, TrailRenderer, UnityEngine.Rendering.CompareFunction.
+// Shader, Renderer, SpriteRenderer, MeshRenderer, TrailRenderer, UnityEngine.Rendering.CompareFunction.
 // Art is a placeholder that holds its name and size; renderers hold what is set (sprite, colour, sorting,
 // materials).
 using System;
@@ -8,7 +8,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
 
     public class Texture : Object
@@ -16,7 +15,6 @@ namespace UnityEngine
         protected int _width = 8, _height = 8;
         public virtual int width { get { return _width; } set { _width = value; } }
         public virtual int height { get { return _height; } set { _height = value; } }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public sealed class Texture2D : Texture
@@ -33,8 +31,6 @@ namespace UnityEngine
             format = textureFormat;
             _pixels = new Color[width * height];
         }
-
-        public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
         public void SetPixels(Color[] colors)
         {
             if (colors.Length != _width * _height) throw new ArgumentException("Texture2D.SetPixels: size of data to be filled was larger than the size of data available in the source array.");
@@ -67,7 +63,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) { _width = width; _height = height; }
     }
 
     public sealed class Sprite : Object
@@ -108,28 +103,18 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = -1;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return Get("_MainTex_offset", Vector2.zero); } set { _values["_MainTex_offset"] = value; } }
         public Vector2 mainTextureScale { get { return Get("_MainTex_scale", Vector2.one); } set { _values["_MainTex_scale"] = value; } }
 
         private T Get<T>(string key, T fallback) { object v; return _values.TryGetValue(key, out v) && v is T t ? t : fallback; }
-        public bool HasProperty(string name) { return _values.ContainsKey(name); }
         public void SetFloat(string name, float value) { _values[name] = value; }
         public float GetFloat(string name) { return Get(name, 0f); }
         public void SetInt(string name, int value) { SetFloat(name, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetColor(string name, Color value) { _values[name] = value; }
         public Color GetColor(string name) { return Get(name, Color.white); }
         public void SetTexture(string name, Texture value) { _values[name] = value; }
-        public Texture GetTexture(string name) { return Get<Texture>(name, null); }
         // A shader here is a name without source, so it declares no tags.
         public string GetTag(string tag, bool searchFallbacks, string defaultValue = "") { return defaultValue; }
-    }
-
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     public class Renderer : Component

@@ -37,38 +37,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        public static Object[] LoadAll(string path, Type type)
-        {
-            var result = new List<Object>();
-            string prefix = path.TrimEnd('/') + "/";
-            foreach (var pair in _registered.Where(p => p.Key == path || p.Key.StartsWith(prefix)).OrderBy(p => p.Key))
-                if (type.IsInstanceOfType(pair.Value)) result.Add(pair.Value);
-            string dir = Path.Combine(Root, path);
-            if (Directory.Exists(dir))
-                foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f))
-                {
-                    string rel = Path.ChangeExtension(Path.GetRelativePath(Root, f), null).Replace('\\', '/');
-                    if (_registered.ContainsKey(rel)) continue;
-                    Object o = Load(rel, type);
-                    if (o != null) result.Add(o);
-                }
-            return result.ToArray();
-        }
-
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var request = new ResourceRequest();
-            request.Start(() => request.asset = Load(path, type));
-            return request;
-        }
-
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(() => { }); }
-        public static void UnloadAsset(Object asset) { }
-
         private static string FindFile(string path)
         {
             string basePath = Path.Combine(Root, path);
@@ -98,12 +66,6 @@ namespace UnityEngine
         }
     }
 
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
-        internal void Start(Action work) { work(); Complete(); }
-    }
-
     public class TextAsset : Object
     {
         private readonly byte[] _bytes;
@@ -118,7 +80,6 @@ namespace UnityEngine
                 return System.Text.Encoding.UTF8.GetString(_bytes, skip, _bytes.Length - skip);
             }
         }
-        public byte[] bytes { get { return _bytes; } }
         public override string ToString() { return text; }
     }
 

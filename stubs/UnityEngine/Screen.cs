@@ -5,21 +5,6 @@ namespace UnityEngine
 {
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
     public enum DeviceOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, FaceUp = 5, FaceDown = 6 }
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-
-    public struct Resolution
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-        public int refreshRate { get; set; }
-        public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
-    }
-
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
-    }
 
     public static class Screen
     {
@@ -38,12 +23,6 @@ namespace UnityEngine
         public static int width { get { return IsPortrait(_current) ? _short : _long; } }
         public static int height { get { return IsPortrait(_current) ? _long : _short; } }
         public static float dpi { get; set; } = 420f;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static bool fullScreen { get; set; } = true;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-        public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
 
         /// <summary>The screen's orientation now; setting a fixed one turns the screen to it, AutoRotation lets it follow the device.</summary>
         public static ScreenOrientation orientation
@@ -56,15 +35,6 @@ namespace UnityEngine
                 else if (value != ScreenOrientation.Unknown) _current = value;
             }
         }
-
-        /// <summary>Sets the panel's size in pixels as seen in the current orientation.</summary>
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            _long = Mathf.Max(width, height);
-            _short = Mathf.Min(width, height);
-            fullScreen = fullscreen;
-        }
-        public static void SetResolution(int width, int height, FullScreenMode mode) { SetResolution(width, height, mode != FullScreenMode.Windowed); }
 
         internal static void FollowDevice()
         {

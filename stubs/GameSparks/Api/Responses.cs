@@ -10,8 +10,6 @@ namespace GameSparks.Core
         protected readonly GSData response;
 
         public GSTypedResponse(GSData data) { response = data; }
-
-        public GSData BaseData { get { return response; } }
         public string JSONString { get { return response.JSON; } }
         public bool HasErrors { get { return response.ContainsKey("error"); } }
         public GSData Errors { get { return response.GetGSData("error"); } }

@@ -35,8 +35,6 @@ namespace GameSparks.Core
         }
         public int? GetInt(string name) { object v = Get(name); return IsNumber(v) ? Convert.ToInt32(v) : (int?)null; }
         public long? GetLong(string name) { object v = Get(name); return IsNumber(v) ? Convert.ToInt64(v) : (long?)null; }
-        public double? GetDouble(string name) { object v = Get(name); return IsNumber(v) ? Convert.ToDouble(v) : (double?)null; }
-        public double? GetNumber(string name) { return GetDouble(name); }
         public bool? GetBoolean(string name) { object v = Get(name); return v is bool b ? b : (bool?)null; }
 
         public GSData GetGSData(string name)

@@ -403,6 +403,5 @@ namespace GameSparks.StandIn
         }
 
         internal static PlayerRecord Player(string userId) { return userId != null && State.players.ContainsKey(userId) ? State.players[userId] : null; }
-        internal static IEnumerable<PlayerRecord> Players { get { return State.players.Values; } }
     }
 }

@@ -88,5 +88,5 @@ namespace GameSparks.StandIn
 
     internal class MessageRecord { public string messageId, title, subTitle, summary; public Dictionary<string, int> rewards = new Dictionary<string, int>(); }
 
-    internal class LeagueRecord { public string id; public long endTimeUtc; public int score, levels; public bool announced, completed, claimed; }
+    internal class LeagueRecord { public string id; public long endTimeUtc; public int score, levels; public bool completed, claimed; }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.EventSystems: UIBehaviour, the EventSystem with a raycast over the UI's
-// rectangles, the event data and the handler interfaces that the stand-ins use.
+// rectangles, and the pointer's event data.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
@@ -57,9 +57,5 @@ namespace UnityEngine.EventSystems
         public int depth;
         public int sortingOrder;
         public Vector2 screenPosition;
-        public bool isValid { get { return gameObject != null; } }
     }
-
-    public interface IEventSystemHandler { }
-    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 }

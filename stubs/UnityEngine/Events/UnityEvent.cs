@@ -10,8 +10,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     [Serializable]
     public class PersistentCall
@@ -28,13 +26,10 @@ namespace UnityEngine.Events
         [NonSerialized] internal List<Delegate> listeners = new List<Delegate>();
 
         public int GetPersistentEventCount() { return persistentCalls.Count; }
-        public string GetPersistentMethodName(int index) { return persistentCalls[index].methodName; }
-        public Object GetPersistentTarget(int index) { return persistentCalls[index].target; }
         public void AddPersistentListener(Object target, string methodName, object argument = null)
         {
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
-        public void RemoveAllListeners() { (listeners ?? (listeners = new List<Delegate>())).Clear(); }
         protected void AddDelegate(Delegate d) { (listeners ?? (listeners = new List<Delegate>())).Add(d); }
         protected void RemoveDelegate(Delegate d) { listeners?.Remove(d); }
 
@@ -64,14 +59,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
         public void Invoke(T0 arg0) { InvokeAll(new object[] { arg0 }); }
-    }
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
-        public void Invoke(T0 arg0, T1 arg1) { InvokeAll(new object[] { arg0, arg1 }); }
     }
 }

@@ -1,13 +1,11 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are what the player registers with
 // Engine.RegisterScene; loads and unloads complete on the next frame, as Unity's do.
-using System;
 using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
 
     public struct Scene
     {
@@ -15,13 +13,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
 
         public string name { get { return data == null ? null : data.name; } }
-        public string path { get { return data == null ? "" : "Assets/Scenes/" + data.name + ".unity"; } }
-        public int buildIndex { get { return data == null ? -1 : data.buildIndex; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
-        public int handle { get { return data == null ? 0 : data.handle; } }
-        public int rootCount { get { return data == null ? 0 : data.roots.Count; } }
         public bool IsValid() { return data != null; }
-        public GameObject[] GetRootGameObjects() { return data == null ? new GameObject[0] : data.roots.ToArray(); }
 
         public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
         public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
@@ -33,32 +26,16 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount { get { return Engine.scenes.Count; } }
-        public static int sceneCountInBuildSettings { get { return Engine.RegisteredScenes.Count(); } }
 
         internal static void RaiseLoaded(Scene s, LoadSceneMode mode) { sceneLoaded?.Invoke(s, mode); }
         internal static void RaiseUnloaded(Scene s) { sceneUnloaded?.Invoke(s); }
-
-        public static Scene GetActiveScene() { return new Scene(Engine.activeScene); }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            Scene old = GetActiveScene();
-            Engine.activeScene = scene.data;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
         public static Scene GetSceneAt(int index) { return new Scene(Engine.scenes[index]); }
         public static Scene GetSceneByName(string name) { return new Scene(Engine.scenes.FirstOrDefault(s => s.name == name)); }
-        public static Scene GetSceneByBuildIndex(int index) { return GetSceneByName(Engine.SceneNameAt(index)); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-        public static void LoadScene(int index, LoadSceneMode mode = LoadSceneMode.Single) { LoadSceneAsync(Engine.SceneNameAt(index), mode); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode = LoadSceneMode.Single) { return LoadSceneAsync(Engine.SceneNameAt(index), mode); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (sceneName == null || !Engine.HasScene(sceneName))
@@ -70,15 +47,10 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(int index) { return UnloadSceneAsync(GetSceneByBuildIndex(index)); }
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             if (!scene.IsValid()) return null;
             return new AsyncOperation(() => Engine.UnloadSceneNow(scene.data));
         }
-        public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options) { return UnloadSceneAsync(sceneName); }
-        [Obsolete] public static bool UnloadScene(string sceneName) { Engine.UnloadSceneNow(GetSceneByName(sceneName).data); return true; }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) { go.MoveToScene(scene.data); }
     }
 }
