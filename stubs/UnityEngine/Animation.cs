@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
@@ -63,12 +62,6 @@ namespace UnityEngine
             states.Add(s);
             return s;
         }
-        public AnimatorControllerParameter AddParameter(string paramName, AnimatorControllerParameterType type)
-        {
-            var p = new AnimatorControllerParameter { name = paramName, type = type };
-            parameters.Add(p);
-            return p;
-        }
         public AnimatorState FindState(int hash) { return states.FirstOrDefault(s => s.nameHash == hash || Animator.StringToHash("Base Layer." + s.name) == hash); }
         public AnimationClip[] animationClips
         {
@@ -104,14 +97,9 @@ namespace UnityEngine
 
         public bool IsName(string name) { return _name != null && (name == _name || name == "Base Layer." + _name); }
         public bool IsTag(string tag) { return _name != null && tag == _tag; }
-        public int fullPathHash { get { return _name == null ? 0 : Animator.StringToHash("Base Layer." + _name); } }
-        public int shortNameHash { get { return _name == null ? 0 : Animator.StringToHash(_name); } }
-        public int nameHash { get { return fullPathHash; } }
-        public int tagHash { get { return Animator.StringToHash(_tag ?? ""); } }
         public float normalizedTime { get { return _length > 0 ? _time / _length : (_name == null ? 0f : 1f); } }
         public float length { get { return _length; } }
         public float speed { get { return _speed; } }
-        public float speedMultiplier { get { return 1f; } }
         public bool loop { get { return _loop; } }
     }
 
@@ -122,8 +110,6 @@ namespace UnityEngine
         [SerializeField] private RuntimeAnimatorController _controller;
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public bool applyRootMotion { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
 
         [NonSerialized] private List<Param> _params = new List<Param>();
@@ -154,15 +140,9 @@ namespace UnityEngine
                 _state = null;
             }
         }
-        public bool isInitialized { get { return _initialised && _controller != null; } }
-        public bool hasBoundPlayables { get { return _controller != null; } }
-        public int layerCount { get { return 1; } }
-        public string GetLayerName(int layerIndex) { return "Base Layer"; }
 
         // ---- parameters ----
         public AnimatorControllerParameter[] parameters { get { Ensure(); return _params.Select(p => p.def).ToArray(); } }
-        public int parameterCount { get { Ensure(); return _params.Count; } }
-        public AnimatorControllerParameter GetParameter(int index) { return parameters[index]; }
 
         private Param Find(int hash) { return _params.FirstOrDefault(p => p.def.nameHash == hash); }
         private Param Get(string name, AnimatorControllerParameterType type)
@@ -182,21 +162,15 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { Get(name, AnimatorControllerParameterType.Float).f = value; }
         public void SetFloat(int id, float value) { Param p = Get(id); if (p != null) p.f = value; }
-        public float GetFloat(string name) { return Get(name, AnimatorControllerParameterType.Float).f; }
-        public float GetFloat(int id) { Param p = Get(id); return p == null ? 0f : p.f; }
         public void SetInteger(string name, int value) { Get(name, AnimatorControllerParameterType.Int).i = value; }
         public void SetInteger(int id, int value) { Param p = Get(id); if (p != null) p.i = value; }
-        public int GetInteger(string name) { return Get(name, AnimatorControllerParameterType.Int).i; }
-        public int GetInteger(int id) { Param p = Get(id); return p == null ? 0 : p.i; }
         public void SetBool(string name, bool value) { Get(name, AnimatorControllerParameterType.Bool).b = value; }
         public void SetBool(int id, bool value) { Param p = Get(id); if (p != null) p.b = value; }
         public bool GetBool(string name) { return Get(name, AnimatorControllerParameterType.Bool).b; }
-        public bool GetBool(int id) { Param p = Get(id); return p != null && p.b; }
 
         /// <summary>A trigger that names a state of the controller enters that state at the animator's next update, as a
         /// transition on that trigger does; any other trigger stays set until reset.</summary>
         public void SetTrigger(string name) { SetTrigger(StringToHash(name), name); }
-        public void SetTrigger(int id) { SetTrigger(id, null); }
         private void SetTrigger(int id, string name)
         {
             Ensure();
@@ -205,7 +179,6 @@ namespace UnityEngine
             Param p = name != null ? Get(name, AnimatorControllerParameterType.Trigger) : Get(id);
             if (p != null) p.b = true;
         }
-        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
         public void ResetTrigger(int id)
         {
             Ensure();
@@ -216,10 +189,7 @@ namespace UnityEngine
 
         // ---- states ----
         public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
-        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
             Ensure();
@@ -229,16 +199,12 @@ namespace UnityEngine
             EnterState(target);
             if (!float.IsNegativeInfinity(normalizedTime)) _stateTime = normalizedTime * target.length;
         }
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName); }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Play(stateName, layer); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Ensure();
             return _state == null ? new AnimatorStateInfo() : new AnimatorStateInfo(_state, _stateTime, speed);
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-        public bool IsInTransition(int layerIndex) { return false; }
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour { return GetBehaviours<T>().FirstOrDefault(); }
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour { Ensure(); return _behaviours.Values.SelectMany(l => l).OfType<T>().ToArray(); }
@@ -370,8 +336,6 @@ namespace UnityEngine
         [SerializeField] private List<string> _clipNames = new List<string>();
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
-        public AnimationCullingType cullingType { get; set; }
 
         [NonSerialized] private Dictionary<string, AnimationState> _states;
 
@@ -445,8 +409,6 @@ namespace UnityEngine
             }
         }
     }
-
-    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
 
     [Serializable]
     public struct Keyframe

@@ -1,13 +1,13 @@
-// Stand-in for UnityEngine.Application: paths that the player sets, the Android platform, the log
+// Stand-in for UnityEngine.Application: paths that the player sets, a mobile platform, the log
 // callbacks (printed to standard output) and Quit.
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
-    public enum ThreadPriority { Low, BelowNormal, Normal, High = 4 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
+    public enum SystemLanguage { English = 10 }
+    public enum ThreadPriority { High = 4 }
 
     public static class Application
     {

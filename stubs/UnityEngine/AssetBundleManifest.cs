@@ -46,7 +46,5 @@ namespace UnityEngine
         public bool Equals(Hash128 other) { return _high == other._high && _low == other._low; }
         public override bool Equals(object obj) { return obj is Hash128 && Equals((Hash128)obj); }
         public override int GetHashCode() { return _high.GetHashCode() ^ _low.GetHashCode(); }
-        public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
-        public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-ins for the device: SystemInfo (an Android phone; its unique id is made from this machine's
-// name unless a test sets it), Handheld (vibrations are counted), and Android's Java bridge
+// Stand-ins for the device: SystemInfo (its unique id is made from this machine's name unless a test
+// sets it) and Android's Java bridge
 // (AndroidJavaClass/Object/Proxy), which has no Java behind it here: it records and prints each call
 // (AndroidJavaObject.Calls) and answers the plain default (a Java object result is a new bridge object),
 // or what AndroidJavaObject.Answers holds for that member.
@@ -11,12 +11,8 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
-    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
-
     public static class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
         private static string _deviceId;
 
         public static string deviceUniqueIdentifier
@@ -32,24 +28,6 @@ namespace UnityEngine
             }
             set { _deviceId = value; }
         }
-        public static string deviceModel { get; set; } = "Android stand-in device";
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static DeviceType deviceType { get { return DeviceType.Handheld; } }
-        public static string operatingSystem { get; set; } = "Android OS 10 / API-29";
-        public static OperatingSystemFamily operatingSystemFamily { get { return OperatingSystemFamily.Other; } }
-        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static string processorType { get { return "ARMv8"; } }
-        public static int graphicsMemorySize { get { return 1024; } }
-        public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
-        public static bool supportsVibration { get { return true; } }
-    }
-
-    public static class Handheld
-    {
-        /// <summary>How many times the device has vibrated.</summary>
-        public static int VibrationCount { get; private set; }
-        public static void Vibrate() { VibrationCount++; }
     }
 
     public class AndroidJavaObject : IDisposable

@@ -15,9 +15,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return data == null ? null : data.name; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
         public bool IsValid() { return data != null; }
-
-        public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-        public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
         public override bool Equals(object o) { return o is Scene s && s.data == data; }
         public override int GetHashCode() { return data == null ? 0 : data.handle; }
     }
