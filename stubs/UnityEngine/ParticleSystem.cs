@@ -46,21 +46,14 @@ namespace UnityEngine
         [SerializeField] private bool _emissionEnabled = true;
         [SerializeField] private MinMaxCurve _rate = 10f;
 
-        // Times on this system's clock: when it started, stopped emitting, was cleared, paused.
-        [NonSerialized] private bool _started, _emitting, _paused;
-        [NonSerialized] private float _playStart, _emitEnd = float.PositiveInfinity, _clearedAt = float.NegativeInfinity, _pausedAt, _pausedFor;
+        // Times on this system's clock: when it started, stopped emitting, was cleared.
+        [NonSerialized] private bool _started, _emitting;
+        [NonSerialized] private float _playStart, _emitEnd = float.PositiveInfinity, _clearedAt = float.NegativeInfinity;
         [NonSerialized] private bool _stopActionDone;
 
         public MainModule main { get { return new MainModule(this); } }
 
-        private float Clock
-        {
-            get
-            {
-                float now = (_unscaledTime ? Time.unscaledTime : Time.time) * _simulationSpeed;
-                return (_paused ? _pausedAt : now) - _pausedFor;
-            }
-        }
+        private float Clock { get { return (_unscaledTime ? Time.unscaledTime : Time.time) * _simulationSpeed; } }
 
         private float EmitEnd
         {
@@ -83,9 +76,9 @@ namespace UnityEngine
                 return hi > lo ? Mathf.Min(_maxParticles, Mathf.FloorToInt((hi - lo) * _rate.constantMax)) : 0;
             }
         }
-        public bool isEmitting { get { return _started && _emitting && !_paused && Clock < EmitEnd; } }
-        public bool isPlaying { get { return _started && _emitting && !_paused && (Clock < EmitEnd || particleCount > 0); } }
-        public bool isStopped { get { return !isPlaying && !_paused && particleCount == 0; } }
+        public bool isEmitting { get { return _started && _emitting && Clock < EmitEnd; } }
+        public bool isPlaying { get { return _started && _emitting && (Clock < EmitEnd || particleCount > 0); } }
+        public bool isStopped { get { return !isPlaying && particleCount == 0; } }
 
         private ParticleSystem[] Systems(bool withChildren)
         {
@@ -99,13 +92,6 @@ namespace UnityEngine
         }
         private void PlaySelf()
         {
-            if (_paused)
-            {
-                float now = (_unscaledTime ? Time.unscaledTime : Time.time) * _simulationSpeed;
-                _pausedFor += now - _pausedAt;
-                _paused = false;
-                return;
-            }
             if (isEmitting) return;
             _started = true;
             _emitting = true;
