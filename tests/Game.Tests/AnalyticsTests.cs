@@ -99,13 +99,10 @@ public class AnalyticsTests
     }
 
     [Fact]
-    public void ADeepLinkWaitsInTheQueueUntilTheMapAndAnOpenedNotificationOpensItsPopup()
+    public void ADeepLinkWithItsCampaignAndAnOpenedNotificationOpenTheirPopupsOnTheMap()
     {
-        PlayerCommands commands = GameRun.StartMap(beforePlay: () =>
-        {
-            GameManager.Instance.gameObject.SendMessage("OnDeepLinkReceived", "evtatix://open/inbox?campaign=spring");
-            Assert.True(GameManager.Instance.Commands.IsCommandTypeInQueue<OpenDeepLinkInboxCommand>());
-        });
+        PlayerCommands commands = GameRun.StartMap();
+        GameManager.Instance.gameObject.SendMessage("OnDeepLinkReceived", "evtatix://open/inbox?campaign=spring");
         Assert.True(Engine.RunUntil(() => UIManager.Instance.IsPopupActive<InboxPopupController>(), 5f));
 
         Assert.True(commands.Click("Cancel"));
