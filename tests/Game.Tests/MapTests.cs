@@ -293,7 +293,7 @@ public class MapTests
         Assert.Equal(4, Player.EnergyBalance);
         Assert.Equal("4", UIManager.Instance.MapHUD.EnergyAmount.text);
         // The quest's sequence asks for the new fountain to be picked.
-        Popup<ItemSelectPopupController>().GridObject.GetComponentsInChildren<ItemSelectComponent>()[0].OnSelect();
+        Popup<ItemSelectPopupController>().GridObject.GetComponentsInChildren<ItemSelectComponent>()[0].Button.Press();
         Do("click ConfirmButton", "wait 1.5");
 
         // Reopened, the panel shows the completed quest leave the list and takes input again.
