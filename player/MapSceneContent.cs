@@ -253,7 +253,7 @@ public static class MapSceneContent
     }
 
     /// <summary>A part of the HUD under its animator, whose flag active drives its states: Shown, and Hidden, whose
-    /// clip fades the part out and lets no tap reach it.</summary>
+    /// clip hides the part and lets no tap reach it.</summary>
     private static void HudPart(MapHUD hud, string animatorField, params string[] fields)
     {
         var animator = (Animator)Get(hud, animatorField);
