@@ -1,6 +1,6 @@
 // Stand-in for the Lean Touch plug-in (Lean.Touch.LeanTouch, LeanFinger, LeanGesture). Each frame the
 // first active LeanTouch reads UnityEngine.Input's touches into fingers (a finger is made when its
-// touch begins) and raises OnFingerDown, OnFingerSet, OnFingerUp, OnFingerTap and then OnGesture. A
+// touch begins) and raises OnFingerSet, OnFingerUp, OnFingerTap and then OnGesture. A
 // hidden LeanTouch on a DontDestroyOnLoad GameObject is made when a script subscribes and none is active.
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,6 @@ namespace Lean.Touch
         public bool StartedOverGui;
         public Vector2 StartScreenPosition, LastScreenPosition, ScreenPosition;
 
-        public bool Down { get { return Set && !LastSet; } }
         public bool Up { get { return !Set && LastSet; } }
         public Vector2 ScreenDelta { get { return ScreenPosition - LastScreenPosition; } }
         public Vector2 ScaledDelta { get { return ScreenDelta * LeanTouch.ScalingFactor; } }
@@ -46,10 +45,9 @@ namespace Lean.Touch
         private static readonly List<LeanFinger> _inactive = new List<LeanFinger>();
         private static readonly List<LeanTouch> _instances = new List<LeanTouch>();
 
-        private static Action<LeanFinger> _onFingerDown, _onFingerSet, _onFingerUp, _onFingerTap;
+        private static Action<LeanFinger> _onFingerSet, _onFingerUp, _onFingerTap;
         private static Action<List<LeanFinger>> _onGesture;
 
-        public static event Action<LeanFinger> OnFingerDown { add { Ensure(); _onFingerDown += value; } remove { _onFingerDown -= value; } }
         public static event Action<LeanFinger> OnFingerSet { add { Ensure(); _onFingerSet += value; } remove { _onFingerSet -= value; } }
         public static event Action<LeanFinger> OnFingerUp { add { Ensure(); _onFingerUp += value; } remove { _onFingerUp -= value; } }
         public static event Action<LeanFinger> OnFingerTap { add { Ensure(); _onFingerTap += value; } remove { _onFingerTap -= value; } }
@@ -141,7 +139,6 @@ namespace Lean.Touch
 
             foreach (LeanFinger f in Fingers.ToList())
             {
-                if (f.Down) _onFingerDown?.Invoke(f);
                 if (f.Set) _onFingerSet?.Invoke(f);
                 if (f.Up) _onFingerUp?.Invoke(f);
                 if (f.Tap) _onFingerTap?.Invoke(f);

@@ -90,10 +90,6 @@ namespace UnityEngine
             return p;
         }
         public AnimatorState FindState(int hash) { return states.FirstOrDefault(s => s.nameHash == hash || Animator.StringToHash("Base Layer." + s.name) == hash); }
-        public AnimationClip[] animationClips
-        {
-            get { return states.Select(s => new AnimationClip { name = s.name, length = s.length, wrapMode = s.loop ? WrapMode.Loop : WrapMode.Once }).ToArray(); }
-        }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -109,25 +105,18 @@ namespace UnityEngine
         private string _tag;
         private float _time;
         private float _length;
-        private float _speed;
-        private bool _loop;
 
-        internal AnimatorStateInfo(AnimatorState state, float time, float speed)
+        internal AnimatorStateInfo(AnimatorState state, float time)
         {
             _name = state.name;
             _tag = state.tag ?? "";
             _time = time;
             _length = state.length;
-            _speed = speed;
-            _loop = state.loop;
         }
 
         public bool IsName(string name) { return _name != null && (name == _name || name == "Base Layer." + _name); }
         public bool IsTag(string tag) { return _name != null && tag == _tag; }
         public float normalizedTime { get { return _length > 0 ? _time / _length : (_name == null ? 0f : 1f); } }
-        public float length { get { return _length; } }
-        public float speed { get { return _speed; } }
-        public bool loop { get { return _loop; } }
     }
 
     public class Animator : Behaviour
@@ -216,7 +205,6 @@ namespace UnityEngine
 
         // ---- states ----
         public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
             Ensure();
@@ -230,11 +218,9 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Ensure();
-            return _state == null ? new AnimatorStateInfo() : new AnimatorStateInfo(_state, _stateTime, speed);
+            return _state == null ? new AnimatorStateInfo() : new AnimatorStateInfo(_state, _stateTime);
         }
 
-        public T GetBehaviour<T>() where T : StateMachineBehaviour { return GetBehaviours<T>().FirstOrDefault(); }
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour { Ensure(); return _behaviours.Values.SelectMany(l => l).OfType<T>().ToArray(); }
 
         /// <summary>Back to the default state, with every parameter at its default.</summary>
         public void Rebind()
@@ -332,7 +318,7 @@ namespace UnityEngine
                 System.Reflection.PropertyInfo p = v.type.GetProperty(v.propertyName);
                 p.SetValue(GetComponent(v.type), p.PropertyType == typeof(bool) ? (object)(v.value != 0f) : v.value);
             }
-            AnimatorStateInfo info = new AnimatorStateInfo(target, 0f, speed);
+            AnimatorStateInfo info = new AnimatorStateInfo(target, 0f);
             foreach (StateMachineBehaviour b in BehavioursOf(target))
             {
                 if (_state != target) return;
@@ -344,11 +330,7 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
-        public bool isLooping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
-        public bool empty { get { return false; } }
     }
 
     public sealed class AnimationState
@@ -357,12 +339,9 @@ namespace UnityEngine
         public string name { get; set; }
         public float time { get; set; }
         public float speed { get; set; } = 1f;
-        public float weight { get; set; } = 1f;
         public bool enabled { get; set; }
         public WrapMode wrapMode { get; set; }
-        public int layer { get; set; }
         public float length { get { return clip.length; } }
-        public float normalizedTime { get { return length > 0 ? time / length : 1f; } set { time = value * length; } }
         internal bool Loops { get { WrapMode w = wrapMode == WrapMode.Default ? clip.wrapMode : wrapMode; return w == WrapMode.Loop || w == WrapMode.PingPong; } }
     }
 
@@ -394,8 +373,6 @@ namespace UnityEngine
 
         public AnimationState this[string name] { get { AnimationState s; return States.TryGetValue(name, out s) ? s : null; } }
         public bool isPlaying { get { return States.Values.Any(s => s.enabled); } }
-        public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
-        public int GetClipCount() { return States.Count; }
         public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
 
         public void AddClip(AnimationClip clip, string newName)
@@ -404,15 +381,8 @@ namespace UnityEngine
             if (i >= 0) { _clips[i] = clip; } else { _clips.Add(clip); _clipNames.Add(newName); }
             States[newName] = new AnimationState { clip = clip, name = newName, wrapMode = wrapMode };
         }
-        public void RemoveClip(string clipName)
-        {
-            int i = _clipNames.IndexOf(clipName);
-            if (i >= 0) { _clips.RemoveAt(i); _clipNames.RemoveAt(i); }
-            States.Remove(clipName);
-        }
 
         public bool Play() { return _clip != null && Play(_clip.name); }
-        public bool Play(PlayMode mode) { return Play(); }
         public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
         public bool Play(string animation, PlayMode mode)
         {
@@ -423,13 +393,9 @@ namespace UnityEngine
             s.enabled = true;
             return true;
         }
-        public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
         public void Stop() { foreach (AnimationState s in States.Values) { s.enabled = false; s.time = 0f; } }
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
-        public void Rewind() { foreach (AnimationState s in States.Values) s.time = 0f; }
-        public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
         /// <summary>Applies the playing states at their current time: nothing is drawn, so there is nothing to apply.</summary>
         public void Sample() { }
 
@@ -455,7 +421,6 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0; outTangent = 0; }
         public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 
@@ -468,21 +433,6 @@ namespace UnityEngine
 
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { _keys.AddRange(keys.OrderBy(k => k.time)); }
-
-        public Keyframe[] keys { get { return _keys.ToArray(); } set { _keys = value.OrderBy(k => k.time).ToList(); } }
-        public int length { get { return _keys.Count; } }
-        public Keyframe this[int index] { get { return _keys[index]; } }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-        public int AddKey(Keyframe key)
-        {
-            if (_keys.Any(k => k.time == key.time)) return -1;
-            _keys.Add(key);
-            _keys = _keys.OrderBy(k => k.time).ToList();
-            return _keys.IndexOf(key);
-        }
-        public int MoveKey(int index, Keyframe key) { _keys.RemoveAt(index); return AddKey(key); }
-        public void RemoveKey(int index) { _keys.RemoveAt(index); }
 
         public float Evaluate(float time)
         {
@@ -509,14 +459,6 @@ namespace UnityEngine
         {
             float slope = timeEnd == timeStart ? 0 : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, slope), new Keyframe(timeEnd, valueEnd, slope, 0));
-        }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, 0), new Keyframe(timeEnd, valueEnd, 0, 0));
-        }
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value, 0, 0), new Keyframe(timeEnd, value, 0, 0));
         }
     }
 }

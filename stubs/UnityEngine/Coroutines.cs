@@ -154,7 +154,6 @@ namespace UnityEngine
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 
-        public AsyncOperation() { }
         internal AsyncOperation(Action work)
         {
             _work = work;

@@ -1,6 +1,6 @@
 // Stand-ins for the device: SystemInfo (its unique id is made from this machine's name unless a test
 // sets it) and Android's Java bridge
-// (AndroidJavaClass/Object/Proxy), which has no Java behind it here: it records and prints each call
+// (AndroidJavaClass/Object), which has no Java behind it here: it records and prints each call
 // (AndroidJavaObject.Calls) and answers the plain default (a Java object result is a new bridge object),
 // or what AndroidJavaObject.Answers holds for that member. The game's permissions plug-in asks the user,
 // who allows unless DenyPermissions is set, and answers the next frame with UnitySendMessage.
@@ -71,7 +71,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void Call(string methodName, params object[] args) { Record(methodName, args); }
         public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
         public void CallStatic(string methodName, params object[] args)
         {
@@ -79,10 +78,7 @@ namespace UnityEngine
             if (_className + "." + methodName == "com.evtatix.redemption.Permissions.requestPermissions") AnswerPermissions((string)args[0]);
         }
         public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
-        public T Get<T>(string fieldName) { Record("get " + fieldName, null); return Answer<T>(fieldName); }
-        public void Set<T>(string fieldName, T val) { Record("set " + fieldName, new object[] { val }); }
         public T GetStatic<T>(string fieldName) { Record("get " + fieldName, null); return Answer<T>(fieldName); }
-        public void SetStatic<T>(string fieldName, T val) { Record("set " + fieldName, new object[] { val }); }
         /// <summary>Whether the user denies the permissions the game asks for (a device's user allows them).</summary>
         public static bool DenyPermissions;
         static AndroidJavaObject() { Engine.RunReset += () => DenyPermissions = false; }
@@ -103,8 +99,6 @@ namespace UnityEngine
             return target != null;
         }
 
-        public IntPtr GetRawObject() { return IntPtr.Zero; }
-        public IntPtr GetRawClass() { return IntPtr.Zero; }
         public override string ToString() { return _className; }
         public void Dispose() { }
     }
@@ -112,20 +106,5 @@ namespace UnityEngine
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) : base(className) { }
-    }
-
-    /// <summary>A C# object that implements a Java interface; Java would call Invoke.</summary>
-    public class AndroidJavaProxy
-    {
-        public readonly AndroidJavaClass javaInterface;
-        public AndroidJavaProxy(string javaInterface) { this.javaInterface = new AndroidJavaClass(javaInterface); }
-        public AndroidJavaProxy(AndroidJavaClass javaInterface) { this.javaInterface = javaInterface; }
-        public virtual AndroidJavaObject Invoke(string methodName, object[] args)
-        {
-            var m = GetType().GetMethods().FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == (args ?? new object[0]).Length);
-            object r = m == null ? null : m.Invoke(this, args);
-            return r as AndroidJavaObject;
-        }
-        public virtual AndroidJavaObject Invoke(string methodName, AndroidJavaObject[] javaArgs) { return Invoke(methodName, javaArgs.Cast<object>().ToArray()); }
     }
 }

@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum TouchType { Direct, Indirect, Stylus }
 
     public struct Touch
     {
@@ -19,10 +18,8 @@ namespace UnityEngine
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public TouchType type { get; set; }
         public float pressure { get; set; }
         public float maximumPossiblePressure { get; set; }
-        public float radius { get; set; }
     }
 
     public static class Input
@@ -51,8 +48,6 @@ namespace UnityEngine
         private static readonly bool[] _mouseHeld = new bool[3], _mouseDown = new bool[3], _mouseUp = new bool[3];
 
         public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
         public static DeviceOrientation deviceOrientation { get; private set; } = DeviceOrientation.LandscapeLeft;
 
         // ---- what the scripts read ----

@@ -31,7 +31,6 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
-        public DownloadHandlerTexture() { }
         public DownloadHandlerTexture(bool readable) { }
         public Texture2D texture { get; private set; }
         internal override void Receive(byte[] bytes)
