@@ -427,6 +427,18 @@ namespace EvtaTix.Match.Core
             above.Matched(visualDelay);
         }
 
+        /// <summary>
+        /// A match on the piece reaches the blocker under its cell.
+        /// </summary>
+        public void MatchBehindPiece(float visualDelay = 0)
+        {
+            BehindBoardBaseObject behind = GameBoard.GetBehindBoardPiece(Info.Row, Info.Column);
+            if (behind != null)
+            {
+                behind.Matched(visualDelay);
+            }
+        }
+
         public virtual void Update()
         {
             // Immovable pieces, including caged ones, keep their velocity reset and never follow

@@ -32,12 +32,7 @@ namespace EvtaTix.Match.Core
                 Events.Instance.Raise(new CollectEvent(objectiveName, transform.position, visualDelay, spriteId));
             }
 
-            // The match reaches the blocker under its cell.
-            BehindBoardBaseObject behind = GameBoard.GetBehindBoardPiece(Info.Row, Info.Column);
-            if (behind != null)
-            {
-                behind.Matched(visualDelay);
-            }
+            MatchBehindPiece(visualDelay);
 
             base.Matched(isAdjacentMatch, visualDelay);
         }

@@ -42,12 +42,7 @@ namespace EvtaTix.Match.Core
             bool isObjective = SingletonGameObject<BoardManager>.Instance.CurrentSession.IsObjective(_contentID);
             SingletonGameObject<VFXManager>.Instance.StartPieceBreakingEffect(transform.position, Info.Color, visualDelay, isObjective);
             RaiseCollectionEvent(visualDelay);
-            // The match reaches the blocker under its cell.
-            BehindBoardBaseObject behind = GameBoard.GetBehindBoardPiece(Info.Row, Info.Column);
-            if (behind != null)
-            {
-                behind.Matched(visualDelay);
-            }
+            MatchBehindPiece(visualDelay);
 
             base.Matched(isAdjacentMatch, visualDelay);
         }
