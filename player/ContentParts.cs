@@ -2,6 +2,7 @@
 // or prefab, blank sprites, PlayMaker graphs, and plain child objects.
 using System;
 using System.Reflection;
+using HutongGames.PlayMaker;
 using UnityEngine;
 
 public static class ContentParts
@@ -37,6 +38,19 @@ public static class ContentParts
         fsm.FsmName = name;
         Set(owner.AddComponent<PlayMakerAnalytics>(), "_fsmComponent", fsm);
         return fsm;
+    }
+
+    /// <summary>A graph whose states run one after the other, each on to the next when it finishes.</summary>
+    public static GameObject Steps(string name, params (string, FsmStateAction)[] steps)
+    {
+        var owner = new GameObject(name);
+        PlayMakerFSM fsm = Graph(owner, name);
+        for (int i = 0; i < steps.Length; i++)
+        {
+            fsm.AddState(steps[i].Item1, steps[i].Item2);
+            if (i > 0) fsm.AddTransition(steps[i - 1].Item1, "FINISHED", steps[i].Item1);
+        }
+        return owner;
     }
 
     public static GameObject Child(Transform parent, string name, Vector2 localPosition)

@@ -65,19 +65,6 @@ public static class FtueContent
         Resources.Register("Quests/" + name, Engine.BuildAsset(() => Steps(name, result.Prepend(("Show Joy", new ShowCharacter { characterName = Characters.Joy })).ToArray())));
     }
 
-    /// <summary>A graph whose states run one after the other, each on to the next when it finishes.</summary>
-    private static GameObject Steps(string name, params (string, FsmStateAction)[] steps)
-    {
-        var owner = new GameObject(name);
-        PlayMakerFSM fsm = Graph(owner, name);
-        for (int i = 0; i < steps.Length; i++)
-        {
-            fsm.AddState(steps[i].Item1, steps[i].Item2);
-            if (i > 0) fsm.AddTransition(steps[i - 1].Item1, "FINISHED", steps[i].Item1);
-        }
-        return owner;
-    }
-
     public static GameObject DialogPanelPrefab()
     {
         return Engine.BuildAsset(() =>

@@ -93,7 +93,6 @@ public static class LeagueContent
     /// claimed the rewards) the map's input and HUD come back and the dialogue panel closes.</summary>
     private static GameObject Sequence(string name, Character2D speaker, string line, EndOfContentLeaguePopupController leaderboard, bool claim)
     {
-        PlayMakerFSM fsm = Graph(new GameObject(name), name);
         var steps = new List<(string, FsmStateAction)>
         {
             ("Setup", new SetupQuestSequence { characters = new[] { speaker } }),
@@ -106,12 +105,8 @@ public static class LeagueContent
         steps.Add(("Map Input", new CallMethod { behaviour = "UIManager", methodName = "UnBlockMapControlInput" }));
         steps.Add(("HUD", new CallMethod { behaviour = "MapHUD", methodName = "ShowMapHUDUI", parameters = new object[] { true } }));
         steps.Add(("Close", new CallMethod { behaviour = "DialogPanelController", methodName = "ClosePanel" }));
-        for (int i = 0; i < steps.Count; i++)
-        {
-            fsm.AddState(steps[i].Item1, steps[i].Item2);
-            if (i > 0) fsm.AddTransition(steps[i - 1].Item1, "FINISHED", steps[i].Item1);
-        }
-        fsm.AddTransition("Line", "SKIP", "Hide");
-        return fsm.gameObject;
+        GameObject sequence = Steps(name, steps.ToArray());
+        sequence.GetComponent<PlayMakerFSM>().AddTransition("Line", "SKIP", "Hide");
+        return sequence;
     }
 }
