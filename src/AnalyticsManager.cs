@@ -663,7 +663,7 @@ public static class AnalyticsManager
                 continue;
             }
 
-            receivedProducts.AddItem("virtual_good", bundledItem.Key, bundledItem.Value);
+            receivedProducts.AddItem(bundledItem.Key, "virtual_good", bundledItem.Value);
         }
 
         return receivedProducts;
