@@ -164,9 +164,11 @@ public class BaseContentManager<ContentEntryType, CollectionType> where ContentE
     {
         // Removes only by key, so if a later collection overrode a key, unloading this collection
         // also removes that newer entry.
+        if (content == null)
+            return;
         foreach (var contentItem in content.ContentItems)
         {
-            if (!_allContent.ContainsKey(contentItem.ContentKey))
+            if (contentItem == null || string.IsNullOrEmpty(contentItem.ContentKey) || !_allContent.ContainsKey(contentItem.ContentKey))
                 continue;
             
             _allContent.Remove(contentItem.ContentKey);
