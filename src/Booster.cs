@@ -56,6 +56,10 @@ public abstract class Booster
         // raised and the booster consumed.
         AddToBoardManagerCurrentMatches(boardManager, boosterPiece);
         FinalizeBoosterExecution();
+        if (onComplete != null)
+        {
+            onComplete();
+        }
     }
 
     private void FinalizeBoosterExecution()
