@@ -134,6 +134,9 @@ public class BoosterButtonComponent : ComponentController
         Events.Instance.RemoveListener<BoosterUIEvent>( BoosterUIEventHandler );
         _booster = null;
         _button = null;
+        if ( _buttonOn ) {
+            AudioManager.Instance.StopSound( AudioIdentifier.BOOSTER_BUTTON_ACTIVE );
+        }
         _buttonOn = false;
     }
 
