@@ -32,6 +32,8 @@ public class CharacterMover : MonoBehaviour
   private List<Renderer> _propRenderers = new List<Renderer>();
 
   private Action<bool> onMoveComplete;
+  private Coroutine _locomotionRoutine;
+  private Coroutine _delayMoveRoutine;
   private InteractiveProp _activeProp;
   private bool _setupInteraction;
 
@@ -78,7 +80,7 @@ public class CharacterMover : MonoBehaviour
       onMoveComplete = (targetReached) =>
        {
          //When base movement completed cancel locomotion coroutine
-         StopCoroutine("StartLocomotion");
+         StopLocomotion();
        };
     }
 
@@ -93,7 +95,7 @@ public class CharacterMover : MonoBehaviour
       navAgent.maxSpeed = hurry ? runSpeed : walkSpeed;
     
     //slight delay to ensure target is the correct position and gets rendered to nav pathfinding mesh
-    StartCoroutine(DelayMove(pos));
+    _delayMoveRoutine = StartCoroutine(DelayMove(pos));
     // Cleared after the coroutine starts so the next plain MoveCharacter builds its own completion
     // handler.
     _setupInteraction = false;
@@ -126,16 +128,29 @@ public class CharacterMover : MonoBehaviour
     // begin move to position
     navAgent.SetDestination(position, onMoveComplete);
     //begin locomotion even
-    StartCoroutine(StartLocomotion());
+    StopLocomotion();
+    _locomotionRoutine = StartCoroutine(StartLocomotion());
+  }
+
+  private void StopLocomotion()
+  {
+    if (_locomotionRoutine != null)
+    {
+      StopCoroutine(_locomotionRoutine);
+      _locomotionRoutine = null;
+    }
   }
   public void Stop()
   {
     navAgent.Stop();
 
-    // Stops by name, but StartLocomotion and DelayMove are started from IEnumerator instances, and
-    // Unity's string overload only stops coroutines started by name.
-    StopCoroutine("StartLocomotion");
-    StopCoroutine("DelayMove");
+    // Stops the pending move and locomotion coroutines through their stored handles.
+    StopLocomotion();
+    if (_delayMoveRoutine != null)
+    {
+      StopCoroutine(_delayMoveRoutine);
+      _delayMoveRoutine = null;
+    }
   }
   public void OrientCharacter(float degree, float time = 0.5f)
   {
@@ -210,7 +225,7 @@ public class CharacterMover : MonoBehaviour
       // CharacterArrivedEvent is raised for prop walks.
       onMoveComplete = (targetReached) =>
       {
-        StopCoroutine("StartLocomotion");
+        StopLocomotion();
         if (!targetReached || _activeProp == null)
         {
           Debug.LogWarning("Invalid Destination");
@@ -364,9 +379,9 @@ public class CharacterMover : MonoBehaviour
       if (_propRenderers[i] is ParticleSystemRenderer)
       {
         _propRenderers[i].enabled = visible;
-        // The loop stops at the first particle renderer, so prop renderers after it are neither
-        // toggled nor faded.
-        break;
+        // Particle renderers are toggled rather than faded; the loop moves on to the next prop
+        // renderer.
+        continue;
       }
       
       materials.AddRange(_propRenderers[i].materials);
