@@ -140,6 +140,7 @@ public class DailySpinPopupController : PopupController, StorePopupEventHandler
 	{
 		if (!success)
 		{
+			SetInteractablesEnabled(true);
 			GameManager.Instance.OpenNetworkErrorPopup(null);
 			return;
 		}
