@@ -33,6 +33,7 @@ public class DialogPanelController : SingletonGameObject<DialogPanelController>
 	private bool _skipCharAnimation = false;
 	private DialogIndicator _dialogIndicator;
 	private bool _isAnimating = false;
+	private Coroutine _changeCharacterRoutine;
 
 	void Awake()
 	{
@@ -84,7 +85,7 @@ public class DialogPanelController : SingletonGameObject<DialogPanelController>
 		if(_activeChr != step.activeCharacter)
 		{
 			_activeChr = step.activeCharacter;
-			StartCoroutine(ChangeActiveCharacter(step.emote));
+			_changeCharacterRoutine = StartCoroutine(ChangeActiveCharacter(step.emote));
 			//Close and Open New Dialog Indicator Anim
 			if(_dialogIndicator != null){
 				_dialogIndicator.Close();
@@ -179,6 +180,7 @@ public class DialogPanelController : SingletonGameObject<DialogPanelController>
 	{
 		// Panel deactivation, character reset and raycast unblocking wait for the one second fade,
 		// while state fields reset at once.
+		if(_changeCharacterRoutine != null) StopCoroutine(_changeCharacterRoutine);
 		FadePanel(false, 1f, 
 			() => {
 				_panel.SetActive(false);
@@ -209,7 +211,7 @@ public class DialogPanelController : SingletonGameObject<DialogPanelController>
 		LTDescr eventCollector;
 		if(showPanel)
 		{
-			eventCollector = LeanTween.value(0f, 1f, duration).setOnUpdate(
+			eventCollector = LeanTween.value(_canvasGroup.gameObject, 0f, 1f, duration).setOnUpdate(
 				(float currentAlpha) => 
 				{
 					_canvasGroup.alpha = currentAlpha;
@@ -218,7 +220,7 @@ public class DialogPanelController : SingletonGameObject<DialogPanelController>
 		}
 		else
 		{
-			eventCollector = LeanTween.value(1f, 0f, duration).setOnUpdate(
+			eventCollector = LeanTween.value(_canvasGroup.gameObject, 1f, 0f, duration).setOnUpdate(
 				(float currentAlpha) => 
 				{
 					_canvasGroup.alpha = currentAlpha;
@@ -256,6 +258,7 @@ public class DialogPanelController : SingletonGameObject<DialogPanelController>
 			_activeChr = -1;
 		};
 		_animator.SetTrigger("exit");
+		if(_changeCharacterRoutine != null) StopCoroutine(_changeCharacterRoutine);
 		FadePanel(false, 1f, callback);
 	}
 

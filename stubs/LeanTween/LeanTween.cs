@@ -224,6 +224,10 @@ public static class LeanTween
     {
         return Push(null, time, null, null, new Vector4(to, 0, 0, 0)).setFrom(from);
     }
+    public static LTDescr value(GameObject gameObject, float from, float to, float time)
+    {
+        return Push(gameObject, time, null, null, new Vector4(to, 0, 0, 0)).setFrom(from);
+    }
     public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time)
     {
         return Push(gameObject, time, null, v => callOnUpdate(v.x), new Vector4(to, 0, 0, 0)).setFrom(from);
