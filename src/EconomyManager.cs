@@ -83,9 +83,8 @@ public class EconomyManager : SingletonObject<EconomyManager>
         }
 
         GSEnumerable<ListVirtualGoodsResponse._VirtualGood> virtualGoods = (GSEnumerable<ListVirtualGoodsResponse._VirtualGood>) result.DataObject;
-        // Reset clears the catalogue before repopulating it. If a good fails to parse, the loop
-        // returns early and leaves the catalogue partly filled, with nothing saved and no loaded
-        // event raised.
+        // Reset clears the catalogue before repopulating it. If a good fails to parse, the
+        // catalogue is cleared again and loaded from the cache instead, as for a failed call.
         _economyData.Reset();
         foreach (ListVirtualGoodsResponse._VirtualGood virtualGood in virtualGoods)
         {
@@ -96,7 +95,8 @@ public class EconomyManager : SingletonObject<EconomyManager>
             catch (Exception e)
             {
                 DebugLog.LogError("Cannot parse virtual good " + virtualGood.ShortCode + ", exception: " + e);
-                Events.Instance.Raise(new TransactionErrorEvent(ErrorContext.Economy));
+                _economyData.Reset();
+                LoadLocalData();
                 return;
             }
         }
