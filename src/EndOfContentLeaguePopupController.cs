@@ -155,7 +155,7 @@ public class EndOfContentLeaguePopupController : PopupController
         }
         
         // Center the player rank in the ScrollRect
-        CenterPlayerRankInScrollList((_playerRankIndex / entries.Count), false);
+        CenterPlayerRankInScrollList(1f - (_playerRankIndex / entries.Count), false);
     }
     
     /// <summary>
