@@ -64,7 +64,7 @@ namespace EvtaTix.LevelEditor
                 {
                     GameObject slot = Instantiate(_slotButton);
                     slot.GetComponent<SlotButton>().Init(i, j, _currentBoard);
-                    slot.transform.SetParent(transform);
+                    slot.transform.SetParent(transform, false);
                 }
             }
         }
