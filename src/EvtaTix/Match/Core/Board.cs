@@ -55,11 +55,10 @@ namespace EvtaTix.Match.Core
       float[] newColorProbabilities = null;
       var newPresetProbabilities = default(List<KeyValuePair<BoardPieceInfo, float>>);
       var levelSpawnQueue = bp.SpawnQueue;
-      // Starts from equal odds so the original table is never left unset, even if the profile's
-      // weights later replace the current one.
+      // Starts from equal odds so neither table is left unset before the profile's weights
+      // replace both below.
       SetColorProb(new float[]{1,1,1,1,1,1});
-      // Keeps the equal-weight table, not the profile's weights, because the assignment happens
-      // before the profile weights are applied.
+      // Holds the equal-weight table until the profile weights are applied below.
       OriginalBoardColorCumulativeProb = BoardColorCumulativeProb;
 
       int spawnerCount = 0;
@@ -99,6 +98,7 @@ namespace EvtaTix.Match.Core
       }
 
       SetColorProb(newColorProbabilities);
+      OriginalBoardColorCumulativeProb = BoardColorCumulativeProb;
       SetSpawnQueue(levelSpawnQueue);
 
       // A null preset list leaves PresetSpawnCumulativeProb as it was.
