@@ -792,7 +792,7 @@ namespace EvtaTix.Match.Core
                     // one of the two bonus pieces, and on bonusObject1 otherwise. Only this branch
                     // creates the combo as a placeholder.
                     pieceContainsDestination = matchMainObj != bonusObject1 && matchMainObj != bonusObject2 ? bonusObject1 : matchMainObj;
-                    pieceNotContainsDestination = matchMainObj == bonusObject1 ? bonusObject2 : bonusObject1;
+                    pieceNotContainsDestination = pieceContainsDestination == bonusObject1 ? bonusObject2 : bonusObject1;
                     useDestObj = true;
                 }
 
@@ -1037,12 +1037,12 @@ namespace EvtaTix.Match.Core
             var _postLevelWinPopup = SingletonGameObject<UIManager>.Instance.GetActivePopup<PostLevelWinPopupController>();
 
             // One gem turns into a bonus for each remaining move, and the loop stops early when
-            // gems run out. In that case onComplete is never called.
+            // gems run out.
             for (int i = 0; i < totalCount; i++)
             {
                 if (regularPieces.Count == 0)
                 {
-                    yield break;
+                    break;
                 }
 
                 System.Action OnBonusPieceCreated = null;
@@ -1467,13 +1467,16 @@ namespace EvtaTix.Match.Core
 
         private void DestroyBoardObjects()
         {
-            CurrentBoard.DestroyBoard();
+            if (CurrentBoard != null)
+            {
+                CurrentBoard.DestroyBoard();
+            }
         }
 
         private void CleanUpBoardScene()
         {
             // The recording is stopped without a win flag only when the level was not won.
-            if (!CurrentSession.IsLevelSucceed)
+            if (CurrentSession != null && GameRecorder != null && !CurrentSession.IsLevelSucceed)
             {
                 GameRecorder.StopRecording(false);
             }
@@ -1487,10 +1490,16 @@ namespace EvtaTix.Match.Core
 
             DestroyBoardObjects();
             _BoardFrameController.DestroyBoardFrames();
-            CurrentSession.OnDestroy();
+            if (CurrentSession != null)
+            {
+                CurrentSession.OnDestroy();
+            }
             CurrentSession = null;
 
-            GameRecorder.OnDestory();
+            if (GameRecorder != null)
+            {
+                GameRecorder.OnDestory();
+            }
             GameRecorder = null;
 
             // All coroutines stop here, including pending replace, post-win and delay calls, so
