@@ -395,7 +395,7 @@ public class VFXManager : SingletonGameObject<VFXManager>
     /// <summary>
     /// Returns one travel time per destination plus a final entry, the end-explosion time, so
     /// callers can schedule hits; the caller's delay is not included in any entry. An empty
-    /// destination list makes Max() throw.
+    /// destination list gives the end-explosion time alone.
     /// </summary>
     public List<float> LaunchM5Trails(BoardBaseObject launchObj, List<Vector3> destinations, BoardPieceColor color, float delay = 0f)
     {
@@ -411,7 +411,7 @@ public class VFXManager : SingletonGameObject<VFXManager>
             trailDurations.Add(duration);
         }
         // The end explosion comes after the slowest trail lands plus the IdolExplosionWait pause.
-        var waitTime = trailDurations.Max() + Constants.IdolExplosionWait;
+        var waitTime = trailDurations.DefaultIfEmpty().Max() + Constants.IdolExplosionWait;
         trailDurations.Add(waitTime);
 
         StartCoroutine(LaunchM5TrailsWithInterval(launchObj, destinations, color, 
@@ -517,7 +517,7 @@ public class VFXManager : SingletonGameObject<VFXManager>
     /// <summary>
     /// Returns one time per piece, spaced by MatchSixBeamLaunchInterval after a base 1/BeamSpeed,
     /// plus a final total. Example: 3 pieces give base, base+i, base+2i, then
-    /// base+2i+IdolExplosionWait. An empty list makes Max() throw.
+    /// base+2i+IdolExplosionWait. An empty list gives the final entry alone.
     /// </summary>
     public List<float> InitGumballExplosionEffect(Vector3 centerPosition, List<BoardBaseObject> allPieces, float delay)
     {
@@ -528,7 +528,7 @@ public class VFXManager : SingletonGameObject<VFXManager>
             var waitTime = 1/Constants.BeamSpeed + interval * Constants.MatchSixBeamLaunchInterval;
             waitTimes.Add(waitTime);
         }
-        var totalWait = waitTimes.Max() + Constants.IdolExplosionWait;
+        var totalWait = waitTimes.DefaultIfEmpty().Max() + Constants.IdolExplosionWait;
         waitTimes.Add(totalWait);
         // The final explosion fires after the caller's delay plus that total.
         StartCoroutine(InitGumballExplosionAfterWait(centerPosition, delay+totalWait));

@@ -465,10 +465,10 @@ namespace EvtaTix.Match.Core
         {
             var allBoardObjs = GameBoard.FindAllVisiblePieces(Info.Color);
             var atkTime = 0f;
-            if (allBoardObjs.Count > 0)
+            if (allBoardObjs.Any(p => BoardPieceUtilities.IsAffectByColorBreaker(p.Info.Type)))
             {
-                // Filtering after the count check means a colour whose pieces are all unaffected
-                // still reaches LaunchM5Trails with an empty list.
+                // The check requires at least one affected piece, so the filtered list is not
+                // empty when it reaches LaunchM5Trails.
                 allBoardObjs = allBoardObjs.Where(p => BoardPieceUtilities.IsAffectByColorBreaker(p.Info.Type))
                     .ToList();
                 var count = allBoardObjs.Count;
@@ -590,8 +590,8 @@ namespace EvtaTix.Match.Core
             var count = allBoardObjs.Count;
             var targetPositions = allBoardObjs
                 .ConvertAll(p => p.transform.position).ToList();
-            // If no piece of this colour qualifies, hitList is empty and Last() throws. Unlike
-            // MatchFiveAndRegular, there is no count guard here.
+            // If no piece of this colour qualifies, hitList holds only the end explosion's wait.
+            // Unlike MatchFiveAndRegular, there is no count guard here.
             var hitList = VFXManager.Instance.LaunchM5Trails(this, targetPositions, Info.Color);
             var explodeTime = hitList.Last();
             var expDeyTime = explodeTime + Constants.Constants.IdolExplosionDuration;
