@@ -165,7 +165,12 @@ namespace EvtaTix.Match.Core
                 }
             }
 
-            // A null neighbor reaches the Dictionary here and throws.
+            // A null neighbor is not recorded in the Dictionary.
+            if (neighbor == null)
+            {
+                return;
+            }
+
             if (!this.AffectedMatchList.ContainsKey(neighbor))
             {
                 this.AffectedMatchList.Add(neighbor, new List<MatchInfo>());
