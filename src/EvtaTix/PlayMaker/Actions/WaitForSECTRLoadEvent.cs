@@ -43,9 +43,9 @@ namespace EvtaTix.Playmaker.Actions
 
         private void OnSectrEvent(SECTREvent ev)
         {
-            // Only the Active state finishes it, so waiting for loaded to be false finishes only
-            // when the chunk becomes Active.
-            if (ev.chunk.name == SectorName && ev.state == SECTR_Chunk.LoadState.Active)
+            // The Active state finishes it when waiting for loaded, the Unloaded state otherwise.
+            var wanted = loaded ? SECTR_Chunk.LoadState.Active : SECTR_Chunk.LoadState.Unloaded;
+            if (ev.chunk.name == SectorName && ev.state == wanted)
             {
                 Finish();
             }
