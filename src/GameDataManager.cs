@@ -143,6 +143,17 @@ public class GameDataManager : SingletonObject<GameDataManager>
             {
                 FileStorage.SaveDataToCache(_gameDataPath + shortCode, result.DataBytes);
             }
+            else if (_remoteVersionInfo != null)
+            {
+                // A file that did not download keeps no version entry, so the next update fetches it again.
+                foreach (string key in new List<string>(_remoteVersionInfo.Keys))
+                {
+                    if (GetShortCodeWithExperimentSuffix(key) == shortCode)
+                    {
+                        _remoteVersionInfo.Remove(key);
+                    }
+                }
+            }
             // The version file is written only once the queue is empty. Local versions never claim
             // files that are still downloading.
             TrySaveVersionCache();
