@@ -37,9 +37,15 @@ public class GameSparksManager : SingletonGameObject<GameSparksManager>
 			if (!result.Success)
 			{
 				DebugLog.LogError("[GameSparksManager] Force update check error: " + result.DataString);
-				// A failed update check still continues with the current availability flag rather
+				// A failed update check still continues with the queued requests rather
 				// than blocking.
-				callback.SafeInvoke(this.GSAvailable);
+				if (GS.DurableQueueCount == 0)
+				{
+					GS.Instance.DurableQueueRunning = true;
+					callback.SafeInvoke(false);
+					return;
+				}
+				this.ResumeDurableRequests(callback);
 				return;
 			}
 			var annotation = new
