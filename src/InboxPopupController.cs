@@ -97,8 +97,12 @@ public class InboxPopupController : PopupController
 
             // Success
             SingletonGameObject<GameManager>.Instance.MailManager.Mail.Remove(item);
-            // Looks up the row by item; an item that got no row would throw here.
-            GameObject.Destroy(_mailComponents[item].gameObject);
+            // Looks up the row by item; an item that got no row has nothing to destroy.
+            InboxMailComponent mailComp;
+            if (_mailComponents.TryGetValue(item, out mailComp))
+            {
+                GameObject.Destroy(mailComp.gameObject);
+            }
             ConsumeMailRecursive(onResult);
         });
     }
