@@ -125,10 +125,10 @@ public class ItemSelectPopupController : PopupController, StorePopupEventHandler
         yield return new WaitForEndOfFrame();
         
         // Spawn configuration label and set initial config data. 
-        // The first config item doesn't exist, so its initial idx corresponds to the list
-        var selectedComponent = equippedIdx - 1;
-        // Unless, we have no equipped configuration, then it is always at idx 0
-        if(equippedIdx == 0)
+        // Skipped configs shift the list, so look up the item by its config id
+        var selectedComponent = _items.FindIndex(item => item.ConfigId == equippedIdx);
+        // Unless, we have no equipped configuration in the list, then it is always at idx 0
+        if(selectedComponent < 0)
         {
             selectedComponent = 0;
         }
