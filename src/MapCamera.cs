@@ -129,9 +129,9 @@ public class MapCamera : MonoBehaviour
   {
     if (SingletonGameObject<GameCanvas>.Exists)
     {
-      // Any orientation other than LandscapeLeft, including LandscapeRight, uses the portrait
-      // default.
-      zoom = SingletonGameObject<GameCanvas>.Instance.CurrentOrientation == ScreenOrientation.LandscapeLeft ? _defaultZoom : _defaultPortraitZoom;
+      // Portrait uses the portrait default; any other orientation, including LandscapeRight, uses
+      // the landscape default.
+      zoom = SingletonGameObject<GameCanvas>.Instance.CurrentOrientation == ScreenOrientation.Portrait ? _defaultPortraitZoom : _defaultZoom;
     }
 
     float startZoom = virtualCamera.m_Lens.OrthographicSize;
@@ -247,7 +247,7 @@ public class MapCamera : MonoBehaviour
   public void TranslateCameraTarget(Vector3 worldDelta)
   {
     StopCoroutine("TranslateCamera");
-    StartCoroutine(TranslateCamera(worldDelta));
+    StartCoroutine("TranslateCamera", worldDelta);
   } 
 
   IEnumerator TranslateCamera(Vector3 worldDelta)

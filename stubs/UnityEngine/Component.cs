@@ -2,6 +2,7 @@
 // and Invoke, run by the stand-in's frame loop (Engine).
 using System;
 using System.Collections;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -62,6 +63,13 @@ namespace UnityEngine
                 return null;
             }
             return Coroutines.Start(this, routine);
+        }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            var method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Coroutine c = StartCoroutine((IEnumerator)method.Invoke(this, new[] { value }));
+            if (c != null) c.methodName = methodName;
+            return c;
         }
         public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
         public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
