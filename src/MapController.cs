@@ -46,6 +46,8 @@ public class MapController : SingletonGameObject<MapController>
 	{
 		Events.Instance.RemoveListener<AuthEvent>(OnIdentityChange);
 		Events.Instance.RemoveListener<ForceRefreshMapEvent>(OnForceRefreshMap);
+		Events.Instance.RemoveListener<AndroidBackButtonEvent>(OnAndroidBackButton);
+		Events.Instance.RemoveListener<StartupCompleteEvent>(OnStartupComplete);
         Events.Instance.RemoveListener<DailySpinStatusUpdatedEvent>(OnDailySpinStatusUpdated);
 
         base.OnDestroy();
