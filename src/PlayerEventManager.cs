@@ -143,17 +143,23 @@ public class PlayerEventManager : SingletonGameObject<PlayerEventManager>
             maxEventLevels = new SortedDictionary<string, int>()
         };
         var leagueConfig = JsonConvert.DeserializeAnonymousType(json, leagueReturnFormat);
+        LeagueConfig previousLeague = this.CurrentLeague;
         this.CurrentLeague = leagueConfig.leagueConfig;
         SingletonGameObject<PlayerPersistenceManager>.Instance.PlayerData.MaxEventLevels = (leagueConfig.maxEventLevels ?? new SortedDictionary<string, int>());
         if (this.CurrentLeague == null)
         {
+            if (this._leagueExpirationCoroutine != null)
+            {
+                base.StopCoroutine(this._leagueExpirationCoroutine);
+                this._leagueExpirationCoroutine = null;
+            }
             Events.Instance.Raise<LeagueDataUpdatedEvent>(new LeagueDataUpdatedEvent());
         }
         else
         {
             // Keeps the existing shuffle across refreshes so the level order does not change
             // mid-league.
-            if (this.ShuffledLevelIds == null)
+            if (this.ShuffledLevelIds == null || previousLeague == null || previousLeague.Id != this.CurrentLeague.Id)
             {
                 this.ShuffledLevelIds = this.CurrentLeague.ShuffleLevels();
             }
