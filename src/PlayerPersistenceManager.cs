@@ -527,6 +527,11 @@ public class PlayerPersistenceManager : SingletonGameObject<PlayerPersistenceMan
 				});
 			}
 
+			if (PlayerLifeRefillClock != null)
+			{
+				PlayerClockManager.Instance.TerminateClock(PlayerLifeRefillClock);
+			}
+
 			// This clock fires after the remaining time to NextLifeMs, not after a full interval,
 			// so partial progress from before the restart is kept.
 			PlayerLifeRefillClock = PlayerClockManager.Instance.CreateClock(
