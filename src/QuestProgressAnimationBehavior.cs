@@ -16,13 +16,14 @@ public class QuestProgressAnimationBehavior : StateMachineBehaviour
     
     if (!string.IsNullOrEmpty(boolParameter))
     {
+      bool paramValue = complete;
       if (setFalseOnComplete)
       {
-        // The inverted value is also used for the completeState check below, so with
-        // setFalseOnComplete that jump happens only when the quest is incomplete.
-        complete = !complete;
+        // Only the parameter value is inverted; the completeState check below
+        // still uses the actual completion state.
+        paramValue = !complete;
       }
-      animator.SetBool(boolParameter, complete);
+      animator.SetBool(boolParameter, paramValue);
     }
     
     if (!string.IsNullOrEmpty(completeState) && complete)
