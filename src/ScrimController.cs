@@ -610,6 +610,21 @@ public class ScrimController : SingletonGameObject<ScrimController>
 		if(LevelEditorManager.IsEditMode)
 		{
 			scrimCamera = GameObject.FindWithTag("BoardScrimCamera");
+			if (scrimCamera == null)
+			{
+				return;
+			}
+			_scrimCamera = scrimCamera.GetComponent<Camera>();
+			if (_scrimCamera != null)
+			{
+				_scrimCamera.clearFlags = CameraClearFlags.Depth;
+				_scrimCamera.transform.localPosition = Vector3.zero;
+				_scrimCamera.transform.localRotation = Quaternion.identity;
+				_scrimCamera.cullingMask = LayerMask.GetMask(Constants.ScrimLayerName);
+				_scrimCamera.orthographicSize = Camera.main.orthographicSize;
+				_scrimCamera.fieldOfView = Camera.main.fieldOfView;
+				_scrimCamera.enabled = true;
+			}
 		}
 		else if(SingletonGameObject<GameSceneManager>.Instance.CurrentSceneType == SceneType.MapScene)
 		{
