@@ -16,8 +16,7 @@ public class ShowCRMCommand : AbstractCommand
         return true;
     }
     /// <summary>
-    /// Completion waits for resources to arrive; if they never do, this command keeps the queue
-    /// blocked.
+    /// Completion waits for resources to arrive, or for their fetch to fail.
     /// </summary>
     public override void Execute()
     {
@@ -32,6 +31,10 @@ public class ShowCRMCommand : AbstractCommand
             _imageMessage.OnDidReceiveResources += () =>
                                                    {
                                                        _imageMessage.Show();
+                                                       Complete();
+                                               };
+            _imageMessage.OnDidFailToReceiveResources += (reason) =>
+                                                   {
                                                        Complete();
                                                };
             _imageMessage.FetchResources();

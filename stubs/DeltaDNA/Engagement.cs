@@ -1,7 +1,7 @@
 // Stand-in for DeltaDNA Engage (DeltaDNA Engagement, ImageMessage) and the record of what the game sent
 // (DDNAStandIn): Engage answers a decision point with no parameters unless a test has set a response;
-// an image message (only from a test's response) fetches its resources on a following frame and is
-// recorded when shown.
+// an image message (only from a test's response) fetches its resources on a following frame (failing
+// when its image names no url) and is recorded when shown.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -43,11 +43,15 @@ namespace DeltaDNA
         }
 
         public event Action OnDidReceiveResources;
+        public event Action<string> OnDidFailToReceiveResources;
 
+        /// <summary>Answers on a following frame: received, or failed when the image names no url.</summary>
         public void FetchResources()
         {
             DDNAStandIn.Record("ImageMessage.FetchResources");
-            new AsyncOperation(() => OnDidReceiveResources?.Invoke());
+            var image = _response["image"] as Dictionary<string, object>;
+            if (image != null && image.ContainsKey("url")) new AsyncOperation(() => OnDidReceiveResources?.Invoke());
+            else new AsyncOperation(() => OnDidFailToReceiveResources?.Invoke("the image names no url"));
         }
 
         public void Show() { DDNAStandIn.Record("ImageMessage.Show " + JsonConvert.SerializeObject(_response["image"])); }
