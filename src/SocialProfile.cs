@@ -12,8 +12,8 @@ public class SocialProfile
     public string LastName { get; set; }
     public string Id { get; set; }
     /// <summary>
-    /// Name is the first name plus the last name's first letter; LastName[0] throws on an empty or
-    /// null last name.
+    /// Name is the first name plus the last name's first letter; an empty or null last name
+    /// gives the first name alone.
     /// </summary>
-    public string Name => FirstName + " " + LastName[0];
+    public string Name => string.IsNullOrEmpty(LastName) ? FirstName : FirstName + " " + LastName[0];
 }
