@@ -546,9 +546,9 @@ namespace Tween
 				else
 				{
 					Vector2 pos = tgt.position;
-					// The target's world position is converted into this element's own local space
+					// The target's world position is converted into this element's parent's local space
 					// before the move.
-					pos = _rectTransform.InverseTransformPoint(pos);
+					pos = _rectTransform.parent.InverseTransformPoint(pos);
 					moveId = LeanTween.move(_rectTransform, pos, tsd.Time.y).id;
 				}
 			}
@@ -875,7 +875,7 @@ namespace Tween
 			{
 				// The chained state is played without callback arguments, so the stored callbacks
 				// are kept and used again.
-				Play(currentStateIndex+1, currentTweenState.StopOnComplete);
+				Play(currentStateIndex+1, false);
 			}
 			//Destroy if no further states exist
 			else if(currentTweenState.DestroyOnComplete)
