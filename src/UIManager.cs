@@ -337,6 +337,13 @@ public class UIManager : SingletonGameObject<UIManager>
             _boardHUDInstance.transform.localPosition = Vector3.zero;
         }
 
+        // A fade close still running tweens the canvas group's object; it is cancelled so it does not
+        // hide the reopened HUD.
+        if (LeanTween.isTweening(_boardHUD.BoardCanvasGroup.gameObject))
+        {
+            LeanTween.cancel(_boardHUD.BoardCanvasGroup.gameObject);
+        }
+
         _boardHUDInstance.SetActive(active);
         // Alpha is reset because a non-destroying fade close leaves the canvas group at 0.
         _boardHUD.BoardCanvasGroup.alpha = 1.0f;
@@ -364,9 +371,9 @@ public class UIManager : SingletonGameObject<UIManager>
         {
             // Cancelling any running tween first stops an earlier fade's completion from firing in
             // the middle of this one.
-            if (LeanTween.isTweening(_boardHUDInstance))
+            if (LeanTween.isTweening(_boardHUD.BoardCanvasGroup.gameObject))
             {
-                LeanTween.cancel(_boardHUDInstance);
+                LeanTween.cancel(_boardHUD.BoardCanvasGroup.gameObject);
             }
 
             if (destroy)
