@@ -263,7 +263,8 @@ public class SocialManager : SingletonGameObject<SocialManager>
 
         var dictionary = result.ResultDictionary;
         var firstName = dictionary["first_name"].ToString();
-        var lastName = dictionary["last_name"].ToString();
+        object lastName;
+        dictionary.TryGetValue("last_name", out lastName);
         FacebookName = string.Format("{0} {1}", firstName, lastName);
         FacebookId = dictionary["id"].ToString();
 
