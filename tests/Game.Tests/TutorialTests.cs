@@ -172,6 +172,48 @@ public class TutorialTests
         Assert.True(joyOnMap.idleBehaviorFSM.enabled);
     }
 
+    /// <summary>A sequence of one line, then the panel hidden (also on a skip) and closed.</summary>
+    private static GameObject OneLineSequence(Character2D speaker, string line)
+    {
+        return Engine.BuildAsset(() =>
+        {
+            var fsm = new GameObject("QuestSequence").AddComponent<PlayMakerFSM>();
+            fsm.FsmName = "QuestSequence";
+            Chain(fsm,
+                ("Setup", new SetupQuestSequence { characters = new[] { speaker } }),
+                ("Line", new UpdateDialogPanel { localizationTerm = line }),
+                ("Hide", new HideDialogPanel()),
+                ("Close", new HutongGames.PlayMaker.Actions.CallMethod { behaviour = "DialogPanelController", methodName = "ClosePanel" }));
+            fsm.AddTransition("Line", "SKIP", "Hide");
+            return fsm.gameObject;
+        });
+    }
+
+    /// <summary>The next sequence, queued behind a closed one, opens the panel again while it still fades out: the
+    /// panel stays with the new line until that line is tapped through.</summary>
+    [Fact]
+    public void ASequenceRightAfterAClosedOneKeepsThePanelForItsLine()
+    {
+        GameRun.StartMap();
+        Character2D joy = Speaker("Joy");
+        GameManager.Instance.Commands.AddCommand(new EventSequenceCommand(OneLineSequence(joy, "Continue")), true);
+        GameManager.Instance.Commands.AddCommand(new EventSequenceCommand(OneLineSequence(joy, "Ended")), true);
+        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("Continue"), 5));
+        Assert.True(Engine.RunUntil(() => Input.Click("TapEvent") && PlayerCommands.Shows("Ended"), 5));
+        Engine.Run(1.5f);
+        Assert.True(Engine.RunUntil(() => Input.Click("TapEvent") && !GameManager.Instance.Commands.IsExecuting, 5));
+    }
+
+    /// <summary>A skip as the speaker fades in hides the panel and ends the sequence.</summary>
+    [Fact]
+    public void ASkipAsTheSpeakerFadesInEndsTheSequence()
+    {
+        GameRun.StartMap();
+        GameManager.Instance.Commands.AddCommand(new EventSequenceCommand(OneLineSequence(Speaker("Joy"), "Continue")), true);
+        Assert.True(Engine.RunUntil(() => Input.Click("Skip"), 2));
+        Assert.True(Engine.RunUntil(() => !GameManager.Instance.Commands.IsExecuting, 5));
+    }
+
     [Fact]
     public void TheCharacterMapQuestAudioInterfaceAndBoardActionsRunTheirGraphsToTheEnd()
     {
@@ -314,5 +356,16 @@ public class TutorialTests
         RunUntilIn(waits, "Tutorial");
         Events.Instance.Raise(new FTUECompleteEvent());
         RunToFinish(waits);
+
+        // Waiting for the sector to unload finishes when it unloads, not when it turns active.
+        SECTR_Chunk sector = MapGeometryManager.Instance.IsoSectrController.GetChunkByName("Sector_1");
+        PlayMakerFSM unload = NewFsm("Unload");
+        unload.AddState("Unload", new WaitForSECTRLoadEvent { loaded = false, SectorName = "Sector_1" });
+        RunUntilIn(unload, "Unload");
+        Events.Instance.Raise(new SECTREvent { chunk = sector, state = SECTR_Chunk.LoadState.Active });
+        Engine.Run(0.1f);
+        Assert.Equal("Unload", unload.ActiveStateName);
+        Events.Instance.Raise(new SECTREvent { chunk = sector, state = SECTR_Chunk.LoadState.Unloaded });
+        RunToFinish(unload);
     }
 }
