@@ -158,6 +158,39 @@ public class LeagueTests
     }
 
     [Fact]
+    public void ALevelWonBringsANewLeaguesOwnOrderOrAfterAWithdrawnLeagueNoLeagueAndNoError()
+    {
+        string dataDir = NewDataDir("{\"league\":{\"live\":true},\"newPlayer\":{\"profile\":{\"MaxLevelId\":1}}}");
+        GameRun.StartToMap(dataDir);
+        PlayerEventManager league = PlayerEventManager.Instance;
+        PlayerPersistenceManager progress = PlayerPersistenceManager.Instance;
+        Assert.Equal(new[] { 1, 3, 2 }, league.ShuffledLevelIds);
+
+        // The server runs another league: the next level won brings it, in its own order.
+        string config = Path.Combine(dataDir, "GameSparks", "config.json");
+        File.WriteAllText(config, "{\"league\":{\"live\":true,\"Id\":\"league_2\",\"RandomLevelSeed\":1},\"newPlayer\":{\"profile\":{\"MaxLevelId\":1}}}");
+        progress.LastPlayedLevel.LevelId = 2;
+        progress.HandleLevelSuccess(2, "", 0);
+        Assert.True(Engine.RunUntil(() => league.CurrentLeague.Id == "league_2", 2));
+        Assert.Equal(league.CurrentLeague.ShuffleLevels(), league.ShuffledLevelIds);
+
+        // The server withdraws the league: the next level won brings none, and its expiry check stops without an error.
+        File.WriteAllText(config, "{\"newPlayer\":{\"profile\":{\"MaxLevelId\":1}}}");
+        var exceptions = new List<string>();
+        Application.LogCallback log = (message, trace, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        Application.logMessageReceived += log;
+        try
+        {
+            progress.LastPlayedLevel.LevelId = 3;
+            progress.HandleLevelSuccess(3, "", 0);
+            Assert.True(Engine.RunUntil(() => league.CurrentLeague == null, 2));
+            Engine.Run(1f);
+        }
+        finally { Application.logMessageReceived -= log; }
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
     public void QueuedPopupsOpenOneAfterTheOtherEachWhenThePreviousCloses()
     {
         // A deep link on the title screen queues the inbox, which opens on the map.
@@ -197,6 +230,29 @@ public class LeagueTests
         Assert.True(Engine.RunUntil(() => !queue.IsExecuting && queue.QueuedCommandsCount == 0, 2));
         Assert.Contains("ImageMessage.Show {\"url\":\"spring_sale.png\"}", DDNAStandIn.Calls.Skip(calls));
         Assert.Null(Popup<RateOurGamePopupController>());
+    }
+
+    [Fact]
+    public void AnImageMessageWhoseImageFailsToLoadFreesTheQueueForTheNextPopup()
+    {
+        GameRun.StartToMap(NewDataDir("{\"newPlayer\":{\"profile\":{\"MaxLevelId\":3}}}"));
+        CommandQueue queue = GameManager.Instance.Commands;
+        Assert.True(Engine.RunUntil(() => !queue.IsExecuting && queue.QueuedCommandsCount == 0, 5));
+
+        // A campaign's image message names no image to fetch: nothing is shown, and the inbox asked for next opens.
+        int calls = DDNAStandIn.Calls.Count;
+        DDNAStandIn.SetResponseForTest("GameStart", new Dictionary<string, object> { { "image", new Dictionary<string, object>() } });
+        try
+        {
+            bool answered = false;
+            SingletonObject<CampaignManager>.Instance.ReachDecisionPoint(DecisionPoint.GameStart, new DeltaDNA.Params(), () => answered = true);
+            Assert.True(Engine.RunUntil(() => answered, 2));
+        }
+        finally { DDNAStandIn.ClearResponsesForTest(); }
+        GameManager.Instance.gameObject.SendMessage("OnDeepLinkReceived", "evtatix://open/inbox");
+        Assert.True(Engine.RunUntil(() => Popup<InboxPopupController>() != null, 2));
+        Assert.Contains("ImageMessage.FetchResources", DDNAStandIn.Calls.Skip(calls));
+        Assert.DoesNotContain(DDNAStandIn.Calls.Skip(calls), c => c.StartsWith("ImageMessage.Show"));
     }
 
     [Fact]
@@ -240,5 +296,29 @@ public class LeagueTests
         GameSparks.StandIn.GameSparksServer.Reachable = false;
         try { Assert.True(Engine.RunUntil(() => Popup<DailySpinPopupController>() == null && !GameManager.Instance.Commands.IsExecuting, 5)); }
         finally { GameSparks.StandIn.GameSparksServer.Reachable = true; }
+    }
+
+    /// <summary>A spin the game cannot report shows the network error and gives the wheel its buttons back, so it
+    /// can be closed.</summary>
+    [Fact]
+    public void ASpinThatCannotBeReportedLeavesTheWheelToClose()
+    {
+        string dataDir = NewDataDir("{\"newPlayer\":{\"profile\":{\"MaxLevelId\":3}}}");
+        GameRun.StartToMap(dataDir);
+        GameRun.StartToMap(dataDir);
+        GameManager.Instance.FeatureGates.Clear();
+        GameSparks.StandIn.GameSparksServer.Reachable = false;
+        Engine.Run(0.5f);
+        GameSparks.StandIn.GameSparksServer.Reachable = true;
+        Assert.True(Engine.RunUntil(() => Popup<DailySpinPopupController>() != null, 3));
+        DailySpinPopupController wheel = Popup<DailySpinPopupController>();
+        Assert.True(Engine.RunUntil(() => Field<Animator>(wheel, "_animator").GetCurrentAnimatorStateInfo(0).IsName("Loop"), 3));
+
+        GameManager.Instance.FeatureGates.SetFeatureDisabledByExperiment(FeatureGates.FeatureType.DAILY_SPIN);
+        Assert.True(Input.Click("StopBtn"));
+        Assert.True(Engine.RunUntil(() => Popup<MessagePopupController>() != null, 2));
+        Assert.True(Engine.RunUntil(() => Input.Click("ConfirmButton"), 2));
+        Assert.True(Engine.RunUntil(() => Input.Click("CloseBtn"), 2));
+        Assert.True(Engine.RunUntil(() => Popup<DailySpinPopupController>() == null, 3));
     }
 }
