@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using DeltaDNA;
 using EvtaTix.Match.Core;
 using GameSparks.StandIn;
 using Newtonsoft.Json;
@@ -112,6 +114,9 @@ public class BoosterTests : IDisposable
         Assert.Null(UIManager.Instance.GetActivePopup<BoosterPurchasePopupController>());
         Assert.Equal(5, Player.HardCurrencyBalance);
         Assert.Equal(3, Player.GetItemBalance("ROW_BREAKER"));
+        var received = (Dictionary<string, object>)DDNAStandIn.Events.Last(e => e.Key == "transaction").Value["productsReceived"];
+        var item = (Dictionary<string, object>)((List<Dictionary<string, object>>)received["items"]).Single()["item"];
+        Assert.Equal("ROW_BREAKER", item["itemName"]);
         Assert.True(Board.IsBoardInState<Boosting>());
         Assert.IsType<RowBreakerBooster>(Board.CurrentBooster);
         Do("click ROW_BREAKER", "wait 0.5");
