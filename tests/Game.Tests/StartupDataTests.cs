@@ -171,4 +171,40 @@ public class StartupDataTests
         Assert.True(GameManager.Instance.FeatureGates.IsFeatureDisabled(FeatureGates.FeatureType.EVENTS));
         Assert.DoesNotContain("[GameSparks] LogEventRequest GET_LEAGUE_CONFIG", sent);
     }
+
+    /// <summary>
+    /// A game data file whose download fails is not marked current: the next start fetches it. (The game data
+    /// cache is the folder of the process's first run.)
+    /// </summary>
+    [Fact]
+    public void AGameDataFileWhoseDownloadFailedIsFetchedOnTheNextStart()
+    {
+        Setup();
+        string data = Application.persistentDataPath;
+        string dir = Path.GetDirectoryName(GameSparksServer.ConfigPath);
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "versions.json"), "{\"variables\":\"" + Guid.NewGuid().ToString("N") + "\",\"ftue\":\"1\"}");
+        var files = (JArray)JObject.Parse(File.ReadAllText(GameSparksServer.DataFile))["downloadables"];
+        files.First(d => (string)d["shortCode"] == "gameDataVersions_1")["file"] = Path.Combine(dir, "versions.json");
+        files.First(d => (string)d["shortCode"] == "variables_1")["file"] = Path.Combine(dir, "variables.json");
+        File.WriteAllText(GameSparksServer.ConfigPath, new JObject { ["downloadables"] = files }.ToString());
+        string cached = (string)typeof(GameDataManager).GetField("_gameDataPath", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) + "variables";
+        try
+        {
+            // The server's variables file is not there yet: its download fails and the bundled copy is read.
+            GamePlayer.Boot();
+            Assert.Equal("LoadMapScene", RunStartupTo("LoadMapScene"));
+            Assert.False(GameManager.Instance.FeatureGates.IsFeatureDisabled(FeatureGates.FeatureType.EVENTS));
+
+            File.WriteAllText(Path.Combine(dir, "variables.json"), "{\"DisabledFeatures\":[\"EVENTS\"]}");
+            GamePlayer.Setup(new GamePlayer.Options { Seed = 1, DataDir = data });
+            GamePlayer.Boot();
+            Assert.Equal("LoadMapScene", RunStartupTo("LoadMapScene"));
+            Assert.True(GameManager.Instance.FeatureGates.IsFeatureDisabled(FeatureGates.FeatureType.EVENTS));
+        }
+        finally
+        {
+            File.Delete(cached);
+        }
+    }
 }
