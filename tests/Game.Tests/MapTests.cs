@@ -1,5 +1,8 @@
+using System.IO;
 using System.Linq;
 using Cinemachine;
+using EvtaTix.LocalDataCache;
+using GameSparks.StandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -394,5 +397,41 @@ public class MapTests
         banner.Init("Q1_Bench", true);
         Events.Instance.Raise(new QuestStartedEvent());
         Assert.False(banner.GetComponentsInChildren<Button>().First(b => b.name == "Button").interactable);
+    }
+
+    [Fact]
+    public void ThePickerShowsTheEquippedItemWhenAnItemBeforeItIsHidden()
+    {
+        _cmd = GameRun.StartMap(beforeBoot: () =>
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(GameSparksServer.ConfigPath));
+            File.WriteAllText(GameSparksServer.ConfigPath, "{\"newPlayer\":{\"virtualGoods\":{\"Fountain_1\":0,\"Fountain_2\":1},\"profile\":{\"EquippedItems\":{\"Fountain\":2}}}}");
+        });
+        Object.FindObjectsOfType<CustomPropGroup>().First(g => g.name == "Fountain").propConfigurations[1].State = PropConfigState.Disabled;
+
+        Do("hold 0 2.5 2", "wait 0.5");
+        ItemSelectPopupController picker = Popup<ItemSelectPopupController>();
+        Assert.Single(picker.GridObject.GetComponentsInChildren<ItemSelectComponent>());
+        Assert.True(picker.ConfigurationLabel.activeSelf);
+        Assert.Contains("Marble Fountain", Texts(picker));
+    }
+
+    [Fact]
+    public void AfterARestartBackOnTheBoardDoesNotAskToQuit()
+    {
+        _cmd = GameRun.StartMap(beforeBoot: GameRun.BoardTutorialDone);
+
+        // Resuming after the inactivity limit restarts the app, which makes the map again.
+        Engine.SetPaused(true);
+        string stamp = System.DateTime.FromBinary(long.Parse(PlayerKeyValue.GetStringValue(PlayerKeyValue.Key.LastPlayedTime)))
+            .AddHours(-EvtaTix.Constants.Constants.ForceSoftResetAfterInactiveHours).ToBinary().ToString();
+        PlayerKeyValue.SetStringValue(PlayerKeyValue.Key.LastPlayedTime, stamp);
+        Engine.SetPaused(false);
+        Assert.True(Engine.RunUntil(() => !GameManager.Instance.IsStartUpCompleted, 2));
+        Assert.True(Engine.RunUntil(() => GameManager.Instance.IsStartUpCompleted && MapController.Instance.MapIsReady, 30));
+
+        Do("wait 2", "click PlayButton", "wait 1", "click Play", "wait 2", "back", "wait 0.5");
+        Assert.Equal(SceneType.BoardScene, GameSceneManager.Instance.CurrentSceneType);
+        Assert.Null(Popup<MessagePopupController>());
     }
 }
