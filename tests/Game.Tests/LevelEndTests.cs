@@ -57,6 +57,17 @@ public class LevelEndTests
     }
 
     [Fact]
+    public void MoreMovesLeftThanGemsStillGoOnToTheStars()
+    {
+        // 39 moves left and 36 gems: the bonuses run out of gems before moves.
+        StartLevel(40, "RRRBYB");
+        Tap(0, 0);
+        Assert.True(Engine.RunUntil(() => Popup<PostLevelWinPopupController>() != null, 10f));
+        Animator animator = PopupAnimator(Popup<PostLevelWinPopupController>());
+        Assert.True(Engine.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"), 30f));
+    }
+
+    [Fact]
     public void ASkipOfTheBannerGoesOnToTheStarsWithoutTheBonuses()
     {
         int coins = WinLevel();
