@@ -182,6 +182,38 @@ public class BoardTests
         Assert.Equal(0, Board.CurrentSession.TotalTargets["JELLY_BLOCKER"]);
     }
 
+    /// <summary>A colour bomb (MatchFive) or rainbow (MatchSix) paired with a rocket or a bomb, when no piece of its colour
+    /// (red) nor of the colours that spawn is on the board: the pair goes off and leaves no combo piece behind.</summary>
+    [Theory]
+    [InlineData("FH")]
+    [InlineData("FL")]
+    [InlineData("SH")]
+    [InlineData("SL")]
+    public void AColourBonusComboWithNoPieceOfItsColourGoesOff(string pair)
+    {
+        LevelProfile level = Level(20, "{\"BlueGem\":30}", new[] { 1f, 0f, 1f, 0f, 0f, 0f }, true,
+            "GGGG",
+            "GGGG",
+            pair + "GG");
+        level.SingleLevelData.LevelBoards[0].BoardPieces[0, 0].SecondaryColor = BoardPieceColor.Red;
+        StartLevel(level);
+
+        Tap(0, 0);
+        Assert.DoesNotContain(Board.CurrentBoard.GetAllPieces(), p => p.Info.Type == BoardPieceType.BonusCombo);
+        AssertBoardFull();
+    }
+
+    [Fact]
+    public void ALevelWithoutDataShowsAnErrorWhoseButtonLeavesTheBoard()
+    {
+        // The player's level is 2, which the data lacks.
+        LoadBoard(Level(20, "{\"RedGem\":3}", null, false, "RRRBYB"), 2);
+        Assert.True(Engine.RunUntil(() => PlayerCommands.Shows("Something went wrong with this level. Please try again."), 2f));
+
+        Assert.True(new PlayerCommands(System.IO.TextWriter.Null).Click("ConfirmButton"));
+        Assert.True(Engine.RunUntil(() => SingletonGameObject<GameSceneManager>.Instance.CurrentSceneType == SceneType.MapScene, 5f));
+    }
+
     // ---- the level, the board and the finger ----
 
     /// <summary>A level of one board (see GameRun.Board); weights, when given, are the colours' spawn odds.</summary>
@@ -200,6 +232,13 @@ public class BoardTests
     /// (its last played level, the board HUD, the board), and waits for the board to take input.</summary>
     private static void StartLevel(LevelProfile level)
     {
+        LoadBoard(level, 1);
+        RunUntilMatchable();
+    }
+
+    /// <summary>Boots the game with the level as level 1 of its data and loads the board for the given level.</summary>
+    private static void LoadBoard(LevelProfile level, int levelId)
+    {
         GamePlayer.Setup(new GamePlayer.Options { Seed = 1 });
         GameRun.ShipLevel1(level);
         GamePlayer.Boot();
@@ -214,12 +253,11 @@ public class BoardTests
         SingletonGameObject<GameManager>.Instance.LevelDataManager.LoadLocalData();
         PlayerPersistenceManager players = SingletonGameObject<PlayerPersistenceManager>.Instance;
         players.ResetLastPlayedLevelInfo();
-        players.LastPlayedLevel.LevelId = 1;
+        players.LastPlayedLevel.LevelId = levelId;
         SceneManager.LoadScene("BoardScene", LoadSceneMode.Additive);
         Engine.Run(0.1f);
         SingletonGameObject<UIManager>.Instance.OpenBoardHUD(true);
         SingletonGameObject<BoardSceneLoader>.Instance.LoadBoard();
-        RunUntilMatchable();
     }
 
     private static void RunUntilMatchable()
