@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using GameSparks.StandIn;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -226,6 +227,23 @@ public class StoreTests
         Do("click CurrencyButton", "wait 1");
         Assert.Null(Popup<StorePopupController>());
         Assert.NotNull(Popup<MessagePopupController>());
+    }
+
+    /// <summary>A listed good of a type this build does not know: the catalogue comes from its cache, as when the listing fails.</summary>
+    [Fact]
+    public void ACatalogueWithAGoodOfAnUnknownTypeComesFromItsCache()
+    {
+        string data = Path.Combine(Path.GetTempPath(), "store-" + Guid.NewGuid().ToString("N"));
+        StartMap(data);
+        Application.Quit();
+        Engine.Run(0.1f);
+
+        var goods = (JArray)JObject.Parse(File.ReadAllText(GameSparksServer.DataFile))["virtualGoods"];
+        goods.Add(new JObject { ["shortCode"] = "SEASON_PASS", ["name"] = "Season pass", ["description"] = "Season pass", ["type"] = "SUBSCRIPTION" });
+        File.WriteAllText(GameSparksServer.ConfigPath, new JObject { ["virtualGoods"] = goods }.ToString());
+        StartMap(data);
+        Assert.Equal(12, Economy.GetBundleInfo("REFILL_LIVES_BUNDLE").GetBundleCurrencyCost("HARD_CURRENCY"));
+        Assert.Equal(new[] { 10, 20 }, Economy.GetProgressionIds());
     }
 
     /// <summary>With no life left, the pre-level popup's Play opens the life refill instead of a level.</summary>
