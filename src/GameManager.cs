@@ -253,23 +253,13 @@ public class GameManager : PersistentSingletonGameObject<GameManager>
 	public void OpenOnlineRequiredPopup(Action<bool> callback = null)
 	{
 		MessagePopupController messagePopupController = SingletonGameObject<UIManager>.Instance.OpenPopup<MessagePopupController>(null, false, true);
-		MessagePopupController messagePopupController2 = messagePopupController;
-		MessagePopupController.MessageType messageType = MessagePopupController.MessageType.Info;
-		string message = "Msg_Error_No_Internet_2";
-		string title = "Title_Network_Error";
-		Action<bool> onClose = callback;
-		messagePopupController2.Init(messageType, message, title, false, onClose, false);
+		messagePopupController.Init(MessagePopupController.MessageType.Info, "Msg_Error_No_Internet_2", "Title_Network_Error", false, callback, false);
 	}
 
 	public void OpenNetworkErrorPopup(Action<bool> callback = null)
 	{
 		MessagePopupController messagePopupController = SingletonGameObject<UIManager>.Instance.OpenPopup<MessagePopupController>(null, false, true);
-		MessagePopupController messagePopupController2 = messagePopupController;
-		MessagePopupController.MessageType messageType = MessagePopupController.MessageType.Info;
-		string message = "Generic_Network_Error";
-		string title = "Title_Network_Error";
-		Action<bool> onClose = callback;
-		messagePopupController2.Init(messageType, message, title, false, onClose, false);
+		messagePopupController.Init(MessagePopupController.MessageType.Info, "Generic_Network_Error", "Title_Network_Error", false, callback, false);
 	}
 
 	private void LoadClientVersion()

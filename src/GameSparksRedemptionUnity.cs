@@ -11,14 +11,12 @@ public class GameSparksRedemptionUnity : GameSparksUnity
 	protected override void Start()
 	{
 		base.Start();
-		Component component = null;
 		// Swaps GameSparks' default platform component for RedemptionPlatformBase once base setup
 		// has run.
-		DefaultPlatform component2 = base.GetComponent<DefaultPlatform>();
-		component = component2;
-		if (component2 != null)
+		DefaultPlatform defaultPlatform = base.GetComponent<DefaultPlatform>();
+		if (defaultPlatform != null)
 		{
-			UnityEngine.Object.Destroy(component);
+			UnityEngine.Object.Destroy(defaultPlatform);
 			base.gameObject.AddComponent<RedemptionPlatformBase>();
 		}
 	}
