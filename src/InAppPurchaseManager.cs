@@ -190,19 +190,19 @@ public abstract class InAppPurchaseManager
 
 	private void RequestVendorProductData()
 	{
-		List<string> list = new List<string>();
+		List<string> productIds = new List<string>();
 		List<StoreItem> bundles = SingletonObject<EconomyManager>.Instance.GetBundles(ItemTag.IAP);
 		foreach (StoreItem storeItem in bundles)
 		{
-			list.Add(storeItem.GetProductId());
+			productIds.Add(storeItem.GetProductId());
 		}
 		// Skips the store query when the cache count equals the IAP bundle count. This compares
 		// counts only, not ids.
-		if (this._productsById != null && this._productsById.Count == list.Count)
+		if (this._productsById != null && this._productsById.Count == productIds.Count)
 		{
 			return;
 		}
-		this.RequestProductData(list);
+		this.RequestProductData(productIds);
 	}
 
 	private void OnEconomyDataLoaded(EconomyDataLoadedEvent evt)

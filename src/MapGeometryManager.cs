@@ -121,7 +121,7 @@ public class MapGeometryManager : SingletonGameObject<MapGeometryManager>
     /// </summary>
     public InteractiveProp GetRandomAvailableProp(string characterName)
     {
-        List<InteractiveProp> list = new List<InteractiveProp>();
+        List<InteractiveProp> matchingProps = new List<InteractiveProp>();
         foreach (InteractiveProp interactiveProp in this._availableProps)
         {
             if (interactiveProp.characters != null)
@@ -131,7 +131,7 @@ public class MapGeometryManager : SingletonGameObject<MapGeometryManager>
                     string name = SingletonGameObject<CharacterManager>.Instance.GetActiveCharacter(c).name;
                     if (name == characterName)
                     {
-                        list.Add(interactiveProp);
+                        matchingProps.Add(interactiveProp);
                         // Stops after the first match so a prop listing several matching
                         // characters is added only once.
                         break;
@@ -140,12 +140,12 @@ public class MapGeometryManager : SingletonGameObject<MapGeometryManager>
             }
         }
         InteractiveProp result = null;
-        if (list.Count > 0)
+        if (matchingProps.Count > 0)
         {
             // The integer overload of Random.Range excludes the upper bound, so the index always
             // stays within the list.
-            int index = UnityEngine.Random.Range(0, list.Count);
-            result = list[index];
+            int index = UnityEngine.Random.Range(0, matchingProps.Count);
+            result = matchingProps[index];
         }
         return result;
     }
