@@ -147,7 +147,7 @@ public class CampaignManager : SingletonObject<CampaignManager>
                                             gameData = new Dictionary<string, string>()
             };
 
-            string jsonParams = (string) parameters["data_experiment"].ToString();
+            string jsonParams = parameters["data_experiment"].ToString();
             var data = JsonConvert.DeserializeAnonymousType(jsonParams, experimentFormat);
             
             // Old experiment data is cleared before applying, so groups absent from this payload

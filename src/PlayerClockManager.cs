@@ -126,7 +126,7 @@ public class PlayerClockManager : SingletonGameObject<PlayerClockManager>
     {
         string result;
         TimeSpan timeSpan = TimeSpan.FromMilliseconds((double)unlimitedLivesMillis);
-        if (timeSpan.TotalMinutes <= (double)Constants.MaxMinutesForUnlimitedLivesDisplay)
+        if (timeSpan.TotalMinutes <= Constants.MaxMinutesForUnlimitedLivesDisplay)
         {
             result = timeSpan.TotalMinutes.ToString() + SingletonGameObject<LanguageManager>.Instance.GetLocalizedText("Minute_min");
         }

@@ -158,7 +158,7 @@ public class QuestPanelPopupController : PopupController {
         // Stars between the previous chest and the next unclaimed one, e.g. chest at 30 and
         // preceding at 20 gives 10. Zero means no further chest, which is treated as end of
         // content.
-        _starsNeededBetweenChests = (int)_lowestUnclaimedChest - (int)precedingChestId;
+        _starsNeededBetweenChests = _lowestUnclaimedChest - precedingChestId;
         if (_starsNeededBetweenChests == 0) {
             _endOfContent = true;
         }
@@ -196,10 +196,10 @@ public class QuestPanelPopupController : PopupController {
         if(PlayerPersistenceManager.Instance.PlayerSessionData.LevelWhenQuestPanelWasLastOpened != 0) {
             // Stars gained since the panel was last closed; a stored level of 0 means never
             // opened, so nothing is rolled back.
-            _starsEarnedSinceLastPanelOpen = (int)_highestCompletedLevel - PlayerPersistenceManager.Instance.PlayerSessionData.LevelWhenQuestPanelWasLastOpened;
+            _starsEarnedSinceLastPanelOpen = _highestCompletedLevel - PlayerPersistenceManager.Instance.PlayerSessionData.LevelWhenQuestPanelWasLastOpened;
         }
 
-        _currentChestProgress = (int)_highestCompletedLevel - (int)precedingChestId;
+        _currentChestProgress = _highestCompletedLevel - precedingChestId;
         // Abs keeps progress non-negative if the highest level is below the preceding chest.
         _currentChestProgress = Mathf.Abs(_currentChestProgress);
         // The bar starts at this value and tweens up to current progress, e.g. 8 of 10 with 3 new
