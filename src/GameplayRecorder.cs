@@ -213,7 +213,7 @@ public class GameplayRecorder
     private string GetTimeString()
     {
         // Whole seconds since 1970-01-01 UTC.
-        long timeStamp = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+        long timeStamp = (int)(DateTime.UtcNow - EvtaTix.Constants.Constants.Epoch).TotalSeconds;
         return timeStamp.ToString();
     }
 

@@ -47,7 +47,7 @@ public class LevelUnitTests
     private static bool VerfiyPrelevelBoosters(LevelProfile level)
     {
         // At least 3 prelevel boosters are required.
-        if (level.PrelevelBoosters == null || level.PrelevelBoosters.Count < 3)
+        if (level.PrelevelBoosters == null || level.PrelevelBoosters.Count < EvtaTix.Constants.Constants.MaxPrelevelBoosterCount)
         {
             Warnings.Add("Prelevel boosters are not fully set in the level");
             return false;

@@ -343,7 +343,7 @@ public class SocialManager : SingletonGameObject<SocialManager>
             if (_sentRequests.ContainsKey(friend.Id))
             {
                 // remove friend from sent requests if it was sent more than a day ago
-                var cooldownTime = _sentRequests[friend.Id].AddSeconds(86400d);
+                var cooldownTime = _sentRequests[friend.Id].AddSeconds(EvtaTix.Constants.Constants.LifeRequestCooldownTime);
                 if (cooldownTime > PlayerClockManager.CurrentUtcTime)
                     continue;
                 _sentRequests.Remove(friend.Id);

@@ -69,7 +69,7 @@ namespace EvtaTix.Match.Core
             // cannot be picked.
             if (SingletonGameObject<ScrimController>.Instance.ScrimEnabled)
             {
-                boardLayer = LayerMask.GetMask("Scrim");
+                boardLayer = LayerMask.GetMask(Constants.Constants.ScrimLayerName);
             }
             else
             {

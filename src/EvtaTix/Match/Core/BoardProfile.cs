@@ -14,8 +14,8 @@ namespace EvtaTix.Match.Core
         /// The defaults apply only when RowCount and ColumnCount are missing from the JSON, which
         /// they are whenever they equal the visible board size.
         /// </summary>
-        public int RowCount = 9;
-        public int ColumnCount = 9;
+        public int RowCount = Constants.Constants.VisibleBoardRowCount;
+        public int ColumnCount = Constants.Constants.VisibleBoardColCount;
         public SlotInfo[,] Slots;
         public BoardPieceInfo[,] BoardPieces;
         public SpawnerInfo[,] Spawners;
