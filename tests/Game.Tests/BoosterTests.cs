@@ -14,7 +14,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue G from the start: the booster bar in the level (a press selects a booster, the next tap on the
+/// From the start: the booster bar in the level (a press selects a booster, the next tap on the
 /// board runs it), the pre-level booster slots, and buying a pack. The level is the test's own, served by
 /// the server stand-in in place of the shipped one (a run's configuration in its data folder), and the
 /// player starts with what the test gives the stand-in's new player.

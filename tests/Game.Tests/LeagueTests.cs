@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue J from the start: a live league (its intro, leaderboard, order, expiry and rewards), the end of
+// From the start: a live league (its intro, leaderboard, order, expiry and rewards), the end of
 // content, the daily spin behind its opened gate, and the queued popups running one after the other.
 public class LeagueTests
 {

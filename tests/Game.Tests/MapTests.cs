@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The map (issue D) from the start: Play on the title screen, then the map's scene, HUD, input, camera,
+// The map from the start: Play on the title screen, then the map's scene, HUD, input, camera,
 // characters, quests and props, driven as the player drives them.
 public class MapTests
 {

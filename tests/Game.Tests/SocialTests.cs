@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue I from the start: the settings, the player's name, Facebook friends and life requests, the inbox.
+// From the start: the settings, the player's name, Facebook friends and life requests, the inbox.
 public class SocialTests
 {
     private const string Jamie = "100000000000002", Priya = "100000000000003";

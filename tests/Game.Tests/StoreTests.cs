@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue H from the start: the catalogue, the store and in-app purchases, spending coins, and lives.
+// From the start: the catalogue, the store and in-app purchases, spending coins, and lives.
 public class StoreTests
 {
     private PlayerCommands _cmd;
