@@ -189,7 +189,6 @@ public class ChatBubblePopupController : PopupController
 		_tailRoot.position = worldAnchorPosition;
 		Vector3 tLocalPos = _tailRoot.localPosition;
 		Vector3 tLocalScale = Vector3.one;
-		float tWidth = _tailRoot.rect.width;
 
 		// An anchor left of the bubble's centre keeps the tail unflipped; otherwise it is mirrored
 		// on x.

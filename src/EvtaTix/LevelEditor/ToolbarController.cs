@@ -17,12 +17,11 @@ namespace EvtaTix.LevelEditor
             _options = GetComponentsInChildren<Toggle>(true);
             foreach (Toggle option in _options)
             {
-                Toggle selected = option;
-                selected.onValueChanged.AddListener(on =>
+                option.onValueChanged.AddListener(on =>
                 {
                     if (on)
                     {
-                        Select(selected);
+                        Select(option);
                     }
                 });
             }

@@ -150,8 +150,6 @@ namespace EvtaTix.Match.Core
                 }
             }
 
-            int numLossPreventionTiers = Enum.GetValues(typeof(LossPreventionTier)).Length;
-
             foreach (SingleLevelProfile levelPrefs in _lossPreventionTiers.Values)
             {
                 if (!levelPrefs.isPlayerRankApplied)
