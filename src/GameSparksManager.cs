@@ -149,9 +149,9 @@ public class GameSparksManager : SingletonGameObject<GameSparksManager>
 	private void ResumeDurableRequests(Action<bool> callback)
 	{
 		GS.Instance.DurableQueueRunning = true;
-		bool flag = SingletonGameObject<GameSceneManager>.Instance.CurrentSceneType == SceneType.Startup;
+		bool inStartupScene = SingletonGameObject<GameSceneManager>.Instance.CurrentSceneType == SceneType.Startup;
 		PendingActionController controller = null;
-		if (!flag)
+		if (!inStartupScene)
 		{
 			controller = SingletonGameObject<UIManager>.Instance.OpenPopup<PendingActionController>(null, false, true);
 			controller.Init("Msg_Data_Sync_In_Progress");

@@ -42,10 +42,9 @@ public class PlayerEventManager : SingletonGameObject<PlayerEventManager>
         if (this._leagueSequenceRunning)
         {
             this._leagueSequenceRunning = false;
-            foreach (object obj in base.transform)
+            foreach (Transform child in base.transform)
             {
-                Transform transform = (Transform)obj;
-                UnityEngine.Object.Destroy(transform.gameObject);
+                UnityEngine.Object.Destroy(child.gameObject);
             }
         }
     }
@@ -301,9 +300,9 @@ public class PlayerEventManager : SingletonGameObject<PlayerEventManager>
                 var leagueLevelReturn = JsonConvert.DeserializeAnonymousType(result.DataString, leagueLevelReturnFormat);
                 playerData.MaxEventLevels = leagueLevelReturn.maxEventLevels;
                 PlayerData.ParseInventoryReturn(result.DataString);
-                int num = playerData.MaxEventLevels[this.CurrentLeague.Id] % this.ShuffledLevelIds.Count;
+                int levelsIntoPass = playerData.MaxEventLevels[this.CurrentLeague.Id] % this.ShuffledLevelIds.Count;
                 // Reshuffles each time the cleared count completes a full pass through the list.
-                if (num == 0)
+                if (levelsIntoPass == 0)
                 {
                     this.ShuffledLevelIds = this.CurrentLeague.ShuffleLevels();
                 }
@@ -353,16 +352,16 @@ public class PlayerEventManager : SingletonGameObject<PlayerEventManager>
     /// </summary>
     public string RewardBundleIdWonByPlayer()
     {
-        int num = this.PlayerRankInShard();
-        if (num == -1)
+        int rank = this.PlayerRankInShard();
+        if (rank == -1)
         {
             return null;
         }
-        if (num > this.CurrentLeague.Rewards.Count)
+        if (rank > this.CurrentLeague.Rewards.Count)
         {
             return null;
         }
-        return this.CurrentLeague.Rewards[num - 1].BundleId;
+        return this.CurrentLeague.Rewards[rank - 1].BundleId;
     }
 
     public int PlayerRankInShard()
@@ -398,12 +397,12 @@ public class PlayerEventManager : SingletonGameObject<PlayerEventManager>
                 {
                     PlayerData.ParseInventoryReturn(result.DataString);
                     onComplete.SafeInvoke<bool>(true);
-                    string text = this.RewardBundleIdWonByPlayer();
-                    if (!string.IsNullOrEmpty(text))
+                    string rewardBundleId = this.RewardBundleIdWonByPlayer();
+                    if (!string.IsNullOrEmpty(rewardBundleId))
                     {
-                        AnalyticsManager.RecordPurchaseBundle(text, 0);
+                        AnalyticsManager.RecordPurchaseBundle(rewardBundleId, 0);
                     }
-                    AnalyticsManager.RecordLeagueEvent("reward_claimed", this.CurrentLeague.Id, SingletonGameObject<PlayerPersistenceManager>.Instance.PlayerData.MaxEventLevels[this.CurrentLeague.Id], text, -1);
+                    AnalyticsManager.RecordLeagueEvent("reward_claimed", this.CurrentLeague.Id, SingletonGameObject<PlayerPersistenceManager>.Instance.PlayerData.MaxEventLevels[this.CurrentLeague.Id], rewardBundleId, -1);
                 }
             });
         }
