@@ -284,7 +284,7 @@ public class UIManager : SingletonGameObject<UIManager>
     {
         if (_mapHUDInstance == null)
         {
-            _mapHUDInstance = (GameObject)Instantiate(_mapHUDPrefab);
+            _mapHUDInstance = Instantiate(_mapHUDPrefab);
             _mapHUD = _mapHUDInstance.GetComponent<MapHUD>();
             _mapHUDInstance.transform.SetParent(GameCanvas.Instance.GetHUDTransform(), false);
             _mapHUDInstance.transform.localPosition = Vector3.zero;
@@ -300,7 +300,7 @@ public class UIManager : SingletonGameObject<UIManager>
         // close, even when the HUD is only hidden.
         if (_characterDialogInstance == null)
         {
-            _characterDialogInstance = (GameObject)Instantiate(_characterDialogPrefab);
+            _characterDialogInstance = Instantiate(_characterDialogPrefab);
             _characterDialogInstance.transform.SetParent(GameCanvas.Instance.GetCinematicTransform(), false);
             _characterDialogInstance.transform.localPosition = Vector3.zero;
         }
@@ -331,7 +331,7 @@ public class UIManager : SingletonGameObject<UIManager>
     {
         if (_boardHUDInstance == null)
         {
-            _boardHUDInstance = (GameObject)Instantiate(_boardHUDPrefab);
+            _boardHUDInstance = Instantiate(_boardHUDPrefab);
             _boardHUD = _boardHUDInstance.GetComponent<BoardHUD>();
             _boardHUDInstance.transform.SetParent(GameCanvas.Instance.GetHUDTransform(), false);
             _boardHUDInstance.transform.localPosition = Vector3.zero;

@@ -262,7 +262,7 @@ namespace EvtaTix.Match.Core
             // plus the freeze and the combo animation. For example, 9 rows at speed 9 take 0.5s
             // before the other terms are added.
             var falloutTime =
-                ((float) Constants.Constants.VisibleBoardRowCount / (2f * Constants.Constants.BonusTrailMoveSpeed)) +
+                (Constants.Constants.VisibleBoardRowCount / (2f * Constants.Constants.BonusTrailMoveSpeed)) +
                 Constants.Constants.BonusTrailFreezeDuration + Constants.Constants.BonusComboTwoRocketsDuration;
 
             // The row and column are gathered into the same lists, so the crossing cells are
@@ -418,7 +418,7 @@ namespace EvtaTix.Match.Core
             }
 
             var falloutTime =
-                ((float) Constants.Constants.VisibleBoardRowCount / (2f * Constants.Constants.BonusTrailMoveSpeed)) +
+                (Constants.Constants.VisibleBoardRowCount / (2f * Constants.Constants.BonusTrailMoveSpeed)) +
                 Constants.Constants.BonusTrailFreezeDuration + Constants.Constants.BonusComboSecondEffectDelay +
                 Constants.Constants.BonusComboRocketBombDuration;
             VFXManager.Instance.Init3X3Trails(transform.position, Info.Color, offsetPos,
