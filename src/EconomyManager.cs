@@ -281,9 +281,8 @@ public class EconomyManager : SingletonObject<EconomyManager>
         {
             GameManager.Instance.OpenOnlineRequiredPopup();
             onPurchaseFail.SafeInvoke();
-            string bundle = bundleId;
             AnalyticsManager.RecordOfflineEvent(
-                bundleId: bundle);
+                bundleId: bundleId);
             return;
         }
         // Bundles are always bought one at a time and charged in hard currency. The server's
