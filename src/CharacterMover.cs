@@ -277,7 +277,7 @@ public class CharacterMover : MonoBehaviour
       {
         // Converts the path direction to a yaw in degrees (0 along +Y, 90 along +X), then turns at
         // most rotateSpeed degrees per second.
-        float angle = Mathf.Atan2(navAgent.movingDirection.x, navAgent.movingDirection.y) * 180f / 3.1415927f;
+        float angle = Mathf.Atan2(navAgent.movingDirection.x, navAgent.movingDirection.y) * 180f / Mathf.PI;
         float newAngle = Mathf.MoveTowardsAngle(pivot.localEulerAngles.y, angle, navAgent.rotateSpeed * Time.deltaTime);
         pivot.localEulerAngles = new Vector3(0,newAngle,0);
       }

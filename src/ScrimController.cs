@@ -156,7 +156,7 @@ public class ScrimController : SingletonGameObject<ScrimController>
 	void Awake()
 	{
 		_guiLayerMask = LayerMask.NameToLayer("UI");
-		_scrimLayerMask = LayerMask.NameToLayer("Scrim");
+		_scrimLayerMask = LayerMask.NameToLayer(Constants.ScrimLayerName);
 		_scrimImage.gameObject.SetActive(false);
 		_scrimColorDark = _scrimImage.color;
 		// This is the dark colour with alpha set to 0, so fades only change opacity and never hue.
