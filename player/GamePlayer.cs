@@ -60,7 +60,7 @@ public static class GamePlayer
         SceneManager.LoadScene("FirstScene");
     }
 
-    private static Type T(string name) { return GameAssembly.GetType(name); }
+    private static Type GameType(string name) { return GameAssembly.GetType(name); }
 
     private static IEnumerable<Type> Concrete(Type baseType)
     {
@@ -74,7 +74,7 @@ public static class GamePlayer
     {
         foreach (string n in typeNames)
         {
-            Type t = T(n);
+            Type t = GameType(n);
             if (t != null) PrefabBuilder.Build(t, n, parent);
         }
     }
@@ -98,7 +98,7 @@ public static class GamePlayer
         new GameObject("GameSparks").AddComponent<GameSparksUnity>().transform.SetParent(root);
         var ui = (UIManager)PrefabBuilder.Build(typeof(UIManager), "UIManager", root);
         SetList(ui, "_popupControllers", Concrete(typeof(PopupController)));
-        SetList(ui, "_widgetControllers", Concrete(T("WidgetController")));
+        SetList(ui, "_widgetControllers", Concrete(GameType("WidgetController")));
         SetList(ui, "_componentControllers", Concrete(typeof(ComponentController)));
         MapSceneContent.BuildMapUI(ui);
         FtueContent.Register(ui);

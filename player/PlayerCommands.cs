@@ -13,7 +13,7 @@ public class PlayerCommands
 
     public PlayerCommands(TextWriter output) { _out = output; }
 
-    private static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+    private static float ParseFloat(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
     /// <summary>Runs one command; answers false once the app has quit.</summary>
     public bool Run(string line)
@@ -22,14 +22,14 @@ public class PlayerCommands
         string rest = line.Substring(w[0].Length).Trim();
         switch (w[0])
         {
-            case "wait": Engine.Run(F(w[1])); break;
+            case "wait": Engine.Run(ParseFloat(w[1])); break;
             case "until": Until(w); break;
             case "click": if (w.Length > 2 && int.TryParse(w[w.Length - 1], out int n)) Click(rest.Substring(0, rest.LastIndexOf(' ')).TrimEnd(), n); else Click(rest); break;
             case "type": Type(w[1], rest.Substring(w[1].Length).Trim()); break;
-            case "touch": Touch(F(w[1]), F(w[2]), 0f); break;
-            case "hold": Touch(F(w[1]), F(w[2]), F(w[3])); break;
-            case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); break;
-            case "pinch": PlayerInput.Pinch(new Vector2(F(w[1]), F(w[2])), F(w[3]), F(w[4])); break;
+            case "touch": Touch(ParseFloat(w[1]), ParseFloat(w[2]), 0f); break;
+            case "hold": Touch(ParseFloat(w[1]), ParseFloat(w[2]), ParseFloat(w[3])); break;
+            case "drag": Drag(new Vector2(ParseFloat(w[1]), ParseFloat(w[2])), new Vector2(ParseFloat(w[3]), ParseFloat(w[4]))); break;
+            case "pinch": PlayerInput.Pinch(new Vector2(ParseFloat(w[1]), ParseFloat(w[2])), ParseFloat(w[3]), ParseFloat(w[4])); break;
             case "send": Send(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : null); break;
             case "permissions": AndroidJavaObject.DenyPermissions = w[1] == "deny"; break;
             case "rotate": PlayerInput.Rotate(); Engine.Run(0.5f); break;
