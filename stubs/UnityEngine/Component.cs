@@ -2,7 +2,6 @@
 // and Invoke, run by the stand-in's frame loop (Engine).
 using System;
 using System.Collections;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -66,8 +65,7 @@ namespace UnityEngine
         }
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            var method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            Coroutine c = StartCoroutine((IEnumerator)method.Invoke(this, new[] { value }));
+            Coroutine c = StartCoroutine((IEnumerator)Engine.FindMethod(GetType(), methodName).Invoke(this, new[] { value }));
             if (c != null) c.methodName = methodName;
             return c;
         }
