@@ -766,7 +766,7 @@ public class SDKManager : SingletonGameObject<SDKManager>
     public void RateApp()
     {
         #if UNITY_ANDROID && !UNITY_EDITOR
-        Application.OpenURL("market://details?id=" + Application.identifier + "/");
+        Application.OpenURL("market://details?id=" + Application.identifier);
         #elif UNITY_IOS && !UNITY_EDITOR
         Application.OpenURL(SingletonGameObject<GameManager>.Instance.GameVariables.AppStoreLink);
         #endif
@@ -863,7 +863,7 @@ public class SDKManager : SingletonGameObject<SDKManager>
             string lastPlayedTimeString = PlayerKeyValue.GetStringValue(PlayerKeyValue.Key.LastPlayedTime);
             PlayerKeyValue.DeleteValue(PlayerKeyValue.Key.HasLivesOnApplicationPause);
 
-            DateTime now = DateTime.UtcNow;
+            DateTime now = DateTime.Now;
             DateTime lastPlayedTime = DateTime.FromBinary(System.Int64.Parse(lastPlayedTimeString));
 
             if (!hadLives && lastPlayedTime.Add(Constants.LifeRefillInterval) < now)

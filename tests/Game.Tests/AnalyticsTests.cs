@@ -96,6 +96,21 @@ public class AnalyticsTests
         Engine.Step();
         Assert.Contains("com.evtatix.redemption.NativeUtils.cancelNotification(" + (int)LocalNotifType.Lives + ")", AndroidJavaObject.Calls.Skip(calls));
         Assert.DoesNotContain(AndroidJavaObject.Calls.Skip(calls), c => c.Contains("showNotification"));
+
+        // West of UTC too, a resume a moment after the pause reports no notification as received.
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "America/New_York");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            int events = DDNAStandIn.Events.Count;
+            Engine.SetPaused(true);
+            Engine.Step();
+            Engine.SetPaused(false);
+            Engine.Step();
+            Assert.DoesNotContain(DDNAStandIn.Events.Skip(events), e => e.Key == "local_notification");
+        }
+        finally { Environment.SetEnvironmentVariable("TZ", zone); TimeZoneInfo.ClearCachedData(); }
     }
 
     [Fact]

@@ -256,6 +256,27 @@ public class LeagueTests
     }
 
     [Fact]
+    public void TheRatePopupsConfirmOpensTheGamesStorePage()
+    {
+        GameRun.StartToMap(NewDataDir("{\"newPlayer\":{\"profile\":{\"MaxLevelId\":3}}}"));
+        CommandQueue queue = GameManager.Instance.Commands;
+        Assert.True(Engine.RunUntil(() => !queue.IsExecuting && queue.QueuedCommandsCount == 0, 5));
+
+        DDNAStandIn.SetResponseForTest("GameStart", new Dictionary<string, object>
+        {
+            { "parameters", new Dictionary<string, object> { { "show_rate_game_popup", true } } }
+        });
+        try
+        {
+            SingletonObject<CampaignManager>.Instance.ReachDecisionPoint(DecisionPoint.GameStart, new DeltaDNA.Params(), () => { });
+            Assert.True(Engine.RunUntil(() => Popup<RateOurGamePopupController>() != null, 2));
+        }
+        finally { DDNAStandIn.ClearResponsesForTest(); }
+        Assert.True(Input.Click("Confirm"));
+        Assert.Equal("market://details?id=" + Application.identifier, Application.LastOpenedUrl);
+    }
+
+    [Fact]
     public void BehindTheOpenedGateTheFreeSpinOpensAndTheWheelStopsOnTheServersPrize()
     {
         // Today's free spin can only give a row breaker, the second slot of three; the next spin costs 10 coins.
