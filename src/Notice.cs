@@ -237,11 +237,11 @@ public abstract class Notice : MonoBehaviour, IComparable<Notice> {
   /// both lack one, the result depends on the argument order: a.CompareTo(b) returns 1.
   /// </summary>
   public int CompareTo(Notice other) {
-    if (!other.EndTime.HasValue) {
+    if (!_endTime.HasValue) {
       return 1;
     }
 
-    if (!_endTime.HasValue) {
+    if (!other.EndTime.HasValue) {
       return -1;
     }
 
