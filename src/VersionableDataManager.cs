@@ -457,14 +457,12 @@ public abstract class VersionableDataManager<DataType> where DataType : IVersion
 		DebugLogIfVerbose(DataTypeName + " processing versionable " + dataId + ":" + jsonInput);
 		DataType dataObject = new DataType();
 		bool success = ParseDataIntoObject(jsonInput, ref dataObject);
-		// DataId is assigned before the success check, so dataObject must not be null here when
-		// DataType is a class.
-		dataObject.DataId = dataId;
 		if (!success || dataObject == null)
 		{
 			DebugLog.LogError("Failed to parse data object: " + dataId + " " + GetDataName() + " " + jsonInput);
 			return default(DataType);
 		}
+		dataObject.DataId = dataId;
 		// A parsed object is stored here too; callers also write it with status Loaded.
 		_dataById[dataId] = dataObject;
 		return dataObject;
