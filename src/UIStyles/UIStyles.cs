@@ -35,11 +35,10 @@ namespace UIStyles
 
         public VerticalLayoutGroupValues CloneValues()
         {
-            // padding is a RectOffset, a reference type, so the clone shares the source's instance
-            // and editing either one's padding changes both.
+            // padding is a RectOffset, a reference type, so the clone gets its own copy of it.
             var clone = new VerticalLayoutGroupValues
             {
-                padding = padding,
+                padding = new RectOffset(padding.left, padding.right, padding.top, padding.bottom),
                 paddingEnabled = paddingEnabled,
                 spacing = spacing,
                 spacingEnabled = spacingEnabled,
